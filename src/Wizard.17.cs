@@ -1,0 +1,695 @@
+/*
+ * Builds a checkable folder tree for mail accounts, labelling each folder as "Name[count]", and
+ * handles a few events of the wizard window. LoadFolderTree walks Exchange folders recursively or
+ * lists IMAP folders through Aspose.Email clients, while the two FillTree methods connect through
+ * MailBee.NET, optionally over a SOCKS5 proxy, and add a machine node, an account node and the
+ * folders under it. Every folder path goes through AddFolderPathToTree, which splits it on a
+ * delimiter and reuses or creates one node per segment. Nodes are created on the tree's thread by
+ * invoking Add1, which hands the new node back through the shared field lastAddedNode, so callers
+ * read that field right after each Invoke. The folder loops stop early when cancelRequested, the
+ * flag set by the cancel prompt, is true.
+ */
+#region symbolnsaliases
+using System;
+using System.Windows.Forms;
+using Aspose.Email.Clients.Exchange.WebService;
+using Aspose.Email.Clients.Exchange;
+using Aspose.Email.Clients.Imap;
+#endregion
+
+namespace QuadeRio
+{
+    public partial class Wizard : Form
+    {
+        #region symbolpart_13d59cc2
+        #region symbolpart_f46040b3
+        /// <summary>
+        /// Exports the first selected attachment; the position of the selected item in
+        /// attachmentList is used as the index into attachments, so both lists must hold the same
+        /// entries in the same order.
+        /// </summary>
+        private void SaveSelectedAttachment(object sender, EventArgs e)
+        {
+            // With nothing selected the user is told to select an item and nothing is saved.
+            if (attachmentList.SelectedItems.Count <= 0)
+            {
+                DialogResult result = MessageBox.Show("Select item to export!");
+                return;
+            }
+            Aspose.Email.Mapi.MapiAttachment Attachment = attachments[attachmentList.Items.IndexOf(attachmentList.SelectedItems[0])];
+            // The filter text is the extension of FileName and the pattern comes from DisplayName,
+            // e.g. "report.pdf" for both gives ".pdf|*.pdf"; with no extension both parts are
+            // empty and the filter is "|*".
+            saveDialog.Filter = System.IO.Path.GetExtension(Attachment.FileName) + "|*" + System.IO.Path.GetExtension(Attachment.DisplayName);
+            saveDialog.FileName = System.IO.Path.GetFileName(Attachment.FileName);
+            // The file is written only when the user confirms the dialog, to the path they chose.
+            if (saveDialog.ShowDialog() == DialogResult.OK)
+                Attachment.Save(saveDialog.FileName);
+        }
+
+        /// <summary>
+        /// Expands the changed node's whole subtree and copies its new check state to its direct
+        /// children. Each child assignment raises AfterCheck again for that child, so the state
+        /// cascades through all descendants. Both branches copy the parent's state, so checking and
+        /// unchecking behave the same way; nodes without children are only expanded.
+        /// </summary>
+        private void OnFolderTreeAfterCheck(object sender, TreeViewEventArgs e)
+        {
+            e.Node.ExpandAll();
+            if (e.Node.Nodes.Count != 0)
+            {
+                if (e.Node.Checked)
+                {
+                    this.CheckChildNodes(e.Node);
+                }
+                else
+                {
+                    this.CopyCheckToChildNodes(e.Node);
+                }
+            }
+        }
+
+        #endregion
+        #region symbolpart_45992d9e
+        /// <summary>
+        /// Gives every direct child the parent's Checked value; grandchildren are reached through
+        /// the AfterCheck events that each assignment raises.
+        /// </summary>
+        private void CheckChildNodes(TreeNode spNode)
+        {
+            foreach (TreeNode SpNod in spNode.Nodes)
+            {
+                SpNod.Checked = spNode.Checked;
+            }
+        }
+
+
+        /// <summary>
+        /// Used when a node is unchecked; like CheckChildNodes, it sets each direct child to the
+        /// parent's state and relies on AfterCheck for deeper levels.
+        /// </summary>
+        private void CopyCheckToChildNodes(TreeNode spNode)
+        {
+            foreach (TreeNode SpNod in spNode.Nodes)
+            {
+                SpNod.Checked = spNode.Checked;
+            }
+        }
+
+        /// <summary>
+        /// Asks only while exportWorker exists and is busy; otherwise nothing changes. Yes sets
+        /// cancelRequested and No clears it. The flag is only a request: the folder loops in this
+        /// class test it at the start of each folder and break out.
+        /// </summary>
+        private void ConfirmCancelRunningLoad(object sender, EventArgs e)
+        {
+            bool IsWorkerBusy = false;
+            if (exportWorker != null)
+                if (exportWorker.IsBusy)
+                    IsWorkerBusy = true;
+            if (IsWorkerBusy)
+            {
+                // The question text is read from the application string table by its numeric id.
+                string message = App.Resources.StringTable.GetString(53367);
+                System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.YesNo;
+                DialogResult result = MessageBox.Show(message, dialogTitle, buttons, MessageBoxIcon.Question);
+                if (result == DialogResult.Yes)
+                    cancelRequested = true;
+                else
+                    cancelRequested = false;
+            }
+        }
+
+        /// <summary>
+        /// While scanThread is alive, the thread is paused, a warning is shown, the thread is
+        /// resumed and the close is cancelled. Otherwise the user confirms: Yes deletes
+        /// dataFolderPath with its contents and ends the process, No keeps the window open. Any
+        /// exception is swallowed, and then the close proceeds.
+        /// </summary>
+        private void HandleFormClosing(object sender, FormClosingEventArgs e)
+        {
+            try
+            {
+                bool IsSomeThreadRunning = false;
+                if (scanThread != null)
+                {
+                    // If pausing or resuming the thread throws, the catch treats the scan as not
+                    // running and falls through to the normal close prompt.
+                    try
+                    {
+                        if (scanThread.IsAlive)
+                        {
+                            scanThread.Suspend();
+                            IsSomeThreadRunning = true;
+                            string message1 = "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!";
+                            System.Windows.Forms.MessageBoxButtons buttons1 = System.Windows.Forms.MessageBoxButtons.OK;
+                            DialogResult result1 = MessageBox.Show(message1, dialogTitle, buttons1, MessageBoxIcon.Warning);
+                            scanThread.Resume();
+                            // Cancelling keeps the window open until the scan thread has finished.
+                            e.Cancel = true;
+                        }
+                    }
+                    catch
+                    {
+                        IsSomeThreadRunning = false;
+                    }
+                }
+                if (!IsSomeThreadRunning)
+                {
+                    string message = "Are you sure want to close this window?";
+                    System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.YesNo;
+                    DialogResult result = MessageBox.Show(message, dialogTitle, buttons, MessageBoxIcon.Question);
+                    if (result == DialogResult.Yes)
+                    {
+                        try
+                        {
+                            // A failed delete is ignored so the process is still ended.
+                            System.IO.Directory.Delete(dataFolderPath, true);
+                        }
+                        catch
+                        {
+                        }
+                        // Killing the process ends every thread at once, including any scan or
+                        // export still running.
+                        System.Diagnostics.Process.GetCurrentProcess().Kill();
+                    }
+                    else
+                        e.Cancel = true;
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Called through folderTree.Invoke from AddFolderPathToTree so the change runs on the
+        /// tree's thread; it replaces the node's label, typically with a new "[count]" suffix, and
+        /// stores the folder path in Tag.
+        /// </summary>
+        public void RenameTreeNode1(TreeNode treeNodes, string strNodeText, string strFullPath)
+        {
+            try
+            {
+                treeNodes.Text = strNodeText;
+                treeNodes.Tag = strFullPath;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs on the tree's thread through Invoke. It adds a node with strSource as both key and
+        /// text and the given image indices, and publishes it in lastAddedNode for the caller. When
+        /// the tree is empty the node becomes the root and is selected, and treeNodes is not used,
+        /// which is why the fill methods can pass null for the machine node.
+        /// </summary>
+        public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+        {
+            filterLabel.Text = strSource + " Reading.";
+            if (folderTree.Nodes.Count == 0)
+            {
+                lastAddedNode = folderTree.Nodes.Add(strSource, strSource, iImage, yImage);
+                folderTree.SelectedNode = folderTree.Nodes[0];
+                folderTree.Focus();
+            }
+            else
+            {
+                lastAddedNode = treeNodes.Nodes.Add(strSource, strSource, iImage, yImage);
+                // For these authStage values groupExpandCheck picks the expansion, otherwise
+                // BatchModeCheckBox does: checked expands only the root's children, unchecked
+                // expands the whole tree.
+                if (authStage == 5 || authStage == 41 || authStage == 75 || authStage == 90)
+                {
+                    if (groupExpandCheck.Checked)
+                    {
+                        folderTree.Nodes[0].Expand();
+                    }
+                    else
+                    {
+                        folderTree.ExpandAll();
+                    }
+                }
+                else
+                {
+                    if (BatchModeCheckBox.Checked)
+                    {
+                        folderTree.Nodes[0].Expand();
+                    }
+                    else
+                    {
+                        folderTree.ExpandAll();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Places one folder path in the tree, one segment per call. The first segment is matched
+        /// by name against the children of treeNodes, ignoring case and any trailing "[count]". A
+        /// matching node is reused, and renamed if its label differs; otherwise a node is added
+        /// through Add1. The rest of the path is handled by a recursive call under that node, with
+        /// iteration counting the depth. Only the node for the last segment gets strPath as its
+        /// Tag. Exceptions are swallowed, so a path may be left partly added.
+        /// </summary>
+        private void AddFolderPathToTree(string FullFolderName, ref TreeNode treeNodes, ref int iteration, string strPath, string Delimeter)
+        {
+            try
+            {
+                string currentfoldername = string.Empty;
+                bool flag = true;
+                while (flag)
+                {
+                    int index = -1;
+                    // A non-empty Delimeter is used as given; null or empty falls back to a
+                    // backslash when authStage is 40 and to '/' otherwise.
+                    if (Delimeter != null)
+                    {
+                        if (Delimeter.Length > 0)
+                        {
+                            index = FullFolderName.IndexOf(Delimeter, 0);
+                        }
+                        else
+                        {
+                            if (authStage == 40)
+                                index = FullFolderName.IndexOf('\\', 0);
+                            else
+                                index = FullFolderName.IndexOf('/', 0);
+                        }
+                    }
+                    else
+                    {
+                        if (authStage == 40)
+                            index = FullFolderName.IndexOf('\\', 0);
+                        else
+                            index = FullFolderName.IndexOf('/', 0);
+                    }
+
+                    // With a delimiter found, the segment is the text before it; without one the
+                    // whole remainder is the last segment and the loop ends after it.
+                    if (index != -1)
+                    {
+                        flag = true;
+                        currentfoldername = FullFolderName.Substring(0, index);
+                    }
+                    else
+                    {
+                        flag = false;
+                        currentfoldername = FullFolderName;
+                    }
+                    // Reaching this segment stops the whole path: neither it nor anything after it
+                    // is added.
+                    if (currentfoldername == "IPM_SUBTREE")
+                        return;
+                    string strSource = currentfoldername;
+                    // Image index 6 is the default and is replaced by the first rule whose
+                    // substring matches the lower-cased, trimmed segment. Order matters, e.g. a
+                    // segment containing both "sentbox" and "inbox" gets 4, not 5, and
+                    // "personalmailday" excludes a segment from the first two rules.
+                    int INDEX1 = 6;
+                    if ((strSource.ToLower().Trim().Contains("ligthhouse") || strSource.ToLower().Trim().Contains("lighthouse") || strSource.ToLower().Trim().Contains("seagate") || strSource.ToLower().Trim().Contains("discovery ")) && !strSource.ToLower().Trim().Contains("personalmailday"))
+                        INDEX1 = 3;
+                    else if (strSource.ToLower().Trim().Contains("onlydrafts") && !strSource.ToLower().Trim().Contains("personalmailday"))
+                        INDEX1 = 2;
+                    else if (strSource.ToLower().Trim().Contains("sentbox") || strSource.ToLower().Trim().Contains("personalmailday"))
+                        INDEX1 = 4;
+                    else if (strSource.ToLower().Trim().Contains("inbox"))
+                        INDEX1 = 5;
+                    else if (strSource.ToLower().Trim().Contains("junk"))
+                        INDEX1 = 8;
+                    else if (strSource.ToLower().Trim().Contains("conflicts") || strSource.ToLower().Trim().Contains("serverfailures"))
+                        INDEX1 = 17;
+                    else if (strSource.ToLower().Trim().Contains("deleted items"))
+                        INDEX1 = 13;
+                    else if (strSource.ToLower().Trim().Contains("journal"))
+                        INDEX1 = 18;
+                    TreeNode NodeA1 = null;
+                    bool IsRootNode = false;
+                    // At depth 0, a segment containing this prefix built from accountAddress
+                    // (compared case-insensitively) gets no node of its own; it maps onto
+                    // treeNodes itself.
+                    string cu_backup_root_path = @"V1toV2ConvertedEmails\" + accountAddress + @"\";
+                    if (iteration == 0)
+                        if (strSource.ToLower().Trim().Contains(cu_backup_root_path.ToLower()))
+                        {
+                            NodeA1 = treeNodes;
+                            IsRootNode = true;
+                        }
+
+                    if (!IsRootNode)
+                    {
+                        bool IsNodeFound = false;
+                        int inodecnt = -1;
+                        // inodecnt is declared outside the loop so that, after a break, it still
+                        // points at the matched child.
+                        for (inodecnt = 0; inodecnt < treeNodes.Nodes.Count; inodecnt++)
+                        {
+                            string textnode = treeNodes.Nodes[inodecnt].Text;
+                            try
+                            {
+                                // Strips the count suffix, e.g. "Inbox[12]" becomes "Inbox"; with
+                                // no "[" LastIndexOf returns -1, Substring throws, and the text is
+                                // kept whole.
+                                textnode = textnode.Substring(0, textnode.LastIndexOf("["));
+                            }
+                            catch
+                            {
+                            }
+                            string srcnode = strSource;
+                            try
+                            {
+                                srcnode = srcnode.Substring(0, srcnode.LastIndexOf("["));
+                            }
+                            catch
+                            {
+                            }
+                            if (textnode.ToLower() == srcnode.ToLower())
+                            {
+                                // The stripped label is compared with the full segment, so a node
+                                // is relabelled whenever the segment carries a count, e.g. an
+                                // existing "Work[10]" becomes "Work[12]".
+                                if (string.Compare(textnode, strSource, true) != 0)
+                                    try
+                                    {
+                                        folderTree.Invoke(new RenameTreeNode(this.RenameTreeNode1), new object[] { treeNodes.Nodes[inodecnt], strSource, strPath });
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
+                                IsNodeFound = true;
+                                break;
+                            }
+                        }
+                        if (!IsNodeFound)
+                        {
+                            // Invoke blocks until Add1 has created the node, so lastAddedNode
+                            // holds it on the next line as long as no other thread adds a node in
+                            // between.
+                            object oi = folderTree.Invoke(new Add(this.Add1), treeNodes, strSource, INDEX1, INDEX1);
+                            NodeA1 = lastAddedNode;
+                            if (!flag)
+                                NodeA1.Tag = strPath;
+                        }
+                        else
+                            NodeA1 = treeNodes.Nodes[inodecnt];
+                    }
+                    // Drops the segment and one delimiter character, e.g. "Inbox/Work[12]" becomes
+                    // "Work[12]" and is handled one level down with iteration 1.
+                    if (flag)
+                    {
+                        FullFolderName = FullFolderName.Remove(0, index + 1);
+                        // A trailing delimiter leaves nothing to add, so the loop simply ends.
+                        if (FullFolderName.Length > 0)
+                        {
+                            iteration = iteration + 1;
+                            // The loop never processes a second segment itself; deeper levels come
+                            // only from this recursive call followed by return.
+                            AddFolderPathToTree(FullFolderName, ref NodeA1, ref iteration, strPath, Delimeter);
+                            return;
+                        }
+                        else
+                            flag = false;
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+        /// <summary>
+        /// Adds folders under accountParent for the current account. For the Exchange stages it
+        /// adds each folder in RfolderSubInfos as "DisplayName[TotalCount]", tagged with its Uri,
+        /// and recurses into its subfolders. For any other stage it lists folders through the
+        /// ImapClient and adds each path split on the client's delimiter. Errors on one folder are
+        /// swallowed so the remaining folders are still loaded.
+        /// </summary>
+        private void LoadFolderTree(string accountEmailAddress, TreeNode accountParent, ImapClient ewsClient, IEWSClient exchnageClient, ExchangeFolderInfoCollection RfolderSubInfos)
+        {
+            try
+            {
+                // Both Exchange branches run the same recursive walk; the account address is not
+                // used there, so recursive calls pass "".
+                if (authStage == 5)
+                {
+                    foreach (ExchangeFolderInfo subfolder in RfolderSubInfos)
+                    {
+                        try
+                        {
+                            if (cancelRequested)
+                                break;
+                            int iteration = 0;
+                            string folderName = subfolder.DisplayName + "[" + subfolder.TotalCount + "]";
+                            AddFolderPathToTree(folderName, ref accountParent, ref iteration, subfolder.Uri, "");
+                            ExchangeFolderInfoCollection childfolderinfocolleciton = exchnageClient.ListSubFolders(subfolder);
+                            // lastAddedNode, set by the AddFolderPathToTree call above, becomes
+                            // the parent, so subfolders nest under the node created last.
+                            LoadFolderTree("", lastAddedNode, ewsClient, exchnageClient, childfolderinfocolleciton);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
+                else if (authStage == 6 || authStage == 41 || authStage == 74 || authStage == 75 || authStage == 90)
+                {
+                    foreach (ExchangeFolderInfo subfolder in RfolderSubInfos)
+                    {
+                        try
+                        {
+                            if (cancelRequested)
+                                break;
+                            int iteration = 0;
+                            string folderName = subfolder.DisplayName + "[" + subfolder.TotalCount + "]";
+                            AddFolderPathToTree(folderName, ref accountParent, ref iteration, subfolder.Uri, "");
+                            ExchangeFolderInfoCollection childfolderinfocolleciton = exchnageClient.ListSubFolders(subfolder);
+                            LoadFolderTree("", lastAddedNode, ewsClient, exchnageClient, childfolderinfocolleciton);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
+                else
+                {
+                    ImapFolderInfo folderinfo = null;
+                    // Lists folders for accountEmailAddress with the second argument true; in this
+                    // branch the RfolderSubInfos argument is not used.
+                    ImapFolderInfoCollection foldercollection = ewsClient.ListFolders(accountEmailAddress, true);
+                    foreach (ImapFolderInfo folder in foldercollection)
+                    {
+                        try
+                        {
+                            if (cancelRequested)
+                                break;
+                            int iteration = 0;
+                            folderinfo = null;
+                            try
+                            {
+                                // If the folder's details cannot be fetched, folderinfo stays null
+                                // and the folder is shown with a count of 0.
+                                folderinfo = ewsClient.GetFolderInfo(folder.Name);
+                            }
+                            catch
+                            {
+                            }
+                            string folderName = string.Empty;
+                            if (folderinfo == null)
+                                folderName = folder.Name + "[" + "0" + "]";
+                            else
+                                folderName = folderinfo.Name + "[" + folderinfo.TotalMessageCount + "]";
+                            string strPath = folderName;
+                            // The displayed path loses this text, while strPath keeps the
+                            // unmodified name and count for the leaf node's Tag.
+                            folderName = folderName.Replace("IITRootFolder", "");
+                            AddFolderPathToTree(folderName, ref accountParent, ref iteration, strPath, ewsClient.Delimiter);
+                            // Each listed folder's name is passed back in as accountEmailAddress,
+                            // with the same accountParent, to list the folders under it.
+                            LoadFolderTree(folder.Name, accountParent, ewsClient, exchnageClient, null);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs only on wizard step 1. It connects and logs in through MailBee POP3, adds or reuses
+        /// the machine-name root node, adds the account node, and adds one "Inbox[count]" folder,
+        /// the only mailbox POP3 provides. A failed Connect or Login adds nothing, and exceptions
+        /// are swallowed.
+        /// </summary>
+        public void FillTreeUsingOtherMethodsUsingPOP3()
+        {
+            if (defaultStepIndex == 1)
+            {
+                try
+                {
+                    MailBee.Pop3Mail.Pop3 ewsClient = new MailBee.Pop3Mail.Pop3();
+                    if (AdvancedOptionsCheckBox.Checked)
+                    {
+                        ewsClient.Proxy.Name = proxyHost2;
+                        // A proxyPort that is not a number throws here; the outer catch then ends
+                        // the method with nothing added.
+                        ewsClient.Proxy.Port = Convert.ToInt32(proxyPort);
+                        ewsClient.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
+                    }
+                    if (ewsClient.Connect(lastServer, serverPort2))
+                        if (ewsClient.Login(userName3, password2))
+                        {
+                            try
+                            {
+                                TreeNode NodeA1 = null;
+
+                                // Add1 keys nodes by their text, so the machine name can be looked
+                                // up to reuse one root node for every account.
+                                if (!folderTree.Nodes.ContainsKey(System.Environment.MachineName))
+                                {
+                                    object oi = folderTree.Invoke(new Add(this.Add1), null, System.Environment.MachineName, 24, 24);
+                                    NodeA1 = lastAddedNode;
+                                }
+                                else
+                                    NodeA1 = folderTree.Nodes[System.Environment.MachineName];
+                                object o1 = folderTree.Invoke(new Add(this.Add1), NodeA1, accountAddress, 0, 0);
+                                NodeA1 = lastAddedNode;
+                                NodeA1.Tag = accountAddress;
+                                NodeA1 = lastAddedNode;
+                                NodeA1.Tag = accountAddress;
+                                try
+                                {
+                                    int iteration = 0;
+                                    int MessageCount = 0;
+                                    try
+                                    {
+                                        // If the message count cannot be read the folder shows a
+                                        // count of 0.
+                                        MessageCount = ewsClient.InboxMessageCount;
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    string folderName = "Inbox" + "[" + MessageCount + "]";
+                                    string strPath = folderName;
+                                    folderName = folderName.Replace("IITRootFolder", "");
+                                    AddFolderPathToTree(folderName, ref NodeA1, ref iteration, strPath, "");
+                                }
+                                catch
+                                {
+                                }
+                                bool disconnect = ewsClient.Disconnect();
+                                // The form is reset only when batch mode is off.
+                                if (!BatchModeCheckBox.Checked)
+                                    ResetFormState();
+                            }
+                            catch
+                            {
+                            }
+                        }
+                }
+                catch
+                {
+                }
+            }
+        }
+        /// <summary>
+        /// IMAP version of the POP3 method: same step check, proxy, login and machine and account
+        /// nodes. It then downloads the folder list, selects each folder to read its message count,
+        /// and adds the folder path split on that folder's own delimiter. cancelRequested is
+        /// checked before each folder.
+        /// </summary>
+        public void FillTreeUsingOtherMethods()
+        {
+            if (defaultStepIndex == 1)
+            {
+                try
+                {
+                    MailBee.ImapMail.Imap ewsClient = new MailBee.ImapMail.Imap();
+                    if (AdvancedOptionsCheckBox.Checked)
+                    {
+                        ewsClient.Proxy.Name = proxyHost2;
+                        ewsClient.Proxy.Port = Convert.ToInt32(proxyPort);
+                        ewsClient.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
+                    }
+                    if (ewsClient.Connect(lastServer, serverPort2))
+                        if (ewsClient.Login(userName3, password2))
+                        {
+                            try
+                            {
+                                TreeNode NodeA1 = null;
+
+                                if (!folderTree.Nodes.ContainsKey(System.Environment.MachineName))
+                                {
+                                    object oi = folderTree.Invoke(new Add(this.Add1), null, System.Environment.MachineName, 24, 24);
+                                    NodeA1 = lastAddedNode;
+                                }
+                                else
+                                    NodeA1 = folderTree.Nodes[System.Environment.MachineName];
+                                object o1 = folderTree.Invoke(new Add(this.Add1), NodeA1, accountAddress, 0, 0);
+                                NodeA1 = lastAddedNode;
+                                NodeA1.Tag = accountAddress;
+                                NodeA1 = lastAddedNode;
+                                NodeA1.Tag = accountAddress;
+                                MailBee.ImapMail.FolderCollection RfolderSubInfos;
+                                RfolderSubInfos = ewsClient.DownloadFolders();
+                                foreach (MailBee.ImapMail.Folder folder in RfolderSubInfos)
+                                {
+                                    try
+                                    {
+                                        if (cancelRequested)
+                                            break;
+                                        int iteration = 0;
+                                        int MessageCount = 0;
+                                        try
+                                        {
+                                            // When the folder cannot be selected, or selecting
+                                            // throws, the count stays 0.
+                                            if (ewsClient.SelectFolder(folder.Name))
+                                                MessageCount = ewsClient.MessageCount;
+
+                                        }
+                                        catch (Exception)
+                                        {
+                                        }
+                                        string folderName = folder.Name + "[" + MessageCount + "]";
+                                        string strPath = folderName;
+                                        folderName = folderName.Replace("IITRootFolder", "");
+                                        AddFolderPathToTree(folderName, ref NodeA1, ref iteration, strPath, folder.Delimiter);
+                                    }
+                                    catch
+                                    {
+                                    }
+                                }
+                                try
+                                {
+                                    // Disconnect errors are ignored so that the form reset below
+                                    // still runs.
+                                    bool disconnect = ewsClient.Disconnect();
+                                }
+                                catch
+                                {
+                                }
+                                if (!BatchModeCheckBox.Checked)
+                                    ResetFormState();
+                            }
+                            catch
+                            {
+                            }
+                        }
+                }
+                catch
+                {
+                }
+            }
+
+        }
+        #endregion
+        #endregion
+    }
+
+
+}

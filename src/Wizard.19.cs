@@ -1,0 +1,420 @@
+/*
+ * Checks the e-mail and password fields, picks an IMAP host and port from ProviderType, signs in
+ * and makes sure the folder named in pathTextBox exists on the server. It returns true when that
+ * works. A failure in the first attempt sets flag, which starts a second connection, to a
+ * replacement host for some providers. Provider 31 can also get a third connection. Each attempt
+ * creates its own Imap object and reuses the shared serverHost, serverPort, userName and password
+ * fields. When the plain name can't be created, each attempt falls back to the same name with a
+ * StringTable prefix. Success reaches the form through SetFolderText and FolderCreated.
+ */
+using System;
+using System.Windows.Forms;
+using App.Resources;
+
+namespace QuadeRio
+{
+	public partial class Wizard : Form
+	{
+		/// <summary>
+		/// Returns false when a required field is empty, which also calls ResetFormState, or when
+		/// every attempt still has flag set at the end.
+		/// </summary>
+		private bool CreateMailFolder()
+		{
+			int num;
+			MailBee.ImapMail.Imap imap = null;
+			// flag is the failure marker shared by all attempts. True means the folder could not
+			// be confirmed or created, so the next fallback should run.
+			var flag = false;
+			if (emailTextBox.Text.Trim() == string.Empty ||
+				passwordTextBox.Text.Trim() == string.Empty)
+			{
+				var empty = string.Empty;
+				// The warning text depends on ProviderType. For an unlisted type the message stays
+				// empty, but the dialog still shows and the method still returns false.
+				if (ProviderType == 18)
+				{
+					empty = StringTable.Get(53830);
+				}
+				else if (ProviderType == 29)
+				{
+					empty = StringTable.Get(53925);
+				}
+				else if (ProviderType == 20)
+				{
+					empty = StringTable.Get(54024);
+				}
+				else if (ProviderType == 21)
+				{
+					empty = StringTable.Get(54119);
+				}
+				else if (ProviderType == 30)
+				{
+					empty = StringTable.Get(54224);
+				}
+				else if (ProviderType == 31)
+				{
+					empty = StringTable.Get(54327);
+				}
+				else if (ProviderType == 32)
+				{
+					empty = StringTable.Get(54442);
+				}
+				else if (ProviderType == 28)
+				{
+					empty = StringTable.Get(54541);
+				}
+				var buttons = MessageBoxButtons.OK;
+				var dr = MessageBox.Show(empty, dialogTitle, buttons,
+					MessageBoxIcon.Exclamation);
+				ResetFormState();
+				return false;
+			}
+			var text = pathTextBox.Text;
+
+			// For provider 21, two substrings of the path are replaced by the same string. Folder
+			// creation is skipped for this provider later, so the rewritten path only reaches the
+			// exception handler.
+			if (ProviderType == 21)
+			{
+				text = pathTextBox.Text;
+				text = text.Replace(StringTable.Get(25759),
+					StringTable.Get(9819));
+				text = text.Replace(StringTable.Get(7097), StringTable.Get(9819));
+			}
+			try
+			{
+				UpdateProgressStatus(-1);
+				var text2 = string.Empty;
+				// text2 is a suffix added to the login name when the typed address lacks it.
+				// Providers 30, 31, 32 and 28 use an empty suffix. Every preset provider uses port
+				// 993.
+				if (ProviderType == 18 || ProviderType == 29)
+				{
+					text2 = StringTable.Get(56546);
+					serverHost = StringTable.Get(54636);
+					serverPort = 993;
+				}
+				else if (ProviderType == 20)
+				{
+					text2 = StringTable.Get(56567);
+					serverHost = StringTable.Get(54665);
+					serverPort = 993;
+				}
+				else if (ProviderType == 21)
+				{
+					text2 = StringTable.Get(56588);
+					serverHost = StringTable.Get(54718);
+					serverPort = 993;
+				}
+				else if (ProviderType == 30)
+				{
+					text2 = "";
+					serverHost = StringTable.Get(54763);
+					serverPort = 993;
+				}
+				else if (ProviderType == 31)
+				{
+					text2 = "";
+					serverHost = StringTable.Get(54820);
+					serverPort = 993;
+				}
+				else if (ProviderType == 32)
+				{
+					text2 = "";
+					num = emailTextBox.Text.IndexOf('@');
+					if (num != -1)
+					{
+						serverHost = emailTextBox.Text.Substring(num + 1);
+					}
+					serverPort = 993;
+				}
+				else if (ProviderType == 28)
+				{
+					if (serverTextBox.Text.Trim() == string.Empty ||
+						portTextBox.Text.Trim() == string.Empty)
+					{
+						var empty2 = string.Empty;
+						if (serverTextBox.Text.Trim() == string.Empty)
+						{
+							empty2 = StringTable.Get(54883);
+						}
+						else
+						{
+							empty2 = StringTable.Get(54940);
+						}
+						var buttons2 = MessageBoxButtons.OK;
+						MessageBox.Show(empty2, dialogTitle, buttons2,
+							MessageBoxIcon.Exclamation);
+                        ResetFormState();
+						return false;
+					}
+					text2 = "";
+					serverHost = serverTextBox.Text;
+					// A port field reading 993 gives 993, while non-numeric text makes TryParse
+					// store 0.
+					int.TryParse(portTextBox.Text, out serverPort);
+				}
+				userName = emailTextBox.Text;
+				password = passwordTextBox.Text;
+				var text3 = userName; //email
+				imap = new MailBee.ImapMail.Imap();
+				if (imap.Connect(serverHost, serverPort))
+				{
+					var login = false;
+					// An address that already contains the suffix is used as typed. Otherwise the
+					// suffix is appended and text3 keeps that longer form. An empty suffix always
+					// matches, because Contains("") is true.
+					if (userName.ToLower().Trim().Contains(text2))
+					{
+						login = imap.Login(text3, password);
+					}
+					else
+					{
+						login = imap.Login(text3 + text2, password);
+						text3 += text2;
+					}
+					if (login)
+					{
+						// download list folders thuc của server
+						var c = string.Empty;
+						try
+						{
+							// The delimiter is taken from the last folder listed. Listing errors
+							// are swallowed and leave c empty.
+							var serverFolders = imap.DownloadFolders(false, null, StringTable.Get(53549));
+							foreach (MailBee.ImapMail.Folder serverFolder
+							         in serverFolders)
+							{
+								c = serverFolder.Delimiter;
+							}
+						}
+						catch
+						{
+						}
+						var flag2 = imap.SelectFolder(StringTable.Get(53549));
+						if (ProviderType != 21)
+						{
+							var folders = imap.DownloadFolders(false, null, text);
+							// Creation runs only when the server lists no folder that matches the
+							// path.
+							if (folders.Count == 0)
+							{
+								// When the delimiter equals this StringTable value, the plain name
+								// is not tried and the prefixed name is created straight away.
+								if (c == StringTable.Get(2218))
+								{
+									flag = true;
+								}
+								else if (!imap.CreateFolder(text)) // tao nguyen text
+								{
+									flag = true;
+								}
+								if (flag)
+								{
+									text = StringTable.Get(41032) + text;
+									if (imap.CreateFolder(text))
+									{
+										flag = false;
+										SetFolderText(text);
+										FolderCreated = true;
+									}
+								}
+								// The listing is repeated for whatever name text now holds, plain
+								// or prefixed.
+								folders = imap.DownloadFolders(false, null,
+									text); // load lai list folders de check xem co tao duoc chua
+
+								if (folders.Count == 0)
+								{
+									// This prefix goes in front of the current name, so after a
+									// failed first prefix the name carries both prefixes.
+									text = StringTable.Get(49177) + text;//tu dong rename truoc khi create folder
+									if (imap.CreateFolder(text))
+									{
+										folders = imap.DownloadFolders(false, null, text); // load lai de check
+										if (folders.Count > 0)
+										{
+											flag = false;
+											SetFolderText(text);
+											// A child name is created as a probe. If it then
+											// appears in the listing it is deleted again.
+											// FolderCreated is set only when creation succeeded
+											// but the listing finds nothing.
+											text += StringTable.Get(56625);
+											if (imap.CreateFolder(text))
+											{
+												folders = imap.DownloadFolders(false, null, text);
+												if (folders.Count > 0)
+												{
+													imap.DeleteFolder(text);
+												}
+												else
+												{
+													FolderCreated = true;
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+						// Only a successful run stores the suffixed login name back into userName,
+						// which the later attempts reuse.
+						if (!flag)
+						{
+							userName = text3;
+						}
+					}
+					else
+					{
+						flag = true;
+					}
+					var flag3 = imap.Disconnect();
+				}
+			}
+			catch (Exception ex)
+			{
+				flag = true;
+				// When the exception message contains this text, the prefixed name is created on
+				// the same connection. Otherwise flag stays true and the fallbacks run.
+				if (ex.Message.IndexOf(StringTable.Get(41045), 0) != -1) {
+					text = StringTable.Get(41032) + text;
+					if (imap.CreateFolder(text))
+					{
+						flag = false;
+						SetFolderText(text);
+						FolderCreated = true;
+					}
+				}
+			}
+			if (flag)
+			{
+				// Providers 30 and 31 switch to a replacement host. All others retry with the same
+				// serverHost and serverPort.
+				if (ProviderType == 30)
+				{
+					serverHost = StringTable.Get(56636);
+					serverPort = 993;
+				}
+				else if (ProviderType == 31)
+				{
+					serverHost = StringTable.Get(55005);
+					serverPort = 993;
+				}
+				flag = false;
+				try
+				{
+					UpdateStatus(0);
+					// The path is read again, which drops any prefix or provider-21 replacement
+					// added above.
+					text = pathTextBox.Text;
+					var loginName = userName; // email
+					imap = new MailBee.ImapMail.Imap();
+					if (imap.Connect(serverHost, serverPort))
+					{
+						var flag4 = false;
+						// No suffix is appended here, so the address is used as typed unless the
+						// first attempt stored the suffixed form.
+						flag4 = imap.Login(loginName, password);
+						if (flag4)
+						{
+							var flag5 = imap.SelectFolder(StringTable.Get(53549));
+							if (ProviderType != 21)
+							{
+								var folderList = imap.DownloadFolders(false, null, text);
+								if (folderList.Count == 0)
+								{
+									if (!imap.CreateFolder(text))
+									{
+										flag = true;
+									}
+									if (flag)
+									{
+										text = StringTable.Get(41032) + text;
+										if (imap.CreateFolder(text))
+										{
+											flag = false;
+											SetFolderText(text);
+											FolderCreated = true;
+										}
+									}
+								}
+							}
+						}
+						else
+						{
+							flag = true;
+						}
+						var flag6 = imap.Disconnect();
+					}
+				}
+				catch
+				{
+					flag = true;
+				}
+			}
+			// Provider 31 gets a third attempt on another host. text is not reset, so it still
+			// holds the name left by the second attempt, possibly prefixed.
+			if (flag && ProviderType == 31)
+			{
+				if (ProviderType == 31)
+				{
+					serverHost = StringTable.Get(55068);
+					serverPort = 993;
+				}
+				flag = false;
+				try
+				{
+					UpdateStatus(0);
+					var loginName = userName; // email
+					imap = new MailBee.ImapMail.Imap();
+					if (imap.Connect(serverHost, serverPort))
+					{
+						var flag4 = false;
+						flag4 = imap.Login(loginName, password);
+						if (flag4)
+						{
+							var flag5 = imap.SelectFolder(StringTable.Get(53549));
+							if (ProviderType != 21)
+							{
+								var folderList = imap.DownloadFolders(false, null, text);
+								if (folderList.Count == 0)
+								{
+									if (!imap.CreateFolder(text))
+									{
+										flag = true;
+									}
+									if (flag)
+									{
+										text = StringTable.Get(41032) + text;
+										if (imap.CreateFolder(text))
+										{
+											flag = false;
+											SetFolderText(text);
+											FolderCreated = true;
+										}
+									}
+								}
+							}
+						}
+						else
+						{
+							flag = true;
+						}
+						var flag6 = imap.Disconnect();
+					}
+				}
+				catch
+				{
+					flag = true;
+				}
+			}
+			if (flag)
+			{
+				return false;
+			}
+			return true;
+		}
+	}
+}
