@@ -9,7 +9,7 @@ namespace QuadeRio
 
     public partial class Wizard : Form
     {
-        public void ReadFolderStructure_Mdaemon(int iSavingType, Aspose.Email.Storage.Mbox.MboxrdStorageReader objMStorageReader, Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder, Aspose.Email.Clients.Imap.ImapClient clientImapTarget, Chilkat.Imap clientImapTargetChilkat, MailBee.ImapMail.Imap clientImapTargetX)
+        public void ReadFolderStructure(int iSavingType, Aspose.Email.Storage.Mbox.MboxrdStorageReader objMStorageReader, Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder, Aspose.Email.Clients.Imap.ImapClient clientImapTarget, Chilkat.Imap clientImapTargetChilkat, MailBee.ImapMail.Imap clientImapTargetX)
         {
             try
             {
@@ -1441,7 +1441,7 @@ namespace QuadeRio
                                                         iTextSharp.text.pdf.PdfGState graphicsState = new iTextSharp.text.pdf.PdfGState();
                                                         graphicsState.FillOpacity = 0.4f;
                                                         underContent.SetGState(graphicsState);
-                                                        underContent.SetColorFill(iTextSharp.text.BaseColor.BLUE);
+                                                        underContent.SetColorFill(iTextSharp.text.BaseColor.Blue);
                                                         underContent.BeginText();
                                                         underContent.ShowTextAligned(iTextSharp.text.pdf.PdfContentByte.ALIGN_CENTER, StringTable.GetString(48190), pageSize.Width / 2f, pageSize.Height / 2f, 45f);
                                                         underContent.EndText();

@@ -17,7 +17,6 @@ using Aspose.Email.Mapi;
 using Aspose.Email.Mime;
 using System.Text.RegularExpressions;
 using NReco.PdfGenerator;
-using iTextSharp.xmp.impl;
 namespace QuadeRio
 {
     public partial class Wizard : System.Windows.Forms.Form

@@ -51,23 +51,8 @@ namespace QuadeRio
 		/// on every split.
 		/// </summary>
 		private PersonalStorage pstStorage = null;
-		private bool useAlternateText = false;
-		private bool showSecondMessage = false;
-		private TextBox pathTextBox = null;
 		private CheckBox bccCheckBox = null;
-		/// <summary>
-		/// Together with alternatePrefix, picks the text of the second dialog after a scan when
-		/// showSecondMessage is set.
-		/// </summary>
-		private bool hasSearchCompleted = false;
-		private string alternatePrefix = null;
-		private List<string> collectedAddresses = null;
-		/// <summary>
-		/// Joined directly to a table string to form the report file path; no separator is added
-		/// between them.
-		/// </summary>
-		private string outputFolder = null;
-		private string dialogTitle = null;
+		private List<string> collectedAddresses = new List<string>();
 
 		/// <summary>
 		/// FileInfo.Length is read from disk on every call, so the limit is compared against what

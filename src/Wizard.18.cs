@@ -24,6 +24,7 @@ using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Clients.Imap;
 using Aspose.Email.Clients.Pop3;
 using Aspose.Email.Clients.Smtp;
+using App.Resources;
 
 
 namespace QuadeRio
@@ -689,7 +690,7 @@ namespace QuadeRio
                                 if (imapClient.SelectMailbox(strMailbox))
                                 {
                                     int nLength = imapClient.NumMessages;
-                                    String str = strMailbox + " (" + nLength + ")";
+                                    String str = strMailbox + StringTable.GetString(10861) + nLength + ")";
                                     int nTotalMessages = 0;
                                     // The same label is passed as both text and path, along with
                                     // the server separator string; nTotalMessages starts at zero
@@ -871,10 +872,10 @@ namespace QuadeRio
                                 string strString1 = string.Empty;
                                 if (folderInfo == null)
                                 {
-                                    strString1 = folderInfo1.Name + " (" + 0 + ")";
+                                    strString1 = folderInfo1.Name + StringTable.GetString(10861) + 0 + ")";
                                 }
                                 else
-                                    strString1 = folderInfo.Name + " (" + folderInfo.TotalMessageCount + ")";
+                                    strString1 = folderInfo.Name + StringTable.GetString(10861) + folderInfo.TotalMessageCount + ")";
                                 // strPath keeps the label as it was before Replace, so the path
                                 // passed on still holds any "INBOX (STATUS)" text that the shown
                                 // label loses.
@@ -912,10 +913,10 @@ namespace QuadeRio
                                 string strString1 = string.Empty;
                                 if (folderInfo == null)
                                 {
-                                    strString1 = folderInfo1.Name + " (" + 0 + ")";
+                                    strString1 = folderInfo1.Name + StringTable.GetString(10861) + 0 + ")";
                                 }
                                 else
-                                    strString1 = folderInfo.Name + " (" + folderInfo.TotalMessageCount + ")";
+                                    strString1 = folderInfo.Name + StringTable.GetString(10861) + folderInfo.TotalMessageCount + ")";
                                 string strPath = strString1;
                                 strString1 = strString1.Replace("INBOX (STATUS)", "");
                                 AddFolderPathToTree(strString1, ref TN, ref messagesCount, strPath, imapClient.Delimiter);

@@ -21,7 +21,6 @@ namespace QuadeRio
         private TabControl MainTabs;
         private ObjectListView ProductList;
         private PictureBox LogoPicture;
-        private bool hasSearchCompleted;
         private string currentSection;
         /// <summary>
         /// OpenHelpTopic uses this value to choose a help page. Any value other than 0, 1, 3, 13,

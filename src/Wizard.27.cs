@@ -14,7 +14,7 @@ namespace QuadeRio
         /// Being async void, the method returns to the caller at the first await. The continuation
         /// resumes here, so exceptions thrown after the await still reach the catch blocks below.
         /// </summary>
-        private async void Connect()
+        private async void Office365Option()
         {
             try
             {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using App.Resources;
+using ResourceStrings = App.Resources;
 
 namespace QuadeRio
 {

@@ -1,0 +1,75 @@
+/*
+ * The source sign-in. It copies the account boxes into the fields that the folder tree and the
+ * export engine read, signs in the way the chosen authStage is read later (Exchange Web Services
+ * for the Exchange stages, IMAP over SSL for the others), and reports the outcome through
+ * UpdateStatus: 1 signed in (which starts loading the folder tree), -1 refused, -2 no server.
+ */
+using System;
+using System.Windows.Forms;
+using Aspose.Email.Clients.Exchange.WebService;
+using App.Resources;
+
+namespace QuadeRio
+{
+    public partial class Wizard : Form
+    {
+        private void ProcessCheckedItems(object sender, EventArgs e)
+        {
+            UpdateStatus(0);
+            tempFolder = hostTextBox.Text.Trim();
+            lastServer = tempFolder;
+            userName3 = FilterTextBox.Text;
+            password2 = QueryTextBox.Text;
+            // In batch mode the accounts come from the checked rows of the imported list.
+            if (BatchModeCheckBox.Checked && messageIds.Count > 0)
+            {
+                userName3 = messageIds[0];
+                password2 = exportedNames[0];
+            }
+            msalClient = clientApplication;
+            ewsUrl = secondaryImageKey;
+            contactList = archivedContacts;
+            int status = 1;
+            try
+            {
+                if (authStage == 41 || authStage == 75 || authStage == 90)
+                {
+                    // As in ExchangeServerOption: the server box gives the endpoint and a
+                    // DOMAIN\user name is split into the domain and the user.
+                    proxyHost = "https://" + tempFolder + "/ews/Exchange.asmx";
+                    exchangeServer = string.Empty;
+                    int doubleSlash = userName3.IndexOf(@"\");
+                    if (doubleSlash != -1)
+                    {
+                        exchangeServer = userName3.Substring(0, doubleSlash);
+                        userName3 = userName3.Substring(doubleSlash + 1);
+                    }
+                    EWSClient.GetEWSClient(proxyHost, userName3, password2, exchangeServer).Dispose();
+                }
+                else if (authStage == 5 || authStage == 6 || authStage == 74)
+                {
+                    IEWSClient client = credential != null ? EWSClient.GetEWSClient(ewsUrl, credential) : EWSClient.GetEWSClient(ewsUrl, userName3, password2);
+                    client.Dispose();
+                }
+                else
+                {
+                    // The same client and settings the export engine signs in with.
+                    imapClient = new Chilkat.Imap();
+                    imapClient.UnlockComponent(StringTable.GetString(32335));
+                    imapClient.Ssl = true;
+                    imapClient.Port = serverPort2;
+                    if (!imapClient.Connect(tempFolder))
+                        status = -2;
+                    else if (!imapClient.Login(userName3, password2))
+                        status = -1;
+                    imapClient.Disconnect();
+                }
+            }
+            catch
+            {
+                status = -1;
+            }
+            UpdateStatus(status);
+        }
+    }
+}

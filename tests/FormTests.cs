@@ -1,0 +1,30 @@
+using System;
+using System.Windows.Forms;
+using BrightIdeasSoftware;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QuadeRio.Tests
+{
+    public class FormTests
+    {
+        [Fact]
+        public void WindowComesUpWithSourceAndJobRowsAndARowClickPicksTheJob()
+        {
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                Assert.Equal(92, wizard.Do(() => wizard.Get<ObjectListView>("ProductList").Items.Count));
+                // The plain edition drops job rows 25 to 33 at start.
+                Assert.Equal(25, wizard.Do(() => wizard.Get<ObjectListView>("ItemList").Items.Count));
+                Assert.Equal(0, wizard.Get<int>("ProviderType"));
+
+                wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 4);
+                wizard.Click("ItemList");
+
+                Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == 4));
+                Assert.Equal(wizard.Do(() => wizard.Get<ObjectListView>("ItemList").Items[4].Text), wizard.Do(() => wizard.Get<ComboBox>("ItemComboBox").Text));
+            }
+        }
+    }
+}
