@@ -1,50 +1,79 @@
 // Stand-in for Chilkat .NET (not served by any registry): only the members QuadeRio calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using MailKit;
+using MailKit.Net.Imap;
+using MailKit.Security;
+using MimeKit;
 
 namespace Chilkat
 {
     public class Email
     {
-        private readonly List<string> toNames = new List<string>();
-        private readonly List<string> toAddresses = new List<string>();
+        private MimeMessage mime;
 
-        public string Subject { get; set; }
-
-        public string From { get; set; }
-
-        public string FromName { get; set; }
-
-        public string FromAddress { get; set; }
-
-        public DateTime EmailDate { get; set; }
-
-        public int NumTo => toAddresses.Count;
-
-        internal void AddTo(string name, string address)
+        public Email()
         {
-            toNames.Add(name);
-            toAddresses.Add(address);
+            mime = new MimeMessage();
         }
+
+        internal Email(MimeMessage message)
+        {
+            mime = message;
+        }
+
+        internal MimeMessage Mime => mime;
+
+        public string Subject => mime.Subject ?? string.Empty;
+
+        public string From => mime.From.ToString();
+
+        public string FromName => FirstFrom?.Name ?? string.Empty;
+
+        public string FromAddress => FirstFrom?.Address ?? string.Empty;
+
+        public DateTime EmailDate => mime.Date.LocalDateTime;
+
+        public int NumTo => mime.To.Mailboxes.Count();
+
+        private MailboxAddress FirstFrom => mime.From.Mailboxes.FirstOrDefault();
 
         public string GetToName(int index)
         {
-            return toNames[index];
+            return mime.To.Mailboxes.ElementAt(index).Name ?? string.Empty;
         }
 
         public string GetToAddr(int index)
         {
-            return toAddresses[index];
+            return mime.To.Mailboxes.ElementAt(index).Address;
         }
 
         public bool LoadEml(string path)
         {
-            throw new NotImplementedException();
+            try
+            {
+                mime = MimeMessage.Load(path);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         public bool SaveEml(string path)
         {
-            throw new NotImplementedException();
+            try
+            {
+                mime.WriteTo(path);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
     }
 
@@ -65,8 +94,12 @@ namespace Chilkat
         }
     }
 
+    // An IMAP session held over a MailKit ImapClient; methods report failure by returning false.
     public class Imap
     {
+        private ImapClient client;
+        private IMailFolder selected;
+
         public bool UnlockComponent(string unlockCode)
         {
             return false;
@@ -86,17 +119,48 @@ namespace Chilkat
 
         public bool Connect(string hostname)
         {
-            throw new NotImplementedException();
+            Disconnect();
+            client = new ImapClient();
+            try
+            {
+                int port = Port > 0 ? Port : (Ssl ? 993 : 143);
+                Stubs.MailConnection.Open(client, hostname, port, Ssl ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTlsWhenAvailable, 0, null);
+                return true;
+            }
+            catch
+            {
+                client = null;
+                return false;
+            }
         }
 
         public bool Login(string login, string password)
         {
-            throw new NotImplementedException();
+            if (client == null || !client.IsConnected)
+                return false;
+            try
+            {
+                client.Authenticate(login, password);
+                FolderNamespace personal = client.PersonalNamespaces.FirstOrDefault();
+                SeparatorChar = (personal != null ? personal.DirectorySeparator : client.Inbox.DirectorySeparator).ToString();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         public bool Disconnect()
         {
-            throw new NotImplementedException();
+            selected = null;
+            NumMessages = 0;
+            if (client == null)
+                return false;
+            Stubs.MailConnection.Close(client);
+            client.Dispose();
+            client = null;
+            return true;
         }
 
         public bool AppendMail(string mailbox, Email email)
@@ -114,19 +178,85 @@ namespace Chilkat
             throw new NotImplementedException();
         }
 
+        // msgId is a sequence number (1 = first message), or a UID when bUid is true.
         public Email FetchSingle(int msgId, bool bUid)
         {
-            throw new NotImplementedException();
+            if (selected == null)
+                return null;
+            try
+            {
+                MimeMessage message;
+                if (bUid)
+                {
+                    UniqueId uid = new UniqueId((uint)msgId);
+                    message = selected.GetMessage(uid);
+                    if (!PeekMode)
+                        selected.AddFlags(uid, MessageFlags.Seen, true);
+                }
+                else
+                {
+                    message = selected.GetMessage(msgId - 1);
+                    if (!PeekMode)
+                        selected.AddFlags(msgId - 1, MessageFlags.Seen, true);
+                }
+                return new Email(message);
+            }
+            catch
+            {
+                return null;
+            }
         }
 
+        // reference is a prefix of the names; in the pattern * matches anything and % anything but the separator.
         public Mailboxes ListMailboxes(string reference, string wildcardedMailbox)
         {
-            throw new NotImplementedException();
+            if (client == null || !client.IsAuthenticated)
+                return null;
+            try
+            {
+                string sep = Regex.Escape(SeparatorChar);
+                string pattern = "^" + Regex.Escape((reference ?? string.Empty) + wildcardedMailbox).Replace("\\*", ".*").Replace("%", "[^" + sep + "]*") + "$";
+                Mailboxes mailboxes = new Mailboxes();
+                foreach (IMailFolder folder in client.GetFolders(client.PersonalNamespaces[0], false))
+                {
+                    if (Regex.IsMatch(folder.FullName, pattern, RegexOptions.IgnoreCase))
+                        mailboxes.Add(folder.FullName);
+                }
+                return mailboxes;
+            }
+            catch
+            {
+                return null;
+            }
         }
 
         public bool SelectMailbox(string mailbox)
         {
-            throw new NotImplementedException();
+            if (client == null || !client.IsAuthenticated)
+                return false;
+            try
+            {
+                if (selected != null && selected.IsOpen)
+                    selected.Close();
+                selected = null;
+                NumMessages = 0;
+                IMailFolder folder = GetFolder(mailbox);
+                folder.Open(FolderAccess.ReadWrite);
+                selected = folder;
+                NumMessages = folder.Count;
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        // The tree passes names with '\\' between levels; they are sent with the server's separator.
+        private IMailFolder GetFolder(string mailbox)
+        {
+            string name = mailbox.Replace('\\', SeparatorChar[0]);
+            return name.Equals("INBOX", StringComparison.OrdinalIgnoreCase) ? client.Inbox : client.GetFolder(name);
         }
     }
 
