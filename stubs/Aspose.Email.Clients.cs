@@ -4,6 +4,9 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Net;
 using System.Text;
+using MailKit;
+using MailKit.Net.Proxy;
+using MailKit.Security;
 
 
 namespace Aspose.Email.Clients
@@ -46,6 +49,8 @@ namespace Aspose.Email.Clients
 
     public abstract class EmailClient : IDisposable
     {
+        private MailService session;
+
         protected EmailClient(string host, int port, string username, string password)
         {
             Host = host;
@@ -64,12 +69,33 @@ namespace Aspose.Email.Clients
 
         public SecurityOptions SecurityOptions { get; set; }
 
+        // Milliseconds.
         public int Timeout { get; set; }
 
         public Proxy Proxy { get; set; }
 
+        // Connects and signs in on first use; the implicit TLS port gets TLS at once, any other port STARTTLS when offered.
+        internal T Open<T>(T service, int implicitTlsPort) where T : MailService
+        {
+            if (session != null && session.IsConnected && session.IsAuthenticated)
+                return (T)session;
+            Dispose();
+            session = service;
+            SecureSocketOptions options = Port == implicitTlsPort ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTlsWhenAvailable;
+            IProxyClient proxy = Proxy != null ? new Socks5Client(Proxy.Address, Proxy.Port) : null;
+            Stubs.MailConnection.Open(service, Host, Port, options, Timeout, proxy);
+            service.Authenticate(Username, Password);
+            return service;
+        }
+
         public virtual void Dispose()
         {
+            if (session != null)
+            {
+                Stubs.MailConnection.Close(session);
+                session.Dispose();
+                session = null;
+            }
         }
     }
 }
@@ -100,52 +126,112 @@ namespace Aspose.Email.Clients.Imap
 
     public class ImapClient : EmailClient
     {
+        private MailKit.Net.Imap.ImapClient session;
+
         public ImapClient(string host, int port, string username, string password)
             : base(host, port, username, password)
         {
         }
 
-        // The hierarchy delimiter the server reported; set once the client has talked to it.
-        public string Delimiter { get; protected set; }
+        // The hierarchy delimiter the server reported.
+        public string Delimiter => Session.PersonalNamespaces[0].DirectorySeparator.ToString();
 
+        private MailKit.Net.Imap.ImapClient Session
+        {
+            get
+            {
+                session = Open(session != null && session.IsAuthenticated ? session : new MailKit.Net.Imap.ImapClient(), 993);
+                return session;
+            }
+        }
+
+        // Returns the UID the server gave the message, or an empty string when it gave none.
         public string AppendMessage(string folderName, MailMessage message)
         {
-            throw new NotImplementedException();
+            UniqueId? uid = GetFolder(folderName).Append(message.ToMime());
+            return uid.HasValue ? uid.Value.ToString() : string.Empty;
         }
 
         public void CreateFolder(string folderName)
         {
-            throw new NotImplementedException();
+            Stubs.MailConnection.Create(Session, folderName);
         }
 
         public void DeleteFolder(string folderName)
         {
-            throw new NotImplementedException();
+            GetFolder(folderName).Delete();
         }
 
         public bool ExistFolder(string folderName)
         {
-            throw new NotImplementedException();
+            try
+            {
+                GetFolder(folderName);
+                return true;
+            }
+            catch (FolderNotFoundException)
+            {
+                return false;
+            }
         }
 
         public ImapFolderInfo GetFolderInfo(string folderName)
         {
-            throw new NotImplementedException();
+            IMailFolder folder = GetFolder(folderName);
+            folder.Status(StatusItems.Count);
+            return new ImapFolderInfo { Name = folder.FullName, TotalMessageCount = folder.Count };
         }
 
+        // Every folder of the account, or only the top level when recursive is false.
         public ImapFolderInfoCollection ListFolders(bool recursive)
         {
-            throw new NotImplementedException();
+            return List(Session.GetFolder(Session.PersonalNamespaces[0]), recursive);
         }
 
+        // The folders under parentFolder; a parent that does not exist has none.
         public ImapFolderInfoCollection ListFolders(string parentFolder, bool recursive)
         {
-            throw new NotImplementedException();
+            IMailFolder parent;
+            try
+            {
+                parent = GetFolder(parentFolder);
+            }
+            catch (FolderNotFoundException)
+            {
+                return new ImapFolderInfoCollection();
+            }
+            return List(parent, recursive);
         }
 
         public void SelectFolder(string folderName)
         {
-            throw new NotImplementedException();
+            GetFolder(folderName).Open(FolderAccess.ReadWrite);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            session = null;
+        }
+
+        private IMailFolder GetFolder(string folderName)
+        {
+            return Stubs.MailConnection.Folder(Session, folderName);
+        }
+
+        private static ImapFolderInfoCollection List(IMailFolder parent, bool recursive)
+        {
+            ImapFolderInfoCollection folders = new ImapFolderInfoCollection();
+            foreach (IMailFolder folder in parent.GetSubfolders(false))
+            {
+                folders.Add(new ImapFolderInfo { Name = folder.FullName });
+                if (recursive)
+                {
+                    foreach (ImapFolderInfo child in List(folder, true))
+                        folders.Add(child);
+                }
+            }
+            return folders;
         }
     }
 }
@@ -177,7 +263,7 @@ namespace Aspose.Email.Clients.Pop3
 
         public Pop3MailboxInfo GetMailboxInfo()
         {
-            throw new NotImplementedException();
+            return new Pop3MailboxInfo { MessageCount = Open(new MailKit.Net.Pop3.Pop3Client(), 995).Count };
         }
     }
 }

@@ -123,8 +123,7 @@ namespace Chilkat
             client = new ImapClient();
             try
             {
-                int port = Port > 0 ? Port : (Ssl ? 993 : 143);
-                Stubs.MailConnection.Open(client, hostname, port, Ssl ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTlsWhenAvailable, 0, null);
+                Stubs.MailConnection.Open(client, hostname, Port, Ssl ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTlsWhenAvailable, 0, null);
                 return true;
             }
             catch
@@ -165,17 +164,17 @@ namespace Chilkat
 
         public bool AppendMail(string mailbox, Email email)
         {
-            throw new NotImplementedException();
+            return Try(() => GetFolder(mailbox).Append(email.Mime));
         }
 
         public bool CreateMailbox(string mailbox)
         {
-            throw new NotImplementedException();
+            return Try(() => Stubs.MailConnection.Create(client, mailbox.Replace('\\', SeparatorChar[0])));
         }
 
         public bool DeleteMailbox(string mailbox)
         {
-            throw new NotImplementedException();
+            return Try(() => GetFolder(mailbox).Delete());
         }
 
         // msgId is a sequence number (1 = first message), or a UID when bUid is true.
@@ -214,12 +213,11 @@ namespace Chilkat
                 return null;
             try
             {
-                string sep = Regex.Escape(SeparatorChar);
-                string pattern = "^" + Regex.Escape((reference ?? string.Empty) + wildcardedMailbox).Replace("\\*", ".*").Replace("%", "[^" + sep + "]*") + "$";
+                Regex pattern = Stubs.MailConnection.Pattern((reference ?? string.Empty) + wildcardedMailbox, SeparatorChar);
                 Mailboxes mailboxes = new Mailboxes();
                 foreach (IMailFolder folder in client.GetFolders(client.PersonalNamespaces[0], false))
                 {
-                    if (Regex.IsMatch(folder.FullName, pattern, RegexOptions.IgnoreCase))
+                    if (pattern.IsMatch(folder.FullName))
                         mailboxes.Add(folder.FullName);
                 }
                 return mailboxes;
@@ -252,11 +250,26 @@ namespace Chilkat
             }
         }
 
+        private bool Try(Action action)
+        {
+            if (client == null || !client.IsAuthenticated)
+                return false;
+            try
+            {
+                action();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         // The tree passes names with '\\' between levels; they are sent with the server's separator.
         private IMailFolder GetFolder(string mailbox)
         {
             string name = mailbox.Replace('\\', SeparatorChar[0]);
-            return name.Equals("INBOX", StringComparison.OrdinalIgnoreCase) ? client.Inbox : client.GetFolder(name);
+            return Stubs.MailConnection.Folder(client, name);
         }
     }
 

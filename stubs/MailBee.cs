@@ -1,6 +1,9 @@
 // Stand-in for MailBee.NET Objects (not served by any registry): only the members QuadeRio calls.
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.RegularExpressions;
+using MailKit;
 
 namespace MailBee
 {
@@ -65,6 +68,8 @@ namespace MailBee.Mime
 
     public class MailMessage
     {
+        internal MimeKit.MimeMessage Mime { get; private set; } = new MimeKit.MimeMessage();
+
         public string Subject { get; set; }
 
         public EmailAddress From { get; set; } = new EmailAddress(string.Empty, string.Empty);
@@ -77,7 +82,23 @@ namespace MailBee.Mime
 
         public bool LoadMessage(string filename)
         {
-            throw new NotImplementedException();
+            try
+            {
+                Mime = MimeKit.MimeMessage.Load(filename);
+            }
+            catch
+            {
+                return false;
+            }
+            Subject = Mime.Subject ?? string.Empty;
+            MimeKit.MailboxAddress from = Mime.From.Mailboxes.FirstOrDefault();
+            From = new EmailAddress(from?.Address ?? string.Empty, from?.Name ?? string.Empty);
+            To.Clear();
+            foreach (MimeKit.MailboxAddress to in Mime.To.Mailboxes)
+                To.Add(new EmailAddress(to.Address, to.Name ?? string.Empty));
+            Date = Mime.Date.LocalDateTime;
+            DateReceived = Date;
+            return true;
         }
     }
 }
@@ -109,67 +130,118 @@ namespace MailBee.ImapMail
     {
     }
 
+    // An IMAP session held over a MailKit ImapClient; methods report failure by returning false.
     public class Imap
     {
+        private MailKit.Net.Imap.ImapClient client;
+
         public MailBee.Proxy.ProxyServerConfig Proxy { get; } = new MailBee.Proxy.ProxyServerConfig();
 
         // True while a connection to the server is open.
-        public bool IsConnected { get; protected set; }
+        public bool IsConnected => client != null && client.IsConnected;
 
         // Message count of the selected folder; set by SelectFolder.
         public int MessageCount { get; protected set; }
 
         public bool Connect(string serverName, int port)
         {
-            throw new NotImplementedException();
+            Disconnect();
+            client = new MailKit.Net.Imap.ImapClient();
+            return Stubs.MailConnection.TryOpen(client, serverName, port, 993, Proxy);
         }
 
         public bool Login(string accountName, string password)
         {
-            throw new NotImplementedException();
+            return Stubs.MailConnection.TryLogin(client, accountName, password);
         }
 
         public bool Disconnect()
         {
-            throw new NotImplementedException();
+            MessageCount = 0;
+            if (client == null)
+                return false;
+            Stubs.MailConnection.Close(client);
+            client.Dispose();
+            client = null;
+            return true;
         }
 
         public bool CreateFolder(string folderName)
         {
-            throw new NotImplementedException();
+            return Try(() => Stubs.MailConnection.Create(client, folderName));
         }
 
         public bool DeleteFolder(string folderName)
         {
-            throw new NotImplementedException();
+            return Try(() => Stubs.MailConnection.Folder(client, folderName).Delete());
         }
 
+        // Every folder of the account.
         public FolderCollection DownloadFolders()
         {
-            throw new NotImplementedException();
+            return DownloadFolders(false, null, "*");
         }
 
+        // Folders under parentFolderName (the whole account when null) whose names match the pattern; * matches anything, % anything but the delimiter.
         public FolderCollection DownloadFolders(bool subscribedOnly, string parentFolderName, string folderNamePattern)
         {
-            throw new NotImplementedException();
+            FolderCollection folders = new FolderCollection();
+            FolderNamespace personal = client.PersonalNamespaces[0];
+            string delimiter = personal.DirectorySeparator.ToString();
+            string prefix = string.IsNullOrEmpty(parentFolderName) ? string.Empty : parentFolderName + delimiter;
+            Regex pattern = Stubs.MailConnection.Pattern(prefix + folderNamePattern, delimiter);
+            foreach (IMailFolder folder in client.GetFolders(personal, subscribedOnly))
+            {
+                if (pattern.IsMatch(folder.FullName))
+                    folders.Add(new Folder { Name = folder.FullName, Delimiter = folder.DirectorySeparator.ToString() });
+            }
+            return folders;
         }
 
         public bool SelectFolder(string folderName)
         {
-            throw new NotImplementedException();
+            return Try(() =>
+            {
+                IMailFolder folder = Stubs.MailConnection.Folder(client, folderName);
+                folder.Open(FolderAccess.ReadWrite);
+                MessageCount = folder.Count;
+            });
         }
 
+        // flags is an IMAP flag list such as \Seen; the date becomes the message's internal date.
         public bool UploadMessage(MailBee.Mime.MailMessage msg, string folderName, string flags, DateTime dateTimeString)
         {
-            throw new NotImplementedException();
+            return Try(() =>
+            {
+                MessageFlags messageFlags = flags.IndexOf("\\Seen", StringComparison.OrdinalIgnoreCase) >= 0 ? MessageFlags.Seen : MessageFlags.None;
+                Stubs.MailConnection.Folder(client, folderName).Append(msg.Mime, messageFlags, new DateTimeOffset(dateTimeString));
+            });
+        }
+
+        private bool Try(Action action)
+        {
+            if (client == null || !client.IsAuthenticated)
+                return false;
+            try
+            {
+                action();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
     }
 }
 
 namespace MailBee.Pop3Mail
 {
+    // A POP3 session held over a MailKit Pop3Client; methods report failure by returning false.
     public class Pop3
     {
+        private MailKit.Net.Pop3.Pop3Client client;
+
         public MailBee.Proxy.ProxyServerConfig Proxy { get; } = new MailBee.Proxy.ProxyServerConfig();
 
         // Message count of the inbox; set once logged in.
@@ -177,17 +249,27 @@ namespace MailBee.Pop3Mail
 
         public bool Connect(string serverName, int port)
         {
-            throw new NotImplementedException();
+            Disconnect();
+            client = new MailKit.Net.Pop3.Pop3Client();
+            return Stubs.MailConnection.TryOpen(client, serverName, port, 995, Proxy);
         }
 
         public bool Login(string accountName, string password)
         {
-            throw new NotImplementedException();
+            if (!Stubs.MailConnection.TryLogin(client, accountName, password))
+                return false;
+            InboxMessageCount = client.Count;
+            return true;
         }
 
         public bool Disconnect()
         {
-            throw new NotImplementedException();
+            if (client == null)
+                return false;
+            Stubs.MailConnection.Close(client);
+            client.Dispose();
+            client = null;
+            return true;
         }
     }
 }

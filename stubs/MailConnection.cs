@@ -1,6 +1,9 @@
 // Shared by the IMAP/POP3 stand-ins (Chilkat, Aspose.Email, MailBee): opens a MailKit connection to the mail server.
+using System;
 using System.Net;
+using System.Text.RegularExpressions;
 using MailKit;
+using MailKit.Net.Imap;
 using MailKit.Net.Proxy;
 using MailKit.Security;
 
@@ -20,6 +23,67 @@ namespace Stubs
             if (proxy != null)
                 client.ProxyClient = proxy;
             client.Connect(host, port, options);
+        }
+
+        // The MailBee way: the implicit TLS port gets TLS at once, any other port STARTTLS when offered; a named proxy is a SOCKS5 one.
+        internal static bool TryOpen(MailService client, string host, int port, int implicitTlsPort, MailBee.Proxy.ProxyServerConfig proxy)
+        {
+            try
+            {
+                IProxyClient socks = string.IsNullOrEmpty(proxy.Name) ? null : new Socks5Client(proxy.Name, proxy.Port);
+                Open(client, host, port, port == implicitTlsPort ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTlsWhenAvailable, 0, socks);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        internal static bool TryLogin(MailService client, string user, string password)
+        {
+            if (client == null || !client.IsConnected)
+                return false;
+            try
+            {
+                client.Authenticate(user, password);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        // An IMAP LIST pattern: * matches anything, % anything but the delimiter.
+        internal static Regex Pattern(string pattern, string delimiter)
+        {
+            return new Regex("^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("%", "[^" + Regex.Escape(delimiter) + "]*") + "$");
+        }
+
+        // INBOX is matched in any case, as IMAP names it.
+        internal static IMailFolder Folder(ImapClient client, string name)
+        {
+            return name.Equals("INBOX", StringComparison.OrdinalIgnoreCase) ? client.Inbox : client.GetFolder(name);
+        }
+
+        // Creates the folder and any missing folder above it; fails when the folder itself exists.
+        internal static IMailFolder Create(ImapClient client, string name)
+        {
+            IMailFolder parent = client.GetFolder(client.PersonalNamespaces[0]);
+            string[] levels = name.Split(parent.DirectorySeparator);
+            for (int i = 0; i < levels.Length - 1; i++)
+            {
+                try
+                {
+                    parent = parent.GetSubfolder(levels[i]);
+                }
+                catch (FolderNotFoundException)
+                {
+                    parent = parent.Create(levels[i], true);
+                }
+            }
+            return parent.Create(levels[levels.Length - 1], true);
         }
 
         internal static void Close(MailService client)
