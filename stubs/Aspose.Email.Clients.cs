@@ -159,7 +159,7 @@ namespace Aspose.Email.Clients.Imap
 
         public void DeleteFolder(string folderName)
         {
-            GetFolder(folderName).Delete();
+            Stubs.MailConnection.Delete(GetFolder(folderName));
         }
 
         public bool ExistFolder(string folderName)

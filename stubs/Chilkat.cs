@@ -174,7 +174,7 @@ namespace Chilkat
 
         public bool DeleteMailbox(string mailbox)
         {
-            return Try(() => GetFolder(mailbox).Delete());
+            return Try(() => Stubs.MailConnection.Delete(GetFolder(mailbox)));
         }
 
         // msgId is a sequence number (1 = first message), or a UID when bUid is true.

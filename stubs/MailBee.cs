@@ -173,7 +173,7 @@ namespace MailBee.ImapMail
 
         public bool DeleteFolder(string folderName)
         {
-            return Try(() => Stubs.MailConnection.Folder(client, folderName).Delete());
+            return Try(() => Stubs.MailConnection.Delete(Stubs.MailConnection.Folder(client, folderName)));
         }
 
         // Every folder of the account.

@@ -61,10 +61,13 @@ namespace Stubs
             return new Regex("^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("%", "[^" + Regex.Escape(delimiter) + "]*") + "$");
         }
 
-        // INBOX is matched in any case, as IMAP names it.
+        // INBOX is matched in any case, as IMAP names it; a folder deleted in this session is not found.
         internal static IMailFolder Folder(ImapClient client, string name)
         {
-            return name.Equals("INBOX", StringComparison.OrdinalIgnoreCase) ? client.Inbox : client.GetFolder(name);
+            IMailFolder folder = name.Equals("INBOX", StringComparison.OrdinalIgnoreCase) ? client.Inbox : client.GetFolder(name);
+            if (!folder.Exists)
+                throw new FolderNotFoundException(name);
+            return folder;
         }
 
         // Creates the folder and any missing folder above it; fails when the folder itself exists.
@@ -83,7 +86,26 @@ namespace Stubs
                     parent = parent.Create(levels[i], true);
                 }
             }
-            return parent.Create(levels[levels.Length - 1], true);
+            string last = levels[levels.Length - 1];
+            try
+            {
+                if (parent.GetSubfolder(last).Exists)
+                    throw new InvalidOperationException("Mailbox already exists: " + name);
+            }
+            catch (FolderNotFoundException)
+            {
+            }
+            return parent.Create(last, true);
+        }
+
+        // Deletes the folder with every folder under it, the deepest first.
+        internal static void Delete(IMailFolder folder)
+        {
+            foreach (IMailFolder child in folder.GetSubfolders(false))
+                Delete(child);
+            if (folder.IsOpen)
+                folder.Close();
+            folder.Delete();
         }
 
         internal static void Close(MailService client)

@@ -10,7 +10,7 @@ namespace QuadeRio.Tests
     public class SignInTests
     {
         // Picks the IMAP source row, types the account as a user does and clicks "Sign in".
-        static WizardDriver SignIn(string port, string password)
+        internal static WizardDriver SignIn(string port, string password)
         {
             MailServer.Start();
             WizardDriver wizard = new WizardDriver();

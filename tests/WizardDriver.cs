@@ -114,7 +114,8 @@ namespace QuadeRio.Tests
                 if (box.GetType() != messageBoxForm || box.Tag as string == "answered")
                     continue;
                 Button[] buttons = (Button[])messageBoxForm.GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-                Button answer = Answers.Select(result => buttons.FirstOrDefault(b => b != null && b.DialogResult == result)).FirstOrDefault(b => b != null);
+                // Mono's message box buttons carry no DialogResult: their caption names it.
+                Button answer = Answers.Select(result => buttons.FirstOrDefault(b => b != null && (b.DialogResult == result || b.Text.Replace("&", "") == result.ToString()))).FirstOrDefault(b => b != null);
                 if (answer == null)
                     continue;
                 box.Tag = "answered";
