@@ -1,7 +1,9 @@
 // Stand-in for Aspose.Email for .NET (licence-only, not served by any registry): only the members QuadeRio calls.
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 
@@ -65,13 +67,22 @@ namespace Aspose.Email
 
     public class Attachment
     {
+        internal Attachment(MimeKit.MimeEntity entity)
+        {
+            Entity = entity;
+            Name = MailMessage.NameOf(entity);
+            ContentType = new Mime.ContentType { MediaType = entity.ContentType.MimeType, Name = Name };
+        }
+
+        internal MimeKit.MimeEntity Entity { get; }
+
         public string Name { get; set; }
 
-        public Mime.ContentType ContentType { get; set; } = new Mime.ContentType();
+        public Mime.ContentType ContentType { get; set; }
 
         public void Save(string fileName)
         {
-            throw new NotImplementedException();
+            File.WriteAllBytes(fileName, MailMessage.ContentOf(Entity));
         }
     }
 
@@ -81,11 +92,19 @@ namespace Aspose.Email
 
     public class LinkedResource
     {
-        public Mime.ContentType ContentType { get; set; } = new Mime.ContentType();
+        internal LinkedResource(MimeKit.MimeEntity entity)
+        {
+            Entity = entity;
+            ContentType = new Mime.ContentType { MediaType = entity.ContentType.MimeType, Name = MailMessage.NameOf(entity) };
+        }
+
+        internal MimeKit.MimeEntity Entity { get; }
+
+        public Mime.ContentType ContentType { get; set; }
 
         public void Save(string fileName)
         {
-            throw new NotImplementedException();
+            File.WriteAllBytes(fileName, MailMessage.ContentOf(Entity));
         }
     }
 
@@ -135,6 +154,8 @@ namespace Aspose.Email
         public bool PreserveOriginalDates { get; set; }
     }
 
+    // A message held as its MIME form: the public members are read from it when it is loaded, and
+    // ToMime builds it again from them.
     public class MailMessage
     {
         readonly MimeKit.MimeMessage mime;
@@ -144,21 +165,193 @@ namespace Aspose.Email
         internal MailMessage(MimeKit.MimeMessage mime)
         {
             this.mime = mime;
+            Subject = mime.Subject;
+            Date = mime.Headers.Contains(MimeKit.HeaderId.Date) ? mime.Date.LocalDateTime : DateTime.MinValue;
+            Fill(From, mime.From);
+            Fill(To, mime.To);
+            Fill(CC, mime.Cc);
+            Fill(Bcc, mime.Bcc);
+            MimeKit.TextPart text = null;
+            MimeKit.TextPart html = null;
+            foreach (MimeKit.MimeEntity entity in mime.BodyParts)
+            {
+                MimeKit.TextPart part = entity as MimeKit.TextPart;
+                if (part != null && !part.IsAttachment && part.IsPlain && text == null)
+                    text = part;
+                else if (part != null && !part.IsAttachment && part.IsHtml && html == null)
+                    html = part;
+                else if (entity is MimeKit.MimePart && !entity.IsAttachment && !string.IsNullOrEmpty(entity.ContentId))
+                    LinkedResources.Add(new LinkedResource(entity));
+                else
+                    Attachments.Add(new Attachment(entity));
+            }
+            Body = text?.Text;
+            HtmlBody = html?.Text;
         }
 
         internal MimeKit.MimeMessage ToMime()
         {
-            return mime;
+            MimeKit.MimeMessage message = new MimeKit.MimeMessage();
+            message.Headers.Clear();
+            foreach (MimeKit.Header header in mime.Headers)
+            {
+                if (!header.Field.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
+                    message.Headers.Add(header.Clone());
+            }
+            Copy(From, message.From);
+            Copy(To, message.To);
+            Copy(CC, message.Cc);
+            Copy(Bcc, message.Bcc);
+            if (Subject != null && (Subject != mime.Subject || SubjectEncoding != null))
+                message.Headers.Replace(MimeKit.HeaderId.Subject, SubjectEncoding ?? Encoding.UTF8, Subject);
+            if (Date != DateTime.MinValue && Date != mime.Date.LocalDateTime)
+                message.Date = Date;
+            MimeKit.BodyBuilder builder = new MimeKit.BodyBuilder { TextBody = Body, HtmlBody = HtmlBody };
+            foreach (Attachment attachment in Attachments)
+                builder.Attachments.Add(attachment.Entity);
+            foreach (LinkedResource resource in LinkedResources)
+                builder.LinkedResources.Add(resource.Entity);
+            message.Body = builder.ToMessageBody();
+            if (BodyEncoding != null)
+            {
+                foreach (MimeKit.TextPart part in message.BodyParts)
+                {
+                    if (!part.IsAttachment && (part.IsPlain || part.IsHtml))
+                        part.SetText(BodyEncoding, part.Text);
+                }
+            }
+            return message;
+        }
+
+        static void Fill(MailAddressCollection target, MimeKit.InternetAddressList source)
+        {
+            foreach (MimeKit.MailboxAddress mailbox in source.Mailboxes)
+                target.Add(new MailAddress(mailbox.Address, string.IsNullOrEmpty(mailbox.Name) || mailbox.Name == mailbox.Address ? null : mailbox.Name));
+        }
+
+        static void Copy(MailAddressCollection source, MimeKit.InternetAddressList target)
+        {
+            MailAddressCollection current = new MailAddressCollection();
+            Fill(current, target);
+            if (current.ToString() == source.ToString())
+                return;
+            target.Clear();
+            foreach (MailAddress address in source)
+                target.Add(new MimeKit.MailboxAddress(address.DisplayName, address.Address));
+        }
+
+        internal static string NameOf(MimeKit.MimeEntity entity)
+        {
+            MimeKit.MessagePart attached = entity as MimeKit.MessagePart;
+            if (attached != null)
+                return (attached.Message?.Subject ?? "message") + ".eml";
+            return entity.ContentDisposition?.FileName ?? entity.ContentType.Name ?? "attachment";
+        }
+
+        internal static byte[] ContentOf(MimeKit.MimeEntity entity)
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                MimeKit.MimePart part = entity as MimeKit.MimePart;
+                if (part != null)
+                    part.Content?.DecodeTo(stream);
+                else if (entity is MimeKit.MessagePart)
+                    ((MimeKit.MessagePart)entity).Message.WriteTo(stream);
+                else
+                    entity.WriteTo(stream, true);
+                return stream.ToArray();
+            }
         }
 
         public static MailMessage Load(string fileName)
         {
-            throw new NotImplementedException();
+            using (FileStream file = File.OpenRead(fileName))
+            {
+                byte[] head = new byte[4];
+                int read = file.Read(head, 0, 4);
+                file.Position = 0;
+                // An Outlook .msg is an OLE compound file; MsgKit turns it back into MIME.
+                if (read == 4 && head[0] == 0xD0 && head[1] == 0xCF && head[2] == 0x11 && head[3] == 0xE0)
+                {
+                    MemoryStream eml = new MemoryStream();
+                    MsgKit.Converter.ConvertMsgToEml(file, eml);
+                    eml.Position = 0;
+                    return new MailMessage(MimeKit.MimeMessage.Load(eml));
+                }
+                return new MailMessage(MimeKit.MimeMessage.Load(file));
+            }
         }
 
         public void Save(string fileName, SaveOptions options)
         {
-            throw new NotImplementedException();
+            MimeKit.MimeMessage message = ToMime();
+            MsgSaveOptions msgOptions = options as MsgSaveOptions;
+            if (msgOptions != null)
+                SaveMsg(message, fileName, msgOptions.PreserveOriginalDates);
+            else if (options.Format == "html")
+                File.WriteAllText(fileName, HtmlWithData());
+            else if (options.Format == "mhtml")
+            {
+                MimeKit.MultipartRelated related = new MimeKit.MultipartRelated();
+                related.Root = new MimeKit.TextPart("html") { Text = HtmlOrText() };
+                foreach (LinkedResource resource in LinkedResources)
+                    related.Add(resource.Entity);
+                message.Body = related;
+                message.WriteTo(fileName);
+            }
+            else
+                message.WriteTo(fileName);
+        }
+
+        string HtmlOrText()
+        {
+            if (!string.IsNullOrEmpty(HtmlBody))
+                return HtmlBody;
+            return "<html><body><pre>" + WebUtility.HtmlEncode(Body ?? string.Empty) + "</pre></body></html>";
+        }
+
+        // The body as one HTML file: inline images referred to by cid: become data: URLs.
+        string HtmlWithData()
+        {
+            string html = HtmlOrText();
+            foreach (LinkedResource resource in LinkedResources)
+            {
+                string data = "data:" + resource.Entity.ContentType.MimeType + ";base64," + Convert.ToBase64String(ContentOf(resource.Entity));
+                html = html.Replace("cid:" + resource.Entity.ContentId, data);
+            }
+            return html;
+        }
+
+        static void SaveMsg(MimeKit.MimeMessage message, string fileName, bool preserveDates)
+        {
+            MimeKit.MailboxAddress from = message.From.Mailboxes.FirstOrDefault();
+            using (MsgKit.Email email = new MsgKit.Email(new MsgKit.Sender(from?.Address ?? string.Empty, from?.Name ?? string.Empty), message.Subject ?? string.Empty))
+            {
+                foreach (MimeKit.MailboxAddress to in message.To.Mailboxes)
+                    email.Recipients.AddTo(to.Address, to.Name ?? string.Empty);
+                foreach (MimeKit.MailboxAddress cc in message.Cc.Mailboxes)
+                    email.Recipients.AddCc(cc.Address, cc.Name ?? string.Empty);
+                foreach (MimeKit.MailboxAddress bcc in message.Bcc.Mailboxes)
+                    email.Recipients.AddBcc(bcc.Address, bcc.Name ?? string.Empty);
+                email.BodyText = message.TextBody ?? string.Empty;
+                if (message.HtmlBody != null)
+                    email.BodyHtml = message.HtmlBody;
+                email.InternetMessageId = message.MessageId;
+                if (preserveDates && message.Headers.Contains(MimeKit.HeaderId.Date))
+                {
+                    email.SentOn = message.Date.UtcDateTime;
+                    email.ReceivedOn = message.Date.UtcDateTime;
+                }
+                foreach (MimeKit.MimeEntity entity in message.BodyParts)
+                {
+                    MimeKit.TextPart text = entity as MimeKit.TextPart;
+                    if (text != null && !text.IsAttachment && (text.IsPlain || text.IsHtml))
+                        continue;
+                    bool inline = !entity.IsAttachment && !string.IsNullOrEmpty(entity.ContentId);
+                    email.Attachments.Add(new MemoryStream(ContentOf(entity)), NameOf(entity), -1, inline, inline ? entity.ContentId : string.Empty);
+                }
+                email.Save(fileName);
+            }
         }
 
         public AttachmentCollection Attachments { get; } = new AttachmentCollection();
@@ -288,6 +481,24 @@ namespace Aspose.Email.Mapi
 
     public class MapiAttachment
     {
+        internal MapiAttachment(MimeKit.MimeEntity entity, bool inline, bool unicode)
+        {
+            string name = MailMessage.NameOf(entity);
+            Content = MailMessage.ContentOf(entity);
+            DisplayName = name;
+            FileName = name;
+            LongFileName = name;
+            Extension = Path.GetExtension(name);
+            MimeTag = entity.ContentType.MimeType;
+            Properties.Add(new MapiProperty(MapiPropertyTag.PR_ATTACH_METHOD, entity is MimeKit.MessagePart ? 5 : 1));
+            if (!string.IsNullOrEmpty(entity.ContentId))
+                Properties.Add(new MapiProperty(unicode ? MapiPropertyTag.PR_ATTACH_CONTENT_ID_W : MapiPropertyTag.PR_ATTACH_CONTENT_ID, entity.ContentId));
+            if (entity.ContentLocation != null)
+                Properties.Add(new MapiProperty(unicode ? 0x3713001F : 0x3713001E, entity.ContentLocation.ToString()));
+            // PR_ATTACH_FLAGS: 4 marks an attachment the HTML body shows inline.
+            Properties.Add(new MapiProperty(0x37140003, inline ? 4 : 0));
+        }
+
         public MapiPropertyCollection Properties { get; } = new MapiPropertyCollection();
 
         public byte[] Content { get; set; }
@@ -314,7 +525,7 @@ namespace Aspose.Email.Mapi
 
         public void Save(string fileName)
         {
-            throw new NotImplementedException();
+            File.WriteAllBytes(fileName, Content);
         }
     }
 
@@ -339,26 +550,62 @@ namespace Aspose.Email.Mapi
         public bool ConvertAsTnef { get; set; }
     }
 
+    // The MAPI view of a message: its fields are read from the MailMessage it is made from, which
+    // it keeps in MIME form for ToMailMessage and Save.
     public class MapiMessage
     {
+        MimeKit.MimeMessage mime;
+
         public static MapiMessage FromMailMessage(MailMessage message)
         {
-            throw new NotImplementedException();
+            return Convert(message, false);
         }
 
         public static MapiMessage FromMailMessage(MailMessage message, MapiConversionOptions options)
         {
-            throw new NotImplementedException();
+            return Convert(message, options.Unicode);
+        }
+
+        static MapiMessage Convert(MailMessage message, bool unicode)
+        {
+            MapiMessage mapi = new MapiMessage();
+            mapi.mime = message.ToMime();
+            mapi.Subject = message.Subject ?? string.Empty;
+            mapi.BodyHtml = message.HtmlBody ?? string.Empty;
+            mapi.Body = message.Body ?? (mapi.BodyHtml.Length > 0 ? WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(mapi.BodyHtml, "<[^>]*>", string.Empty)) : string.Empty);
+            mapi.BodyType = mapi.BodyHtml.Length > 0 ? BodyContentType.Html : BodyContentType.PlainText;
+            mapi.DeliveryTime = message.Date;
+            mapi.DisplayTo = Display(message.To);
+            mapi.DisplayCc = Display(message.CC);
+            mapi.DisplayBcc = Display(message.Bcc);
+            mapi.MessageClass = "IPM.Note";
+            if (message.From.Count > 0)
+            {
+                mapi.SenderEmailAddress = message.From[0].Address;
+                mapi.SenderName = message.From[0].DisplayName ?? message.From[0].Address;
+            }
+            foreach (Attachment attachment in message.Attachments)
+                mapi.Attachments.Add(new MapiAttachment(attachment.Entity, false, unicode));
+            foreach (LinkedResource resource in message.LinkedResources)
+                mapi.Attachments.Add(new MapiAttachment(resource.Entity, true, unicode));
+            return mapi;
+        }
+
+        static string Display(MailAddressCollection addresses)
+        {
+            return string.Join("; ", addresses.Select(address => address.DisplayName ?? address.Address));
         }
 
         public MailMessage ToMailMessage(MailConversionOptions options)
         {
-            throw new NotImplementedException();
+            MailMessage message = new MailMessage(mime);
+            message.Subject = Subject;
+            return message;
         }
 
         public void Save(string fileName, SaveOptions options)
         {
-            throw new NotImplementedException();
+            ToMailMessage(null).Save(fileName, options);
         }
 
         public MapiAttachmentCollection Attachments { get; } = new MapiAttachmentCollection();
@@ -393,20 +640,51 @@ namespace Aspose.Email.Storage.Mbox
     {
     }
 
+    // Writes an mboxrd file: each message follows a "From " line, and a body line that starts with
+    // any number of '>' and then "From " gets one more '>'.
     public class MboxrdStorageWriter : IDisposable
     {
+        readonly FileStream file;
+
         public MboxrdStorageWriter(string fileName, bool leaveOpen)
         {
-            throw new NotImplementedException();
+            file = new FileStream(fileName, FileMode.Create, FileAccess.Write);
         }
 
         public string WriteMessage(MailMessage message)
         {
-            throw new NotImplementedException();
+            MimeKit.MimeMessage mime = message.ToMime();
+            DateTime date = mime.Headers.Contains(MimeKit.HeaderId.Date) ? mime.Date.UtcDateTime : DateTime.UtcNow;
+            string sender = mime.From.Mailboxes.Select(mailbox => mailbox.Address).FirstOrDefault() ?? "MAILER-DAEMON";
+            string separator = "From " + sender + " " + string.Format(CultureInfo.InvariantCulture, "{0:ddd MMM} {1,2} {0:HH:mm:ss yyyy}", date, date.Day) + "\n";
+            MemoryStream buffer = new MemoryStream();
+            mime.WriteTo(new MimeKit.FormatOptions { NewLineFormat = MimeKit.NewLineFormat.Unix }, buffer);
+            byte[] bytes = buffer.ToArray();
+            byte[] head = Encoding.ASCII.GetBytes(separator);
+            file.Write(head, 0, head.Length);
+            int start = 0;
+            while (start < bytes.Length)
+            {
+                int end = Array.IndexOf(bytes, (byte)'\n', start);
+                if (end < 0)
+                    end = bytes.Length;
+                int quotes = start;
+                while (quotes < end && bytes[quotes] == '>')
+                    quotes++;
+                if (end - quotes >= 5 && Encoding.ASCII.GetString(bytes, quotes, 5) == "From ")
+                    file.WriteByte((byte)'>');
+                file.Write(bytes, start, end - start);
+                file.WriteByte((byte)'\n');
+                start = end + 1;
+            }
+            file.WriteByte((byte)'\n');
+            file.Flush();
+            return mime.MessageId;
         }
 
         public void Dispose()
         {
+            file.Dispose();
         }
     }
 }
