@@ -65,6 +65,7 @@ namespace QuadeRio
 			try
 			{
 				long lngTmp = new FileInfo(currentPstPath).Length;
+				sizeLimitIndex = signatureComboBox.SelectedIndex;
 				long sizeLimit = 2147483648;
 				if (sizeLimitIndex == 0)
 				{

@@ -1,10 +1,6 @@
-// Stand-in for Aspose.Email for .NET (licence-only, not served by any registry): only the members QuadeRio calls.
+// Stand-in for Aspose.Email for .NET printing (licence-only, not served by any registry): prints a message to PDF through iTextSharp's HtmlWorker.
 using System;
-using System.Collections.ObjectModel;
-using System.IO;
 using System.Net;
-using System.Text;
-
 
 namespace Aspose.Email.Printing
 {
@@ -21,9 +17,13 @@ namespace Aspose.Email.Printing
     {
         public MessageFormattingFlags FormattingFlags { get; set; }
 
+        // The HTML body is printed as it is; a message without one prints its text body.
         public void Print(MailMessage message, string fileName, PrintFormat format)
         {
-            throw new NotImplementedException();
+            string html = message.HtmlBody;
+            if (string.IsNullOrEmpty(html))
+                html = "<pre>" + WebUtility.HtmlEncode(message.Body) + "</pre>";
+            NReco.PdfGenerator.HtmlRendering.WritePdf(html, fileName);
         }
     }
 }
