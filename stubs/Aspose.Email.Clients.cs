@@ -140,7 +140,8 @@ namespace Aspose.Email.Clients.Imap
         {
             get
             {
-                session = Open(session != null && session.IsAuthenticated ? session : new MailKit.Net.Imap.ImapClient(), 993);
+                if (session == null || !session.IsAuthenticated)
+                    session = Open(new MailKit.Net.Imap.ImapClient(), 993);
                 return session;
             }
         }
