@@ -13,7 +13,6 @@ namespace QuadeRio
         {
             try
             {
-                if (iSavingType == 29) { return; }
                 UpdateProgressStatus(0);
                 UpdateCountLabel(0);
                 Chilkat.Imap chilkatImap;
@@ -991,6 +990,10 @@ namespace QuadeRio
                         {
                             if (bccCheckBox.Checked)
                                 CreateFolderChain(ref folderPath, path);
+                        }
+                        else if (iSavingType == 29)
+                        {
+                            // The duplicate scan writes no files, so no output folder is made.
                         }
                         else
                         {
@@ -2160,6 +2163,22 @@ namespace QuadeRio
                                             item_successfullyProcessed++;
                                         }
                                         #endregion custom export in win - sepfolders
+
+                                        #region find duplicates
+                                        else if (iSavingType == 29)
+                                        {
+                                            // collectedAddresses keeps the fingerprint of every message of this scan;
+                                            // one seen before makes this message a repeat.
+                                            string fingerprint = BuildMessageText(objMapiMessage, msg_02);
+                                            if (collectedAddresses.Contains(fingerprint))
+                                            {
+                                                item_successfullyProcessed++;
+                                                if (deleteSourceCheckBox.Checked)
+                                                    chilkatImap.SetFlag(j, false, "Deleted", 1);
+                                            }
+                                            collectedAddresses.Add(fingerprint);
+                                        }
+                                        #endregion find duplicates
                                     }
                                     try
                                     {
@@ -2241,6 +2260,9 @@ namespace QuadeRio
                                 {
                                 }
                             }
+                            // The repeats marked deleted above leave the folder here.
+                            if (iSavingType == 29 && deleteSourceCheckBox.Checked)
+                                chilkatImap.Expunge();
                         }
                         #region print custom log
                         try

@@ -281,25 +281,28 @@ namespace QuadeRio
 				collectedAddresses.Clear();
 
 				ReadFolderStructure(29, null, null, pathTextBox.Text, "", "", null, null, null);
+				// The scan keeps one fingerprint per message read, so the repeats are the
+				// fingerprints beyond the distinct ones.
+				string found = StringTable.GetString(11041) + (collectedAddresses.Count - new HashSet<string>(collectedAddresses).Count);
 				string message;
 				if (useAlternateText == true)
 				{
-					message = StringTable.Get(49475);
+					message = StringTable.Get(49475) + found;
 				}
 				else
-					message = StringTable.Get(49542);
+					message = StringTable.Get(49542) + found;
 
 				string logLine;
 				try
 				{
 					if (useAlternateText == true)
 					{
-						logLine = StringTable.Get(49639);
+						logLine = StringTable.Get(49639) + found;
 						AppendToLogFile(logLine);
 					}
 					else
 					{
-						logLine = StringTable.Get(49722);
+						logLine = StringTable.Get(49722) + found;
 						AppendToLogFile(logLine);
 					}
 				}

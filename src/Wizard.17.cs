@@ -97,15 +97,15 @@ namespace QuadeRio
         }
 
         /// <summary>
-        /// Asks only while exportWorker exists and is busy; otherwise nothing changes. Yes sets
+        /// Asks only while loadWorker exists and is busy; otherwise nothing changes. Yes sets
         /// cancelRequested and No clears it. The flag is only a request: the folder loops in this
         /// class test it at the start of each folder and break out.
         /// </summary>
         private void ConfirmCancelRunningLoad(object sender, EventArgs e)
         {
             bool IsWorkerBusy = false;
-            if (exportWorker != null)
-                if (exportWorker.IsBusy)
+            if (loadWorker != null)
+                if (loadWorker.IsBusy)
                     IsWorkerBusy = true;
             if (IsWorkerBusy)
             {

@@ -478,8 +478,8 @@ namespace QuadeRio
             registerToolButton.Click += LaunchInstaller;
             guideToolButton.Click += OpenUserGuide;
 
-            // Left side: the source list, the folder tree that replaces it after sign-in, and the
-            // logo.
+            // Left side: the source list over the folder tree (hiding the list shows the tree), and
+            // the logo.
             ProductList = Put(this, new ObjectListView(), 8, 34, 330, 590, null);
             ProductList.View = View.Details;
             ProductList.FullRowSelect = true;
@@ -496,7 +496,6 @@ namespace QuadeRio
             folderTree = Put(this, new TreeView(), 8, 34, 330, 590, null);
             folderTree.CheckBoxes = true;
             folderTree.DrawMode = TreeViewDrawMode.OwnerDrawText;
-            folderTree.Visible = false;
             folderTree.AfterCheck += OnFolderTreeAfterCheck;
             folderTree.DrawNode += OnTreeDrawNode;
             LogoPicture = Put(this, new PictureBox(), 8, 34, 330, 590, null);

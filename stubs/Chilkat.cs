@@ -128,6 +128,16 @@ namespace Chilkat
         {
             throw new NotImplementedException();
         }
+
+        public bool SetFlag(int msgId, bool bUid, string flagName, int value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool Expunge()
+        {
+            throw new NotImplementedException();
+        }
     }
 
     public class Tar

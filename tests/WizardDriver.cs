@@ -114,7 +114,8 @@ namespace QuadeRio.Tests
                 if (box.GetType() != messageBoxForm || box.Tag as string == "answered")
                     continue;
                 Button[] buttons = (Button[])messageBoxForm.GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-                Button answer = Answers.Select(result => buttons.FirstOrDefault(b => b != null && b.DialogResult == result)).FirstOrDefault(b => b != null);
+                // Mono's message box buttons carry no DialogResult: their caption names it.
+                Button answer = Answers.Select(result => buttons.FirstOrDefault(b => b != null && (b.DialogResult == result || b.Text.Replace("&", "") == result.ToString()))).FirstOrDefault(b => b != null);
                 if (answer == null)
                     continue;
                 box.Tag = "answered";
@@ -179,6 +180,22 @@ namespace QuadeRio.Tests
         public void Dispose()
         {
             answerer.Dispose();
+        }
+
+        /// <summary>
+        /// Waits for a dialog the wizard opened (a file or folder dialog, a picker), lets fill
+        /// set it up on the UI thread, then presses its accept button as a user does.
+        /// </summary>
+        public void AcceptDialog(Action<Form> fill = null)
+        {
+            Form dialog = null;
+            if (!WaitUntil(() => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null && f.GetType() != messageBoxForm)) != null, 30))
+                throw new TimeoutException("no dialog opened");
+            dialog.Invoke(new MethodInvoker(() =>
+            {
+                fill?.Invoke(dialog);
+                dialog.AcceptButton.PerformClick();
+            }));
         }
     }
 }

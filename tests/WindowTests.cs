@@ -1,0 +1,187 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BrightIdeasSoftware;
+using Xunit;
+
+namespace QuadeRio.Tests
+{
+    public class WindowTests
+    {
+        static TabControl Tabs(WizardDriver wizard)
+        {
+            return wizard.Get<TabControl>("MainTabs");
+        }
+
+        [Fact]
+        public void BatchFileOfTwoAccountsFillsTheListAndSubmittingSignsInWithTheFirstChecked()
+        {
+            MailServer.Start();
+            string pairs = Path.GetTempFileName();
+            File.WriteAllLines(pairs, new[] { MailServer.User + "," + MailServer.Password, MailServer.TargetUser + "," + MailServer.TargetPassword, "no comma here" });
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() =>
+                {
+                    wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
+                    wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
+                    wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
+                    wizard.Get<CheckBox>("BatchModeCheckBox").Checked = true;
+                });
+                Assert.Equal("Batch accounts", wizard.Do(() => Tabs(wizard).SelectedTab.Text));
+
+                // The import button opens the file dialog; the user picks the pairs file.
+                wizard.Do(() => wizard.Get<OpenFileDialog>("settingsOpenDialog").FileName = pairs);
+                wizard.Post("ImportPairsFromFile", null, EventArgs.Empty);
+                wizard.AcceptDialog();
+                ListView list = wizard.Get<ListView>("updateListView");
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => list.Items.Count) == 2));
+                Assert.Equal(new[] { MailServer.User, MailServer.TargetUser }, wizard.Do(() => list.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray()));
+
+                wizard.Do(() => wizard.Get<CheckBox>("autoUpdateCheckBox").Checked = true);
+                Assert.True(wizard.Do(() => list.Items.Cast<ListViewItem>().All(item => item.Checked)));
+
+                wizard.Click("helpButton");
+                TreeView tree = wizard.Get<TreeView>("folderTree");
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => tree.Nodes.Count > 0 && tree.Nodes[0].Nodes.Count > 0 && tree.Nodes[0].Nodes[0].Nodes.Count >= 3)));
+                Assert.Equal("User verified.", wizard.Do(() => wizard.Get<Label>("StatusLabel").Text));
+            }
+            File.Delete(pairs);
+        }
+
+        [Fact]
+        public void ProxyPageNeedsHostAndPortAndStoresThem()
+        {
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() => wizard.Get<CheckBox>("AdvancedOptionsCheckBox").Checked = true);
+                Assert.Equal("Proxy", wizard.Do(() => Tabs(wizard).SelectedTab.Text));
+
+                wizard.Do(() => wizard.Get<TextBox>("endDateTextBox").Text = "proxy.quaderio.test");
+                wizard.Post("SaveTextInputs", null, EventArgs.Empty);
+                Assert.True(wizard.WaitUntil(() => wizard.Messages.Contains("62576")));
+                Assert.Null(wizard.Get<string>("proxyHost2"));
+
+                wizard.Do(() => wizard.Get<TextBox>("startDateTextBox").Text = "1080");
+                wizard.Post("SaveTextInputs", null, EventArgs.Empty);
+                Assert.True(wizard.WaitUntil(() => wizard.Get<string>("proxyPort") == "1080"));
+                Assert.Equal("proxy.quaderio.test", wizard.Get<string>("proxyHost2"));
+                Assert.Equal(0, wizard.Do(() => Tabs(wizard).SelectedIndex));
+
+                // Turning the option off drops the page and the stored values.
+                wizard.Do(() => wizard.Get<CheckBox>("AdvancedOptionsCheckBox").Checked = false);
+                Assert.Equal(string.Empty, wizard.Get<string>("proxyHost2"));
+                Assert.False(wizard.Do(() => Tabs(wizard).TabPages.Contains(wizard.Get<TabPage>("dateTabPage"))));
+            }
+        }
+
+        [Fact]
+        public void NextShowsTheFolderTreeInPlaceOfTheSourceListAndBackBringsTheListBack()
+        {
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() => wizard.Get<ToolStripButton>("NextButton").PerformClick());
+                Assert.Equal(1, wizard.Do(() => Tabs(wizard).SelectedIndex));
+                Assert.False(wizard.Do(() => wizard.Get<ObjectListView>("ProductList").Visible));
+                Assert.True(wizard.Do(() => wizard.Get<TreeView>("folderTree").Visible));
+
+                wizard.Do(() => wizard.Get<ToolStripButton>("BackButton").PerformClick());
+                Assert.Equal(0, wizard.Do(() => Tabs(wizard).SelectedIndex));
+                Assert.True(wizard.Do(() => wizard.Get<ObjectListView>("ProductList").Visible));
+            }
+        }
+
+        [Fact]
+        public void ClearEmptiesTheSignInBoxesOnlyAfterAYes()
+        {
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() =>
+                {
+                    wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
+                    wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
+                });
+                wizard.Answers = new[] { DialogResult.No };
+                wizard.Click("CancelButton");
+                Assert.True(wizard.WaitUntil(() => wizard.Messages.Contains("63547")));
+                Assert.Equal(MailServer.User, wizard.Do(() => wizard.Get<TextBox>("FilterTextBox").Text));
+
+                wizard.Answers = new[] { DialogResult.Yes };
+                wizard.Click("CancelButton");
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => wizard.Get<TextBox>("FilterTextBox").Text + wizard.Get<TextBox>("QueryTextBox").Text) == string.Empty));
+            }
+        }
+
+        [Fact]
+        public void FilterAndOptionBoxesShowAndEnableTheirControls()
+        {
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() => Tabs(wizard).SelectedIndex = 1);
+                Assert.False(wizard.Do(() => wizard.Get<TextBox>("subjectTextBox").Visible));
+                wizard.Do(() => wizard.Get<CheckBox>("IncludeHistoryCheckBox").Checked = true);
+                Assert.True(wizard.Do(() => wizard.Get<Panel>("filtersPanel").Visible && wizard.Get<TextBox>("subjectTextBox").Visible));
+
+                wizard.Do(() => wizard.Get<CheckBox>("autoSaveCheckBox").Checked = true);
+                Assert.True(wizard.Do(() => wizard.Get<ComboBox>("presetComboBox").Enabled));
+                wizard.Do(() => wizard.Get<ComboBox>("presetComboBox").SelectedIndex = 3);
+                Assert.Equal(3, wizard.Get<int>("totalCount"));
+            }
+        }
+
+        [Fact]
+        public void BrowseMakesATimeStampedFolderInTheChosenPlace()
+        {
+            string place = Path.Combine(Path.GetTempPath(), "quaderio-browse");
+            Directory.CreateDirectory(place);
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 2);
+                wizard.Click("ItemList");
+                Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == 2));
+                wizard.Click("BrowseButton");
+                wizard.AcceptDialog(dialog => wizard.Get<FolderBrowserDialog>("archiveFolderDialog").SelectedPath = place);
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text).StartsWith(place + "42619")));
+                Assert.True(Directory.Exists(wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text)));
+            }
+            Directory.Delete(place, true);
+        }
+
+        [Fact]
+        public void HelpButtonsAndLinksStartTheTargetsTheCodeNames()
+        {
+            // Each target is a string id; a program of that name on the PATH records its start.
+            string bin = Path.Combine(Path.GetTempPath(), "quaderio-targets");
+            string started = Path.Combine(bin, "started");
+            Directory.CreateDirectory(bin);
+            foreach (string target in new[] { "70256", "67456", "5285" })
+            {
+                File.WriteAllText(Path.Combine(bin, target), "#!/bin/sh\necho " + target + " >> " + started + "\n");
+                Process.Start("chmod", "+x " + Path.Combine(bin, target)).WaitForExit();
+            }
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try
+            {
+                using (WizardDriver wizard = new WizardDriver())
+                {
+                    wizard.Do(() => wizard.Get<ToolStrip>("wizardToolStrip").Items.Cast<ToolStripItem>().First(item => item.Text == "User guide").PerformClick());
+                    wizard.Do(() => wizard.Get<ObjectListView>("ProductList").SelectedIndex = 0);
+                    wizard.Do(() => wizard.Get<TabControl>("MainTabs").TabPages[0].Controls.OfType<Button>().First(button => button.Text == "Help").PerformClick());
+                    LinkLabel link = wizard.Get<LinkLabel>("helpLinkLabel");
+                    wizard.Do(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+                    Assert.True(wizard.WaitUntil(() => File.Exists(started) && File.ReadAllLines(started).Length == 3, 20));
+                    Assert.Equal(new[] { "5285", "67456", "70256" }, File.ReadAllLines(started).OrderBy(line => line).ToArray());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(bin, true);
+            }
+        }
+    }
+}
