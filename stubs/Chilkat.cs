@@ -271,6 +271,16 @@ namespace Chilkat
             string name = mailbox.Replace('\\', SeparatorChar[0]);
             return Stubs.MailConnection.Folder(client, name);
         }
+
+        public bool SetFlag(int msgId, bool bUid, string flagName, int value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool Expunge()
+        {
+            throw new NotImplementedException();
+        }
     }
 
     public class Tar

@@ -181,5 +181,21 @@ namespace QuadeRio.Tests
         {
             answerer.Dispose();
         }
+
+        /// <summary>
+        /// Waits for a dialog the wizard opened (a file or folder dialog, a picker), lets fill
+        /// set it up on the UI thread, then presses its accept button as a user does.
+        /// </summary>
+        public void AcceptDialog(Action<Form> fill = null)
+        {
+            Form dialog = null;
+            if (!WaitUntil(() => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null && f.GetType() != messageBoxForm)) != null, 30))
+                throw new TimeoutException("no dialog opened");
+            dialog.Invoke(new MethodInvoker(() =>
+            {
+                fill?.Invoke(dialog);
+                dialog.AcceptButton.PerformClick();
+            }));
+        }
     }
 }
