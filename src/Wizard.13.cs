@@ -6,7 +6,7 @@
  * MapiMessage, with ExtractEmails scanning the body text. The collectedAddresses list persists
  * across calls, so an address reported for one message is suppressed for every later one. Failures
  * are caught close to where they occur, so one bad field, recipient or attachment leaves the rest
- * of the output intact. AppendToLogFile writes lines to Log.txt and swallows its own errors.
+ * of the output intact. AppendToLogFile writes lines to the log file and swallows its own errors.
  */
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace QuadeRio
     public partial class Wizard : System.Windows.Forms.Form
     {
         /// <summary>
-        /// Writes exc as one line at the end of Log.txt, creating the file on first use. Any
+        /// Writes exc as one line at the end of the log file, creating the file on first use. Any
         /// exception is swallowed, so callers can log from their own catch blocks without risking a
         /// second throw.
         /// </summary>
@@ -35,7 +35,7 @@ namespace QuadeRio
                 // outputFolder is joined to the name by plain concatenation, so the file lands
                 // inside that folder only when outputFolder already ends with a directory
                 // separator.
-                string errLog = outputFolder + "Log.txt";
+                string errLog = outputFolder + App.Resources.StringTable.GetString(29552);
                 errorLogPath = new FileInfo(errLog);
                 // A missing file is created new; an existing one is opened in Append mode, so
                 // earlier entries are kept and the write starts after the last byte.

@@ -490,7 +490,7 @@ namespace QuadeRio
 
         private static bool IsPathInsideDirectory(string path, string directory)
         {
-            string basePath = Path.GetFullPath(directory).TrimEnd('\\', '/') + "\\";
+            string basePath = Path.GetFullPath(directory).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             string fullPath = Path.GetFullPath(path);
             return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) && fullPath.Length > basePath.Length;
         }
