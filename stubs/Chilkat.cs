@@ -174,7 +174,7 @@ namespace Chilkat
 
         public bool DeleteMailbox(string mailbox)
         {
-            return Try(() => GetFolder(mailbox).Delete());
+            return Try(() => Stubs.MailConnection.Delete(GetFolder(mailbox)));
         }
 
         // msgId is a sequence number (1 = first message), or a UID when bUid is true.
@@ -270,6 +270,16 @@ namespace Chilkat
         {
             string name = mailbox.Replace('\\', SeparatorChar[0]);
             return Stubs.MailConnection.Folder(client, name);
+        }
+
+        public bool SetFlag(int msgId, bool bUid, string flagName, int value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool Expunge()
+        {
+            throw new NotImplementedException();
         }
     }
 
