@@ -32,7 +32,6 @@ namespace QuadeRio
             }
             msalClient = clientApplication;
             ewsUrl = secondaryImageKey;
-            contactList = archivedContacts;
             int status = 1;
             try
             {
@@ -48,11 +47,17 @@ namespace QuadeRio
                         exchangeServer = userName3.Substring(0, doubleSlash);
                         userName3 = userName3.Substring(doubleSlash + 1);
                     }
-                    EWSClient.GetEWSClient(proxyHost, userName3, password2, exchangeServer).Dispose();
+                    IEWSClient client = EWSClient.GetEWSClient(proxyHost, userName3, password2, exchangeServer);
+                    // Signed in as an admin, the picker in UpdateStatus offers the server's mailboxes.
+                    if (groupExpandCheck.Checked)
+                        contactList = client.GetMailboxes();
+                    client.Dispose();
                 }
                 else if (authStage == 5 || authStage == 6 || authStage == 74)
                 {
                     IEWSClient client = credential != null ? EWSClient.GetEWSClient(ewsUrl, credential) : EWSClient.GetEWSClient(ewsUrl, userName3, password2);
+                    if (groupExpandCheck.Checked)
+                        contactList = client.GetMailboxes();
                     client.Dispose();
                 }
                 else

@@ -250,6 +250,23 @@ namespace Chilkat
             }
         }
 
+        // flagName is a system flag such as "Deleted"; value 1 sets it on the message, 0 clears it.
+        public bool SetFlag(int msgId, bool bUid, string flagName, int value)
+        {
+            MessageFlags flag;
+            if (selected == null || !Enum.TryParse(flagName.TrimStart('\\'), true, out flag))
+                return false;
+            if (bUid)
+                return Try(() => { if (value != 0) selected.AddFlags(new UniqueId((uint)msgId), flag, true); else selected.RemoveFlags(new UniqueId((uint)msgId), flag, true); });
+            return Try(() => { if (value != 0) selected.AddFlags(msgId - 1, flag, true); else selected.RemoveFlags(msgId - 1, flag, true); });
+        }
+
+        // Removes the messages of the selected mailbox that carry the Deleted flag.
+        public bool Expunge()
+        {
+            return selected != null && Try(() => selected.Expunge());
+        }
+
         private bool Try(Action action)
         {
             if (client == null || !client.IsAuthenticated)
@@ -270,16 +287,6 @@ namespace Chilkat
         {
             string name = mailbox.Replace('\\', SeparatorChar[0]);
             return Stubs.MailConnection.Folder(client, name);
-        }
-
-        public bool SetFlag(int msgId, bool bUid, string flagName, int value)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool Expunge()
-        {
-            throw new NotImplementedException();
         }
     }
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BrightIdeasSoftware;
 using Xunit;
@@ -11,6 +12,70 @@ namespace QuadeRio.Tests
 {
     public class WindowTests
     {
+        // Signs in to alice's seeded mailbox as a user does and ticks the folders named.
+        internal static WizardDriver SignIn(params string[] folders)
+        {
+            MailServer.Start();
+            WizardDriver wizard = new WizardDriver();
+            wizard.Do(() =>
+            {
+                wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
+                wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
+                wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
+                wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
+                wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
+            });
+            wizard.Click("browseButton");
+            TreeView tree = wizard.Get<TreeView>("folderTree");
+            Assert.True(wizard.WaitUntil(() => wizard.Do(() => folders.All(folder => Find(tree.Nodes, folder) != null))), "folder tree: " + wizard.Do(() => wizard.Get<Label>("StatusLabel").Text));
+            wizard.Do(() =>
+            {
+                foreach (string folder in folders)
+                    Find(tree.Nodes, folder).Checked = true;
+            });
+            return wizard;
+        }
+
+        static TreeNode Find(TreeNodeCollection nodes, string folder)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                TreeNode found = node.Tag as string == folder + "108613)" || node.Text.StartsWith(folder + "10861") ? node : Find(node.Nodes, folder);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        // Picks the job row as a user does.
+        internal static void PickJob(WizardDriver wizard, int job)
+        {
+            wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = job);
+            wizard.Click("ItemList");
+            Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == job));
+        }
+
+        internal static bool JobEnded(WizardDriver wizard)
+        {
+            Thread job = wizard.Get<Thread>("scanThread");
+            return job != null && !job.IsAlive;
+        }
+
+        // Raises a control's Click now, on the UI thread, as a mouse click does.
+        static void Press(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        // Picks the EML export (job 2) into a new folder; returns the folder.
+        static string PickExport(WizardDriver wizard)
+        {
+            string output = Path.Combine(Path.GetTempPath(), "quaderio-window-" + Guid.NewGuid().ToString("N"));
+            PickJob(wizard, 2);
+            wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text = output);
+            return output;
+        }
+
         static TabControl Tabs(WizardDriver wizard)
         {
             return wizard.Get<TabControl>("MainTabs");
@@ -50,6 +115,97 @@ namespace QuadeRio.Tests
                 Assert.Equal("User verified.", wizard.Do(() => wizard.Get<Label>("StatusLabel").Text));
             }
             File.Delete(pairs);
+        }
+
+        [Fact]
+        public void StopWhileAnExportRunsLeavesFewerFilesThanTheFolderHolds()
+        {
+            using (WizardDriver wizard = SignIn("INBOX"))
+            {
+                string output = PickExport(wizard);
+                // Start, then Stop at once: the job is held while the question is open, and Yes stops it.
+                wizard.Do(() =>
+                {
+                    Press(wizard.Get<Button>("ActionButton"));
+                    Press(wizard.Get<Button>("ActionButton"));
+                });
+                Assert.True(wizard.WaitUntil(() => JobEnded(wizard), 120));
+                Assert.Contains("53367", wizard.Messages);
+                Assert.True((Directory.Exists(output) ? Directory.GetFiles(output, "*", SearchOption.AllDirectories).Length : 0) < 3);
+            }
+        }
+
+        [Fact]
+        public void StopWhileFoldersLoadAsksAndCutsTheLoad()
+        {
+            MailServer.Start();
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() =>
+                {
+                    wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
+                    wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
+                    wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
+                    wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
+                    wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
+                    // Yes is pressed as soon as the question opens, before the loader's first
+                    // folder: this call is queued ahead of everything the loader asks of the window.
+                    wizard.Form.BeginInvoke(new MethodInvoker(() => Application.OpenForms.Cast<Form>().Last().Controls.OfType<Button>().FirstOrDefault(button => button.Text == "Yes")?.PerformClick()));
+                    Press(wizard.Get<Button>("browseButton"));
+                    Press(wizard.Get<Button>("exportButton"));
+                });
+                Assert.True(wizard.WaitUntil(() => !wizard.Do(() => wizard.Get<System.ComponentModel.BackgroundWorker>("loadWorker").IsBusy)));
+                Assert.Null(Find(wizard.Get<TreeView>("folderTree").Nodes, "Work"));
+            }
+        }
+
+        [Fact]
+        public void ExitAndCloseRefuseWhileAJobRunsAndAskOtherwise()
+        {
+            using (WizardDriver wizard = SignIn("INBOX"))
+            {
+                PickExport(wizard);
+                // Answering No keeps the process alive should a quit question come.
+                wizard.Answers = new[] { DialogResult.No, DialogResult.OK };
+                wizard.Do(() =>
+                {
+                    Press(wizard.Get<Button>("ActionButton"));
+                    wizard.Get<ToolStrip>("wizardToolStrip").Items.Cast<ToolStripItem>().First(item => item.Text == "Exit").PerformClick();
+                    wizard.Form.Close();
+                });
+                Assert.Equal(new[] { "The app is currently processing your request, Please wait for it to finish before closing down the app.", "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!" }, wizard.Messages.Take(2).ToArray());
+                Assert.True(wizard.WaitUntil(() => JobEnded(wizard), 120));
+
+                wizard.Do(() => wizard.Form.Close());
+                Assert.Contains("Are you sure want to close this window?", wizard.Messages);
+                Assert.False(wizard.Do(() => wizard.Form.IsDisposed));
+                Assert.True(Directory.Exists(wizard.Get<string>("dataFolderPath")));
+            }
+        }
+
+        [Fact]
+        public void TheFolderTreeLoadsThroughTheProxy()
+        {
+            MailServer.Start();
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() =>
+                {
+                    wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
+                    wizard.Get<CheckBox>("AdvancedOptionsCheckBox").Checked = true;
+                    wizard.Get<TextBox>("endDateTextBox").Text = MailServer.Host;
+                    wizard.Get<TextBox>("startDateTextBox").Text = "1";
+                    Tabs(wizard).TabPages[1].Controls.OfType<Button>().First(button => button.Text == "Save").PerformClick();
+                    wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
+                    wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
+                    wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
+                    wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
+                });
+                wizard.Click("browseButton");
+                // No proxy listens on port 1, so the folder list cannot be read.
+                Assert.True(wizard.WaitUntil(() => wizard.Messages.Contains("Unable to get mailbox data using the supplied user credentials.")));
+                Assert.Null(Find(wizard.Get<TreeView>("folderTree").Nodes, "INBOX"));
+            }
         }
 
         [Fact]
