@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -177,8 +178,16 @@ namespace QuadeRio.Tests
             return false;
         }
 
+        /// <summary>
+        /// Lets a job that still runs come to its end (its closing boxes are answered), then
+        /// closes the window without the exit question and ends its UI thread, so that no thread
+        /// of the wizard outlives the test.
+        /// </summary>
         public void Dispose()
         {
+            WaitUntil(() => !Do(() => (Get<Thread>("scanThread")?.IsAlive ?? false) || Get<BackgroundWorker>("exportWorker").IsBusy || Get<BackgroundWorker>("loadWorker").IsBusy), 180);
+            Form.BeginInvoke(new MethodInvoker(Form.Dispose));
+            uiThread.Join(30000);
             answerer.Dispose();
         }
 
