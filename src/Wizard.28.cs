@@ -20,10 +20,6 @@ namespace QuadeRio
             lastServer = tempFolder;
             userName3 = FilterTextBox.Text;
             password2 = QueryTextBox.Text;
-            // The port box was read when the row was picked; a port typed since counts, except on
-            // the stages with a fixed port.
-            if (authStage != 11 && authStage != 83 && authStage != 84 && authStage != 91)
-                int.TryParse(portTextBox.Text, out serverPort2);
             // In batch mode the accounts come from the checked rows of the imported list.
             if (BatchModeCheckBox.Checked && messageIds.Count > 0)
             {

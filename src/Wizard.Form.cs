@@ -524,7 +524,7 @@ namespace QuadeRio
             hostPromptLabel = Put(sourceTabPage, new Label(), 12, 14, 130, 20, "Server");
             hostTextBox = Put(sourceTabPage, new TextBox(), 150, 12, 300, 22, null);
             portPromptLabel = Put(sourceTabPage, new Label(), 12, 42, 130, 20, "Port");
-            portTextBox = Put(sourceTabPage, new TextBox(), 150, 40, 80, 22, null);
+            portTextBox = Put(sourceTabPage, new TextBox(), 150, 40, 80, 22, "993");
             Put(sourceTabPage, new Label(), 12, 70, 130, 20, "E-mail address");
             FilterTextBox = Put(sourceTabPage, new TextBox(), 150, 68, 300, 22, null);
             Put(sourceTabPage, new Label(), 12, 98, 130, 20, "Password");

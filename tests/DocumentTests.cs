@@ -89,7 +89,6 @@ namespace QuadeRio.Tests
             wizard.Do(() =>
             {
                 wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
                 wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
                 wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
             });

@@ -29,7 +29,6 @@ namespace QuadeRio.Tests
             wizard.Answers = new[] { DialogResult.None };
             wizard.Do(() =>
             {
-                wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
                 wizard.Get<ObjectListView>("ProductList").SelectedIndex = 19;
                 wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
                 wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
@@ -71,7 +70,6 @@ namespace QuadeRio.Tests
             if (session == null)
                 return;
             session.Do(() => session.Get<Chilkat.Imap>("imapClient")?.Disconnect());
-            session.Form.BeginInvoke(new MethodInvoker(Application.ExitThread));
             session.Dispose();
         }
 

@@ -14,11 +14,12 @@ namespace QuadeRio.Tests
         {
             MailServer.Start();
             WizardDriver wizard = new WizardDriver();
+            // The port box is read when the row is picked; the host box is cleared then.
+            wizard.Do(() => wizard.Get<TextBox>("portTextBox").Text = port);
             wizard.Do(() => wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2);
             wizard.Do(() =>
             {
                 wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("portTextBox").Text = port;
                 wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
                 wizard.Get<TextBox>("QueryTextBox").Text = password;
             });

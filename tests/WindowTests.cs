@@ -21,7 +21,6 @@ namespace QuadeRio.Tests
             {
                 wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
                 wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
                 wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
                 wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
             });
@@ -93,7 +92,6 @@ namespace QuadeRio.Tests
                 {
                     wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
                     wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                    wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
                     wizard.Get<CheckBox>("BatchModeCheckBox").Checked = true;
                 });
                 Assert.Equal("Batch accounts", wizard.Do(() => Tabs(wizard).SelectedTab.Text));
@@ -145,7 +143,6 @@ namespace QuadeRio.Tests
                 {
                     wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
                     wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                    wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
                     wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
                     wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
                     // Yes is pressed as soon as the question opens, before the loader's first
@@ -197,7 +194,6 @@ namespace QuadeRio.Tests
                     wizard.Get<TextBox>("startDateTextBox").Text = "1";
                     Tabs(wizard).TabPages[1].Controls.OfType<Button>().First(button => button.Text == "Save").PerformClick();
                     wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                    wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
                     wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
                     wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
                 });

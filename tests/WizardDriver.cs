@@ -85,23 +85,46 @@ namespace QuadeRio.Tests
         public readonly Wizard Form;
         public readonly List<string> Messages = new List<string>();
         public DialogResult[] Answers = { DialogResult.Yes, DialogResult.OK };
-        readonly Thread uiThread;
         readonly System.Threading.Timer answerer;
+
+        // Mono's WindowsFormsSynchronizationContext posts every worker's completion to a control of the
+        // first thread that ran a message loop, so all wizards live on one UI thread that outlives them.
+        static Control uiHost;
+
+        static Control UiHost()
+        {
+            lock (messageBoxForm)
+            {
+                if (uiHost == null)
+                {
+                    ManualResetEvent ready = new ManualResetEvent(false);
+                    Thread uiThread = new Thread(() =>
+                    {
+                        uiHost = new Control();
+                        uiHost.CreateControl();
+                        ready.Set();
+                        Application.Run();
+                    });
+                    uiThread.IsBackground = true;
+                    uiThread.SetApartmentState(ApartmentState.STA);
+                    uiThread.Start();
+                    ready.WaitOne();
+                }
+                return uiHost;
+            }
+        }
 
         public WizardDriver()
         {
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
             ManualResetEvent shown = new ManualResetEvent(false);
             Wizard form = null;
-            uiThread = new Thread(() =>
+            UiHost().Invoke(new MethodInvoker(() =>
             {
                 form = new Wizard();
                 form.Shown += (sender, e) => shown.Set();
-                Application.Run(form);
-            });
-            uiThread.IsBackground = true;
-            uiThread.SetApartmentState(ApartmentState.STA);
-            uiThread.Start();
+                form.Show();
+            }));
             answerer = new System.Threading.Timer(state => AnswerMessageBoxes(), null, 200, 200);
             if (!shown.WaitOne(60000))
                 throw new TimeoutException("the wizard did not come up");
@@ -180,15 +203,15 @@ namespace QuadeRio.Tests
 
         /// <summary>
         /// Lets a job that still runs come to its end (its closing boxes are answered), then
-        /// closes the window without the exit question and ends its UI thread, so that no thread
-        /// of the wizard outlives the test.
+        /// closes the window without the exit question.
         /// </summary>
         public void Dispose()
         {
+            if (Form.IsDisposed)
+                return;
             WaitUntil(() => !Do(() => (Get<Thread>("scanThread")?.IsAlive ?? false) || Get<BackgroundWorker>("exportWorker").IsBusy || Get<BackgroundWorker>("loadWorker").IsBusy), 180);
-            Form.BeginInvoke(new MethodInvoker(Form.Dispose));
-            uiThread.Join(30000);
             answerer.Dispose();
+            Do(Form.Dispose);
         }
 
         /// <summary>

@@ -12,7 +12,9 @@ chown mail:mail "$RUN/mail"
 [ -f "$RUN/cert.pem" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
     -keyout "$RUN/key.pem" -out "$RUN/cert.pem" 2>/dev/null
 sed -e "s#@RUN@#$RUN#g" -e "s#@HERE@#$HERE#g" "$HERE/dovecot.conf" > "$RUN/dovecot.conf"
-dovecot -c "$RUN/dovecot.conf"
+# The daemon keeps the descriptors it starts with: give it a file, so that a reader of this script's
+# output is not held open.
+dovecot -c "$RUN/dovecot.conf" >"$RUN/start.log" 2>&1 </dev/null || { cat "$RUN/start.log"; exit 1; }
 for i in 1 2 3 4 5 6 7 8 9 10; do
     (echo > /dev/tcp/127.0.0.1/993) 2>/dev/null && break || sleep 0.5
 done
