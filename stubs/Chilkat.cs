@@ -269,17 +269,7 @@ namespace Chilkat
 
         private bool Try(Action action)
         {
-            if (client == null || !client.IsAuthenticated)
-                return false;
-            try
-            {
-                action();
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            return Stubs.MailConnection.Try(client, action);
         }
 
         // The tree passes names with '\\' between levels; they are sent with the server's separator.

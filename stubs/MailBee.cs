@@ -220,17 +220,7 @@ namespace MailBee.ImapMail
 
         private bool Try(Action action)
         {
-            if (client == null || !client.IsAuthenticated)
-                return false;
-            try
-            {
-                action();
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            return Stubs.MailConnection.Try(client, action);
         }
     }
 }

@@ -55,6 +55,22 @@ namespace Stubs
             }
         }
 
+        // Runs a command of a signed-in client; false when it is not signed in or the command fails.
+        internal static bool Try(MailService client, Action action)
+        {
+            if (client == null || !client.IsAuthenticated)
+                return false;
+            try
+            {
+                action();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         // An IMAP LIST pattern: * matches anything, % anything but the delimiter.
         internal static Regex Pattern(string pattern, string delimiter)
         {

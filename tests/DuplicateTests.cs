@@ -13,9 +13,9 @@ namespace QuadeRio.Tests
         // Runs the job with the field and delete boxes set as given; returns the closing message.
         static string FindDuplicates(bool delete, params string[] fields)
         {
-            using (WizardDriver wizard = WindowTests.SignIn("Duplicates"))
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "Duplicates"))
             {
-                WindowTests.PickJob(wizard, 24);
+                wizard.PickJob(24);
                 wizard.Do(() =>
                 {
                     foreach (string box in new[] { "IncludeSenderCheck", "IncludeToCheck", "IncludeCcCheck", "IncludeSubjectCheck", "IncludeBodyCheck", "IncludeAttachmentsCheck", "IncludeDateCheck" })
@@ -23,7 +23,7 @@ namespace QuadeRio.Tests
                     wizard.Get<CheckBox>("deleteSourceCheckBox").Checked = delete;
                 });
                 wizard.Click("ActionButton");
-                Assert.True(wizard.WaitUntil(() => WindowTests.JobEnded(wizard), 120), "job 24 ended");
+                Assert.True(wizard.WaitUntil(() => wizard.JobEnded(), 120), "job 24 ended");
                 // Start asks first, and the closing message comes after the scan.
                 Assert.Equal("64499", wizard.Messages[0]);
                 return wizard.Messages.First(message => message.StartsWith("49542"));

@@ -23,39 +23,10 @@ namespace QuadeRio.Tests
         // the folders named.
         WizardDriver SignIn(params string[] folders)
         {
-            MailServer.Start();
-            WizardDriver wizard = session = new WizardDriver();
+            session = WizardDriver.SignIn(19, folders);
             // Mono's message boxes leave DialogResult None on their buttons: answer with the first.
-            wizard.Answers = new[] { DialogResult.None };
-            wizard.Do(() =>
-            {
-                wizard.Get<ObjectListView>("ProductList").SelectedIndex = 19;
-                wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
-                wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
-            });
-            wizard.Click("browseButton");
-            TreeView tree = wizard.Get<TreeView>("folderTree");
-            Assert.True(wizard.WaitUntil(() => wizard.Do(() => folders.All(folder => Find(tree.Nodes, folder) != null))), "folder tree " + string.Join(" | ", wizard.Messages));
-            wizard.Do(() =>
-            {
-                foreach (string folder in folders)
-                    Find(tree.Nodes, folder).Checked = true;
-            });
-            return wizard;
-        }
-
-        static TreeNode Find(TreeNodeCollection nodes, string folder)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                if (node.Text.StartsWith(folder + "10861"))
-                    return node;
-                TreeNode found = Find(node.Nodes, folder);
-                if (found != null)
-                    return found;
-            }
-            return null;
+            session.Answers = new[] { DialogResult.None };
+            return session;
         }
 
         WizardDriver SignIn()
@@ -78,9 +49,7 @@ namespace QuadeRio.Tests
         static string Run(WizardDriver wizard, int job, Action options = null)
         {
             string output = Path.Combine(Path.GetTempPath(), "quaderio-export-" + Guid.NewGuid().ToString("N"));
-            wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = job);
-            wizard.Click("ItemList");
-            Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == job));
+            wizard.PickJob(job);
             wizard.Do(() =>
             {
                 wizard.Get<TextBox>("pathTextBox").Text = output;
@@ -240,8 +209,7 @@ namespace QuadeRio.Tests
             try
             {
                 WizardDriver wizard = SignIn();
-                wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 15);
-                wizard.Click("ItemList");
+                wizard.PickJob(15);
                 Assert.True(wizard.WaitUntil(() => wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text.Length > 0)));
                 Start(wizard);
                 // Each folder gives an mbox file <parent>41672 + 9754 + <name> beside its own folder.
@@ -295,9 +263,7 @@ namespace QuadeRio.Tests
         {
             WizardDriver wizard = SignIn();
             string output = Path.Combine(Path.GetTempPath(), "quaderio-export-" + Guid.NewGuid().ToString("N"));
-            wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 2);
-            wizard.Click("ItemList");
-            Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == 2));
+            wizard.PickJob(2);
             wizard.Set("ProviderType", 33);
             wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text = output);
             Start(wizard);

@@ -11,9 +11,6 @@ namespace QuadeRio.Tests
 {
     public class ImapUploadTests : IDisposable
     {
-        // The source folders the jobs copy: their tags as the tree labels them (name, string 10861, count).
-        static readonly string[] Ticked = { "INBOX108613)", "Work108612)" };
-
         // The root folder of a copy: the time-stamp title the start writes, whose format is string 9757.
         const string Root = "9757";
 
@@ -34,27 +31,6 @@ namespace QuadeRio.Tests
         {
             string[] words = command.Split(new[] { ' ' }, 3);
             return MailServer.Doveadm(words[0] + " " + words[1] + " -u " + MailServer.TargetUser + (words.Length > 2 ? " " + words[2] : ""));
-        }
-
-        // Signs in to the source account and ticks INBOX and Work, as a user does before a job.
-        static WizardDriver SignInAndTick()
-        {
-            WizardDriver wizard = SignInTests.SignIn("993", MailServer.Password);
-            TreeView tree = wizard.Get<TreeView>("folderTree");
-            Func<TreeNode[]> ticked = () => Nodes(tree.Nodes).Where(node => Ticked.Contains(node.Tag as string)).ToArray();
-            Assert.True(wizard.WaitUntil(() => wizard.Do(() => ticked().Length == 2 && !wizard.Get<BackgroundWorker>("loadWorker").IsBusy)));
-            wizard.Do(() => Array.ForEach(ticked(), node => node.Checked = true));
-            return wizard;
-        }
-
-        static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                yield return node;
-                foreach (TreeNode child in Nodes(node.Nodes))
-                    yield return child;
-            }
         }
 
         // Fills the target account, presses Start and waits until the job and its upload thread have ended.
@@ -89,7 +65,7 @@ namespace QuadeRio.Tests
         [Fact]
         public void Row28CopiesTheTickedFoldersIntoTheTargetAccount()
         {
-            using (WizardDriver wizard = SignInAndTick())
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX", "Work"))
             {
                 wizard.Set("ProviderType", 28);
                 Start(wizard, MailServer.TargetPassword);
@@ -101,11 +77,9 @@ namespace QuadeRio.Tests
         [Fact]
         public void Row18CopiesThroughItsProviderHostName()
         {
-            using (WizardDriver wizard = SignInAndTick())
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX", "Work"))
             {
-                wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 18);
-                wizard.Click("ItemList");
-                Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == 18));
+                wizard.PickJob(18);
                 // The alternative client signs in at the provider's host name, which the hosts file points here.
                 wizard.Do(() => wizard.Get<CheckBox>("chilkatCheckBox").Checked = true);
                 Start(wizard, MailServer.TargetPassword);
@@ -117,7 +91,7 @@ namespace QuadeRio.Tests
         [Fact]
         public void TheDeleteOptionReplacesTheEarlierCopy()
         {
-            using (WizardDriver wizard = SignInAndTick())
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX", "Work"))
             {
                 wizard.Set("ProviderType", 28);
                 // An earlier copy under the root that the start names.
@@ -131,7 +105,7 @@ namespace QuadeRio.Tests
         [Fact]
         public void ARefusedTargetSignInWarnsAndResetsTheForm()
         {
-            using (WizardDriver wizard = SignInAndTick())
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX", "Work"))
             {
                 wizard.Set("ProviderType", 28);
                 Start(wizard, "wrong");

@@ -9,28 +9,10 @@ namespace QuadeRio.Tests
 {
     public class SignInTests
     {
-        // Picks the IMAP source row, types the account as a user does and clicks "Sign in".
-        internal static WizardDriver SignIn(string port, string password)
-        {
-            MailServer.Start();
-            WizardDriver wizard = new WizardDriver();
-            // The port box is read when the row is picked; the host box is cleared then.
-            wizard.Do(() => wizard.Get<TextBox>("portTextBox").Text = port);
-            wizard.Do(() => wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2);
-            wizard.Do(() =>
-            {
-                wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
-                wizard.Get<TextBox>("QueryTextBox").Text = password;
-            });
-            wizard.Click("browseButton");
-            return wizard;
-        }
-
         [Fact]
         public void SignInShowsTheSeededFoldersWithTheirCounts()
         {
-            using (WizardDriver wizard = SignIn("993", MailServer.Password))
+            using (WizardDriver wizard = WizardDriver.Open(2, "993", MailServer.Password))
             {
                 // Each folder node carries its label, name and count cut by string 10861, as the export engine reads it.
                 string[] expected = { "Duplicates108613)", "INBOX108613)", "Work108612)", "Work/Reports108611)" };
@@ -54,14 +36,14 @@ namespace QuadeRio.Tests
         [Fact]
         public void AWrongPasswordIsNotAuthorized()
         {
-            using (WizardDriver wizard = SignIn("993", "wrong"))
+            using (WizardDriver wizard = WizardDriver.Open(2, "993", "wrong"))
                 Assert.True(wizard.WaitUntil(() => wizard.Do(() => wizard.Get<Label>("StatusLabel").Text) == "You are not authorized to access this mailbox."));
         }
 
         [Fact]
         public void AnUnreachablePortIsAnInvalidConnection()
         {
-            using (WizardDriver wizard = SignIn("1", MailServer.Password))
+            using (WizardDriver wizard = WizardDriver.Open(2, "1", MailServer.Password))
                 Assert.True(wizard.WaitUntil(() => wizard.Do(() => wizard.Get<Label>("StatusLabel").Text) == "Invalid connection, server is wrong or not running."));
         }
     }

@@ -12,54 +12,6 @@ namespace QuadeRio.Tests
 {
     public class WindowTests
     {
-        // Signs in to alice's seeded mailbox as a user does and ticks the folders named.
-        internal static WizardDriver SignIn(params string[] folders)
-        {
-            MailServer.Start();
-            WizardDriver wizard = new WizardDriver();
-            wizard.Do(() =>
-            {
-                wizard.Get<ObjectListView>("ProductList").SelectedIndex = 2;
-                wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
-                wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
-            });
-            wizard.Click("browseButton");
-            TreeView tree = wizard.Get<TreeView>("folderTree");
-            Assert.True(wizard.WaitUntil(() => wizard.Do(() => folders.All(folder => Find(tree.Nodes, folder) != null))), "folder tree: " + wizard.Do(() => wizard.Get<Label>("StatusLabel").Text));
-            wizard.Do(() =>
-            {
-                foreach (string folder in folders)
-                    Find(tree.Nodes, folder).Checked = true;
-            });
-            return wizard;
-        }
-
-        static TreeNode Find(TreeNodeCollection nodes, string folder)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                TreeNode found = node.Tag as string == folder + "108613)" || node.Text.StartsWith(folder + "10861") ? node : Find(node.Nodes, folder);
-                if (found != null)
-                    return found;
-            }
-            return null;
-        }
-
-        // Picks the job row as a user does.
-        internal static void PickJob(WizardDriver wizard, int job)
-        {
-            wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = job);
-            wizard.Click("ItemList");
-            Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == job));
-        }
-
-        internal static bool JobEnded(WizardDriver wizard)
-        {
-            Thread job = wizard.Get<Thread>("scanThread");
-            return job != null && !job.IsAlive;
-        }
-
         // Raises a control's Click now, on the UI thread, as a mouse click does.
         static void Press(Control control)
         {
@@ -70,7 +22,7 @@ namespace QuadeRio.Tests
         static string PickExport(WizardDriver wizard)
         {
             string output = Path.Combine(Path.GetTempPath(), "quaderio-window-" + Guid.NewGuid().ToString("N"));
-            PickJob(wizard, 2);
+            wizard.PickJob(2);
             wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text = output);
             return output;
         }
@@ -118,7 +70,7 @@ namespace QuadeRio.Tests
         [Fact]
         public void StopWhileAnExportRunsLeavesFewerFilesThanTheFolderHolds()
         {
-            using (WizardDriver wizard = SignIn("INBOX"))
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX"))
             {
                 string output = PickExport(wizard);
                 // Start, then Stop at once: the job is held while the question is open, and Yes stops it.
@@ -127,7 +79,7 @@ namespace QuadeRio.Tests
                     Press(wizard.Get<Button>("ActionButton"));
                     Press(wizard.Get<Button>("ActionButton"));
                 });
-                Assert.True(wizard.WaitUntil(() => JobEnded(wizard), 120));
+                Assert.True(wizard.WaitUntil(() => wizard.JobEnded(), 120));
                 Assert.Contains("53367", wizard.Messages);
                 Assert.True((Directory.Exists(output) ? Directory.GetFiles(output, "*", SearchOption.AllDirectories).Length : 0) < 3);
             }
@@ -152,14 +104,14 @@ namespace QuadeRio.Tests
                     Press(wizard.Get<Button>("exportButton"));
                 });
                 Assert.True(wizard.WaitUntil(() => !wizard.Do(() => wizard.Get<System.ComponentModel.BackgroundWorker>("loadWorker").IsBusy)));
-                Assert.Null(Find(wizard.Get<TreeView>("folderTree").Nodes, "Work"));
+                Assert.Null(WizardDriver.Find(wizard.Get<TreeView>("folderTree").Nodes, "Work"));
             }
         }
 
         [Fact]
         public void ExitAndCloseRefuseWhileAJobRunsAndAskOtherwise()
         {
-            using (WizardDriver wizard = SignIn("INBOX"))
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX"))
             {
                 PickExport(wizard);
                 // Answering No keeps the process alive should a quit question come.
@@ -171,7 +123,7 @@ namespace QuadeRio.Tests
                     wizard.Form.Close();
                 });
                 Assert.Equal(new[] { "The app is currently processing your request, Please wait for it to finish before closing down the app.", "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!" }, wizard.Messages.Take(2).ToArray());
-                Assert.True(wizard.WaitUntil(() => JobEnded(wizard), 120));
+                Assert.True(wizard.WaitUntil(() => wizard.JobEnded(), 120));
 
                 wizard.Do(() => wizard.Form.Close());
                 Assert.Contains("Are you sure want to close this window?", wizard.Messages);
@@ -200,7 +152,7 @@ namespace QuadeRio.Tests
                 wizard.Click("browseButton");
                 // No proxy listens on port 1, so the folder list cannot be read.
                 Assert.True(wizard.WaitUntil(() => wizard.Messages.Contains("Unable to get mailbox data using the supplied user credentials.")));
-                Assert.Null(Find(wizard.Get<TreeView>("folderTree").Nodes, "INBOX"));
+                Assert.Null(WizardDriver.Find(wizard.Get<TreeView>("folderTree").Nodes, "INBOX"));
             }
         }
 

@@ -149,6 +149,65 @@ namespace QuadeRio.Tests
             }
         }
 
+        /// <summary>
+        /// Opens the wizard and signs in to alice's seeded mailbox as a user does: the port typed
+        /// first (the box is read when the source row is picked, and the host box cleared), then the
+        /// row, the server, the account and "Sign in".
+        /// </summary>
+        public static WizardDriver Open(int sourceRow, string port, string password)
+        {
+            MailServer.Start();
+            WizardDriver wizard = new WizardDriver();
+            wizard.Do(() =>
+            {
+                wizard.Get<TextBox>("portTextBox").Text = port;
+                wizard.Get<BrightIdeasSoftware.ObjectListView>("ProductList").SelectedIndex = sourceRow;
+                wizard.Get<TextBox>("hostTextBox").Text = MailServer.Host;
+                wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
+                wizard.Get<TextBox>("QueryTextBox").Text = password;
+            });
+            wizard.Click("browseButton");
+            return wizard;
+        }
+
+        /// <summary>Signs in on the source row given and ticks the folders named once the tree has loaded.</summary>
+        public static WizardDriver SignIn(int sourceRow, params string[] folders)
+        {
+            WizardDriver wizard = Open(sourceRow, MailServer.Port.ToString(), MailServer.Password);
+            TreeView tree = wizard.Get<TreeView>("folderTree");
+            if (!wizard.WaitUntil(() => wizard.Do(() => folders.All(folder => Find(tree.Nodes, folder) != null) && !wizard.Get<BackgroundWorker>("loadWorker").IsBusy)))
+                throw new TimeoutException("folder tree: " + wizard.Do(() => wizard.Get<Label>("StatusLabel").Text) + " " + string.Join(" | ", wizard.Messages));
+            wizard.Do(() => Array.ForEach(folders, folder => Find(tree.Nodes, folder).Checked = true));
+            return wizard;
+        }
+
+        /// <summary>The node of a folder: its label is the name, string 10861 and the count.</summary>
+        public static TreeNode Find(TreeNodeCollection nodes, string folder)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                TreeNode found = (node.Tag as string ?? node.Text).StartsWith(folder + "10861") ? node : Find(node.Nodes, folder);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>Picks the job row as a user does.</summary>
+        public void PickJob(int job)
+        {
+            Do(() => Get<BrightIdeasSoftware.ObjectListView>("ItemList").SelectedIndex = job);
+            Click("ItemList");
+            if (!WaitUntil(() => Get<int>("ProviderType") == job))
+                throw new TimeoutException("job row " + job);
+        }
+
+        public bool JobEnded()
+        {
+            Thread job = Get<Thread>("scanThread");
+            return job != null && !job.IsAlive;
+        }
+
         /// <summary>Runs code on the wizard's UI thread and waits for it.</summary>
         public T Do<T>(Func<T> action)
         {
