@@ -37,7 +37,7 @@ namespace QuadeRio.Tests
         }
 
         // Signs in to the source account and ticks INBOX and Work, as a user does before a job.
-        static WizardDriver SignInAndTick()
+        internal static WizardDriver SignInAndTick()
         {
             WizardDriver wizard = SignInTests.SignIn("993", MailServer.Password);
             TreeView tree = wizard.Get<TreeView>("folderTree");

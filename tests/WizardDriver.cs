@@ -88,6 +88,20 @@ namespace QuadeRio.Tests
         readonly Thread uiThread;
         readonly System.Threading.Timer answerer;
 
+        // Mono posts the workers' completions of every UI thread to the thread that first made a
+        // WindowsFormsSynchronizationContext: a message loop that outlives each wizard's thread.
+        static WizardDriver()
+        {
+            ManualResetEvent made = new ManualResetEvent(false);
+            new Thread(() =>
+            {
+                new WindowsFormsSynchronizationContext();
+                made.Set();
+                Application.Run();
+            }) { IsBackground = true }.Start();
+            made.WaitOne();
+        }
+
         public WizardDriver()
         {
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");

@@ -1,0 +1,146 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using BrightIdeasSoftware;
+using Xunit;
+
+namespace QuadeRio.Tests
+{
+    // The Exchange stand-in's server: <root>/<host>/<mailbox address>/.password and the mailbox's folders of .eml files.
+    public class ExchangeTests : IDisposable
+    {
+        readonly string root = Path.Combine(Path.GetTempPath(), "quaderio-exchange-" + Guid.NewGuid().ToString("N"));
+
+        public ExchangeTests()
+        {
+            Environment.SetEnvironmentVariable("QUADERIO_EXCHANGE_ROOT", root);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(root, true);
+        }
+
+        // A mailbox with its password, optionally filled with a copy of a seeded account's folders.
+        string Mailbox(string host, string address, string password, string seed = null)
+        {
+            string mailbox = Path.Combine(root, host, address);
+            Directory.CreateDirectory(mailbox);
+            File.WriteAllText(Path.Combine(mailbox, ".password"), password + "\n");
+            if (seed != null)
+                foreach (string file in Directory.GetFiles(seed, "*.eml", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(mailbox, file.Substring(seed.Length + 1));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+            return mailbox;
+        }
+
+        static string Seed(string folder)
+        {
+            return Path.Combine(MailServer.RepoRoot, "stubs", "mailserver", "seed", MailServer.User, folder);
+        }
+
+        static string[] Subjects(string folder)
+        {
+            return Directory.GetFiles(folder, "*.eml").Select(file => MimeKit.MimeMessage.Load(file).Subject).OrderBy(subject => subject).ToArray();
+        }
+
+        // Types the target account and presses Start; the job ends when its workers have.
+        static void Start(WizardDriver wizard, string server, string password)
+        {
+            wizard.Do(() =>
+            {
+                wizard.Get<TextBox>("serverTextBox").Text = server;
+                wizard.Get<TextBox>("emailTextBox").Text = MailServer.TargetUser;
+                wizard.Get<TextBox>("passwordTextBox").Text = password;
+            });
+            wizard.Click("ActionButton");
+            Thread.Sleep(1000);
+            Assert.True(wizard.WaitUntil(() => !wizard.Get<BackgroundWorker>("exportWorker").IsBusy && wizard.Get<Thread>("scanThread")?.IsAlive != true, 300));
+        }
+
+        // The ticked INBOX and Work arrived with their messages in one copy, under a folder named by the start
+        // (levels joined with string 29675 within a name, '/' between the tree's levels).
+        static void AssertCopied(string mailbox)
+        {
+            string copy = Path.Combine(mailbox, "9757" + "29675" + MailServer.User + "29675" + "58157");
+            Assert.Equal(Subjects(Seed("INBOX")), Subjects(Path.Combine(copy, "INBOX")));
+            Assert.Equal(Subjects(Seed("Work")), Subjects(Path.Combine(copy, "Work")));
+        }
+
+        [Fact]
+        public void Row26CopiesTheTickedFoldersIntoTheServersMailbox()
+        {
+            string mailbox = Mailbox("exchange.quaderio.test", MailServer.TargetUser, MailServer.TargetPassword);
+            using (WizardDriver wizard = ImapUploadTests.SignInAndTick())
+            {
+                // Row 26 lies behind the edition gate: the job is chosen as its row does.
+                wizard.Set("ProviderType", 26);
+                Start(wizard, "exchange.quaderio.test", MailServer.TargetPassword);
+                AssertCopied(mailbox);
+            }
+        }
+
+        [Fact]
+        public void Row19SignsInAtTheFirstEndpointThatAnswers()
+        {
+            // Only the second endpoint of the list (string 74963) has the mailbox.
+            string mailbox = Mailbox("74963", MailServer.TargetUser, MailServer.TargetPassword);
+            using (WizardDriver wizard = ImapUploadTests.SignInAndTick())
+            {
+                wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 19);
+                wizard.Click("ItemList");
+                Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == 19));
+                Start(wizard, "", MailServer.TargetPassword);
+                AssertCopied(mailbox);
+                Assert.Equal("74963", wizard.Get<string>("secondaryImageKey"));
+            }
+        }
+
+        [Fact]
+        public void AnEmptyPasswordWarnsAndCopiesNothing()
+        {
+            string mailbox = Mailbox("70523", MailServer.TargetUser, MailServer.TargetPassword);
+            using (WizardDriver wizard = ImapUploadTests.SignInAndTick())
+            {
+                wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 19);
+                wizard.Click("ItemList");
+                Assert.True(wizard.WaitUntil(() => wizard.Get<int>("ProviderType") == 19));
+                Start(wizard, "", " ");
+                Assert.Contains("74836", wizard.Messages);
+                Assert.Empty(Directory.GetDirectories(mailbox));
+            }
+        }
+
+        [Fact]
+        public void AnExchangeSourceListsTheMailboxFoldersWithTheirCounts()
+        {
+            Mailbox("exchange.quaderio.test", MailServer.User, MailServer.Password, Seed(""));
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                wizard.Do(() => wizard.Get<ObjectListView>("ProductList").SelectedIndex = 41);
+                Assert.Equal(41, wizard.Get<int>("authStage"));
+                wizard.Do(() =>
+                {
+                    wizard.Get<TextBox>("hostTextBox").Text = "exchange.quaderio.test";
+                    wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
+                    wizard.Get<TextBox>("QueryTextBox").Text = MailServer.Password;
+                });
+                wizard.Click("browseButton");
+                TreeView tree = wizard.Get<TreeView>("folderTree");
+                string[] expected = { "Duplicates (3)", "INBOX (3)", "Work (2)", "Reports[1]" };
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => tree.Nodes.Count > 0 && expected.All(All(tree.Nodes[0]).Select(node => node.Text).Contains))));
+            }
+        }
+
+        static TreeNode[] All(TreeNode node)
+        {
+            return node.Nodes.Cast<TreeNode>().SelectMany(child => new[] { child }.Concat(All(child))).ToArray();
+        }
+    }
+}
