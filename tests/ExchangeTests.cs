@@ -60,7 +60,7 @@ namespace QuadeRio.Tests
                 wizard.Get<TextBox>("passwordTextBox").Text = password;
             });
             wizard.Click("ActionButton");
-            Thread.Sleep(1000);
+            wizard.Do(() => { });
             Assert.True(wizard.WaitUntil(() => !wizard.Get<BackgroundWorker>("exportWorker").IsBusy && wizard.Get<Thread>("scanThread")?.IsAlive != true, 300));
         }
 
