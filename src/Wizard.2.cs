@@ -214,8 +214,8 @@ namespace QuadeRio
 
                                 this.saveButton.Enabled = true;
 
-                                // Makes one row for each folder, with the placeholder "Select
-                                // Account" and a count of "0". Rows are addressed by i, so this
+                                // Makes one row for each folder, with the placeholder string 10869
+                                // that ValidateGridRows looks for and a count of "0". Rows are addressed by i, so this
                                 // relies on code 0 having cleared the grid first.
                                 for (int i = 0; i < this.folderNames2.Count; i++)
                                 {
@@ -223,7 +223,7 @@ namespace QuadeRio
                                     {
                                         int n = this.settingsGrid.Rows.Add();
                                         this.settingsGrid.Rows[i].Cells[0].Value = this.folderNames2[i];
-                                        this.settingsGrid.Rows[i].Cells[1].Value = "Select Account";
+                                        this.settingsGrid.Rows[i].Cells[1].Value = StringTable.GetString(10869);
                                         this.settingsGrid.Rows[i].Cells[2].Value = "0";
                                     }
                                     catch
@@ -345,7 +345,7 @@ namespace QuadeRio
                                     {
                                         int n = this.settingsGrid.Rows.Add();
                                         this.settingsGrid.Rows[i].Cells[0].Value = this.folderNames2[i];
-                                        this.settingsGrid.Rows[i].Cells[1].Value = "Select Account";
+                                        this.settingsGrid.Rows[i].Cells[1].Value = StringTable.GetString(10869);
                                         this.settingsGrid.Rows[i].Cells[2].Value = "0";
                                     }
                                     catch

@@ -164,6 +164,47 @@ namespace QuadeRio.Tests
             }
         }
 
+        [Fact]
+        public void TheAdminGridNeedsAMailboxPickedFromItsMenuBeforeItCopies()
+        {
+            // The admin's mailbox and one other; the source account has none on this server.
+            Mailbox("exchange.quaderio.test", MailServer.TargetUser, MailServer.TargetPassword);
+            Mailbox("exchange.quaderio.test", "carol@quaderio.test", "carol-pass");
+            using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX", "Work"))
+            {
+                // Row 26 and its admin option, on the job page, lie behind the edition gate.
+                wizard.Do(() => wizard.Get<TabControl>("MainTabs").SelectedTab.Controls.OfType<Button>().First(button => button.Text == "Next").PerformClick());
+                wizard.Set("ProviderType", 26);
+                wizard.Do(() =>
+                {
+                    CheckBox admin = wizard.Get<CheckBox>("SingleFileOptionCheckBox");
+                    admin.Visible = true;
+                    admin.Checked = true;
+                });
+                Start(wizard, "exchange.quaderio.test", MailServer.TargetPassword);
+                DataGridView grid = wizard.Get<DataGridView>("settingsGrid");
+                ContextMenuStrip menu = wizard.Get<ContextMenuStrip>("gridContextMenu");
+                Assert.Equal(new object[] { MailServer.User, "10869" }, wizard.Do(() => new[] { grid.Rows[0].Cells[0].Value, grid.Rows[0].Cells[1].Value }));
+                Assert.Equal(2, wizard.Do(() => menu.Items.Count));
+
+                // Saved with no mailbox picked, the grid warns and nothing starts.
+                wizard.Do(() => wizard.Get<Button>("saveButton").PerformClick());
+                Assert.True(wizard.WaitUntil(() => wizard.Messages.Contains("69970")));
+                Assert.Null(wizard.Get<Thread>("scanThread"));
+
+                // Clicking the row's count cell opens the menu of the server's mailboxes; the user picks one and saves.
+                wizard.Do(() =>
+                {
+                    typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new DataGridViewCellEventArgs(2, 0) });
+                    menu.Items.Cast<ToolStripItem>().First(item => item.Text.Contains("carol@quaderio.test")).PerformClick();
+                });
+                Assert.Contains("carol@quaderio.test", wizard.Do(() => grid.Rows[0].Cells[1].Value as string));
+                wizard.Do(() => wizard.Get<Button>("saveButton").PerformClick());
+                Assert.True(wizard.WaitUntil(() => wizard.JobEnded(), 120));
+                Assert.Equal(5, Directory.GetFiles(root, "*.eml", SearchOption.AllDirectories).Length);
+            }
+        }
+
         static TreeNode[] All(TreeNode node)
         {
             return node.Nodes.Cast<TreeNode>().SelectMany(child => new[] { child }.Concat(All(child))).ToArray();
