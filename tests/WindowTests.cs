@@ -255,6 +255,17 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
+        public void ResizingTheWindowLaysOutItsTabsForTheNormalState()
+        {
+            using (WizardDriver wizard = new WizardDriver())
+            {
+                // Without a window manager the window cannot be maximized here: only the normal state is seen.
+                wizard.Do(() => wizard.Form.Width += 40);
+                Assert.Equal(new System.Drawing.Rectangle(0, 110, 269, 280), wizard.Do(() => Tabs(wizard).Bounds));
+            }
+        }
+
+        [Fact]
         public void HelpButtonsAndLinksStartTheTargetsTheCodeNames()
         {
             // Each target is a string id; a program of that name on the PATH records its start.
