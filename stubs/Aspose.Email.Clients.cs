@@ -93,7 +93,6 @@ namespace Aspose.Email.Clients
             if (session != null)
             {
                 Stubs.MailConnection.Close(session);
-                session.Dispose();
                 session = null;
             }
         }

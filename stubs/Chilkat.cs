@@ -135,19 +135,11 @@ namespace Chilkat
 
         public bool Login(string login, string password)
         {
-            if (client == null || !client.IsConnected)
+            if (!Stubs.MailConnection.TryLogin(client, login, password))
                 return false;
-            try
-            {
-                client.Authenticate(login, password);
-                FolderNamespace personal = client.PersonalNamespaces.FirstOrDefault();
-                SeparatorChar = (personal != null ? personal.DirectorySeparator : client.Inbox.DirectorySeparator).ToString();
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            FolderNamespace personal = client.PersonalNamespaces.FirstOrDefault();
+            SeparatorChar = (personal != null ? personal.DirectorySeparator : client.Inbox.DirectorySeparator).ToString();
+            return true;
         }
 
         public bool Disconnect()
@@ -157,7 +149,6 @@ namespace Chilkat
             if (client == null)
                 return false;
             Stubs.MailConnection.Close(client);
-            client.Dispose();
             client = null;
             return true;
         }

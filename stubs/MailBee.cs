@@ -161,7 +161,6 @@ namespace MailBee.ImapMail
             if (client == null)
                 return false;
             Stubs.MailConnection.Close(client);
-            client.Dispose();
             client = null;
             return true;
         }
@@ -257,7 +256,6 @@ namespace MailBee.Pop3Mail
             if (client == null)
                 return false;
             Stubs.MailConnection.Close(client);
-            client.Dispose();
             client = null;
             return true;
         }

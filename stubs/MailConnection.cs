@@ -124,6 +124,7 @@ namespace Stubs
             folder.Delete();
         }
 
+        // Signs out when still connected, then releases the client.
         internal static void Close(MailService client)
         {
             if (client != null && client.IsConnected)
@@ -136,6 +137,7 @@ namespace Stubs
                 {
                 }
             }
+            client?.Dispose();
         }
     }
 }
