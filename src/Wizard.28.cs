@@ -1,12 +1,15 @@
 /*
  * The source sign-in. It copies the account boxes into the fields that the folder tree and the
  * export engine read, signs in the way the chosen authStage is read later (Exchange Web Services
- * for the Exchange stages, IMAP over SSL for the others), and reports the outcome through
- * UpdateStatus: 1 signed in (which starts loading the folder tree), -1 refused, -2 no server.
+ * for the Exchange stages, POP3 where FillTree reads the source over POP3, IMAP over SSL for the
+ * others), and reports the outcome through UpdateStatus: 1 signed in (which starts loading the folder
+ * tree), -1 refused, -2 no server.
  */
 using System;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Aspose.Email.Clients.Exchange.WebService;
+using Aspose.Email.Clients.Pop3;
 using App.Resources;
 
 namespace QuadeRio
@@ -55,6 +58,32 @@ namespace QuadeRio
                     if (groupExpandCheck.Checked)
                         contactList = client.GetMailboxes();
                     client.Dispose();
+                }
+                else if (authStage != 19 && hasSearchCompleted && currentSection == "DEFAULT")
+                {
+                    // FillTree reads this source over POP3: MailBee when defaultStepIndex is 1, Aspose otherwise.
+                    if (defaultStepIndex == 1)
+                    {
+                        MailBee.Pop3Mail.Pop3 pop3 = new MailBee.Pop3Mail.Pop3();
+                        if (!pop3.Connect(lastServer, serverPort2))
+                            status = -2;
+                        else if (!pop3.Login(userName3, password2))
+                            status = -1;
+                        pop3.Disconnect();
+                    }
+                    else
+                    {
+                        Pop3Client pop3 = new Pop3Client(lastServer, serverPort2, userName3, password2);
+                        try
+                        {
+                            pop3.GetMailboxInfo();
+                        }
+                        catch (SocketException)
+                        {
+                            status = -2;
+                        }
+                        pop3.Dispose();
+                    }
                 }
                 else
                 {

@@ -41,6 +41,23 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
+        public void WithThePop3SettingsTheSignInChecksTheAccountOverPop3()
+        {
+            Action<WizardDriver> pop3 = wizard =>
+            {
+                wizard.Set("hasSearchCompleted", true);
+                wizard.Set("currentSection", "DEFAULT");
+            };
+            using (WizardDriver wizard = WizardDriver.Open(2, "995", MailServer.Password, pop3))
+            {
+                TreeView tree = wizard.Get<TreeView>("folderTree");
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => All(tree.Nodes).Any(node => node.Text == "INBOX (3)"))));
+            }
+            using (WizardDriver wizard = WizardDriver.Open(2, "995", "wrong", pop3))
+                Assert.True(wizard.WaitUntil(() => wizard.Do(() => wizard.Get<Label>("StatusLabel").Text) == "You are not authorized to access this mailbox."));
+        }
+
+        [Fact]
         public void AnUnreachablePortIsAnInvalidConnection()
         {
             using (WizardDriver wizard = WizardDriver.Open(2, "1", MailServer.Password))

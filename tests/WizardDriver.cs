@@ -152,9 +152,9 @@ namespace QuadeRio.Tests
         /// <summary>
         /// Opens the wizard and signs in to alice's seeded mailbox as a user does: the port typed
         /// first (the box is read when the source row is picked, and the host box cleared), then the
-        /// row, the server, the account and "Sign in".
+        /// row, the server, the account, any settings given and "Sign in".
         /// </summary>
-        public static WizardDriver Open(int sourceRow, string port, string password)
+        public static WizardDriver Open(int sourceRow, string port, string password, Action<WizardDriver> settings = null)
         {
             MailServer.Start();
             WizardDriver wizard = new WizardDriver();
@@ -166,6 +166,7 @@ namespace QuadeRio.Tests
                 wizard.Get<TextBox>("FilterTextBox").Text = MailServer.User;
                 wizard.Get<TextBox>("QueryTextBox").Text = password;
             });
+            settings?.Invoke(wizard);
             wizard.Click("browseButton");
             return wizard;
         }
