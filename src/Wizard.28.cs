@@ -73,16 +73,17 @@ namespace QuadeRio
                     }
                     else
                     {
-                        Pop3Client pop3 = new Pop3Client(lastServer, serverPort2, userName3, password2);
-                        try
+                        using (Pop3Client pop3 = new Pop3Client(lastServer, serverPort2, userName3, password2))
                         {
-                            pop3.GetMailboxInfo();
+                            try
+                            {
+                                pop3.GetMailboxInfo();
+                            }
+                            catch (SocketException)
+                            {
+                                status = -2;
+                            }
                         }
-                        catch (SocketException)
-                        {
-                            status = -2;
-                        }
-                        pop3.Dispose();
                     }
                 }
                 else
