@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Aspose.Email.Clients;
@@ -48,8 +49,9 @@ namespace QuadeRio
         public delegate void InvokeCallback();
 
         /// <summary>
-        /// A message box in front of every window, usable from the worker threads: it is owned by
-        /// a top-most form of its own.
+        /// A message box in front of every window, owned by a top-most form of its own. Called from a
+        /// worker thread, it opens on the wizard's thread (the caller waits for the answer), since
+        /// libgdiplus cannot lay out text on two threads at once.
         /// </summary>
         public static class TopMostMessageBox
         {
@@ -60,6 +62,9 @@ namespace QuadeRio
 
             public static DialogResult Show(string message, string title, MessageBoxButtons buttons)
             {
+                Wizard wizard = Application.OpenForms.OfType<Wizard>().FirstOrDefault();
+                if (wizard != null && wizard.InvokeRequired)
+                    return (DialogResult)wizard.Invoke(new Func<DialogResult>(() => Show(message, title, buttons)));
                 using (Form topmostForm = new Form())
                 {
                     topmostForm.Size = new Size(1, 1);
