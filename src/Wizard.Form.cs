@@ -417,6 +417,10 @@ namespace QuadeRio
         public Wizard()
         {
             InitializeComponent();
+            // Under Mono a control without a window never reports InvokeRequired, so a job thread
+            // that checks one of these before touching the form would do it on its own thread.
+            foreach (Control control in new Control[] { folderTree, tempPathLabel, logLabel, speedLabel, StatusLabel, ProgressBar, IncludeHistoryCheckBox })
+                _ = control.Handle;
         }
 
         /// <summary>
