@@ -98,15 +98,8 @@ namespace QuadeRio.Tests
                 if (uiHost == null)
                 {
                     // A finished job opens its folder with the program named by string 29581 or with
-                    // explorer.exe: programs of those names on the PATH let the job end as it does where
-                    // they exist, not in an error box on its own thread.
-                    string opener = Path.Combine(Path.GetTempPath(), "quaderio-opener");
-                    Directory.CreateDirectory(opener);
-                    foreach (string program in new[] { "29581", "explorer.exe" })
-                    {
-                        File.WriteAllText(Path.Combine(opener, program), "#!/bin/sh\n");
-                        Process.Start("chmod", "+x " + Path.Combine(opener, program)).WaitForExit();
-                    }
+                    // explorer.exe: the stand-ins of stubs/opener on the PATH, as the README's start puts them.
+                    string opener = Path.Combine(MailServer.RepoRoot, "stubs", "opener");
                     Environment.SetEnvironmentVariable("PATH", opener + ":" + Environment.GetEnvironmentVariable("PATH"));
                     ManualResetEvent ready = new ManualResetEvent(false);
                     Thread uiThread = new Thread(() =>
