@@ -43,5 +43,17 @@ namespace BrightIdeasSoftware
         {
             return (OLVListItem)Items[index];
         }
+
+        // A list that holds the mouse capture gets the clicks on its rows itself under Mono, not
+        // through its inner row control: pick the row and raise Click, as the native list does.
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            ListViewItem item = Capture ? GetItemAt(e.X, e.Y) : null;
+            if (item == null)
+                return;
+            SelectedIndex = item.Index;
+            OnClick(EventArgs.Empty);
+        }
     }
 }
