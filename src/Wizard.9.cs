@@ -36,8 +36,8 @@ namespace QuadeRio
             {
                 try
                 {
-                    // Single-file mode and batch mode both pass a null storage, and only the
-                    // standard mode creates a storage here first.
+                    // Single-file mode passes a null storage. The standard mode creates one
+                    // storage here first, and batch mode one for each account.
                     if (accountsChosenFromDialog && this.SingleFileOptionCheckBox.Checked == true)
                     {
                         ReadFolderStructure(0, null, null, "", "", "", null, null, null);
@@ -59,7 +59,22 @@ namespace QuadeRio
                     }
                     else
                     {
-                        ReadFolderStructure(0, null, null, "", "", "", null, null, null);
+                        // Each checked account of the batch list, in its order, signs in with its
+                        // own password and gets a storage of its own in the batch folder, named
+                        // and displayed as the account.
+                        for (int i = 0; i < messageIds.Count; i++)
+                        {
+                            userName3 = messageIds[i];
+                            password2 = exportedNames[i];
+                            basePstPath = Path.Combine(pathTextBox.Text.Trim(), userName3 + ".pst");
+                            pstStorage = PersonalStorage.Create(basePstPath, FileFormatVersion.Unicode);
+                            pstStorage.Store.ChangeDisplayName(userName3);
+                            currentPstPath = basePstPath;
+                            baseDisplayName = userName3;
+                            errorCount = 0;
+                            ReadFolderStructure(0, null, pstStorage.RootFolder, "", "", "", null, null, null);
+                            pstStorage.Dispose();
+                        }
                     }
                 }
                 catch { }

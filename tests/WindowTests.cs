@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -33,7 +34,7 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
-        public void BatchFileOfTwoAccountsFillsTheListAndSubmittingSignsInWithTheFirstChecked()
+        public void BatchFileOfTwoAccountsSignsInWithTheFirstCheckedAndThePstJobWritesAStoreForEach()
         {
             MailServer.Start();
             string pairs = Path.GetTempFileName();
@@ -63,6 +64,20 @@ namespace QuadeRio.Tests
                 TreeView tree = wizard.Get<TreeView>("folderTree");
                 Assert.True(wizard.WaitUntil(() => wizard.Do(() => tree.Nodes.Count > 0 && tree.Nodes[0].Nodes.Count > 0 && tree.Nodes[0].Nodes[0].Nodes.Count >= 3)));
                 Assert.Equal("User verified.", wizard.Do(() => wizard.Get<Label>("StatusLabel").Text));
+
+                // The PST job writes a store for each checked account: alice's INBOX holds 3 messages, bob's 1.
+                string folder = Export.NewFolder();
+                wizard.Do(() => WizardDriver.Find(tree.Nodes, "INBOX").Checked = true);
+                wizard.PickJob(0);
+                wizard.Do(() => wizard.Get<TextBox>("pathTextBox").Text = folder);
+                wizard.Click("ActionButton");
+                Assert.True(wizard.WaitUntil(() => wizard.JobEnded(), 120));
+                foreach (var account in new[] { Tuple.Create(MailServer.User, 3), Tuple.Create(MailServer.TargetUser, 1) })
+                    using (ZipArchive archive = new ZipArchive(File.OpenRead(Path.Combine(folder, account.Item1 + ".pst"))))
+                    {
+                        Assert.Equal(account.Item2, archive.Entries.Count(entry => entry.FullName.Contains("INBOX/") && entry.Name.EndsWith(".eml")));
+                        Assert.Equal(account.Item1, new StreamReader(archive.GetEntry("store.txt").Open()).ReadToEnd());
+                    }
             }
             File.Delete(pairs);
         }
