@@ -3,8 +3,8 @@
  * dispose the current client, pick credentials, and assign a new client for ewsUrl. They read the
  * shared form state authStage, msalClient, credential, userName3 and password2. When authStage is
  * 5, a freshly refreshed token overwrites the credential field. The second method can also act as
- * another mailbox. Exceptions are caught and not rethrown, so a failed call can leave the caller's
- * variable holding the already disposed client.
+ * another mailbox. Exceptions are rethrown to the caller, whose variable may then still hold the
+ * already disposed client.
  */
 using Aspose.Email.Clients.Exchange.WebService;
 using System.Windows.Forms;
@@ -25,8 +25,7 @@ namespace QuadeRio
         /// </summary>
         private void CreateClient(ref IEWSClient ewsClient)
         {
-            // The outer catch catches every exception, so token or connection failures never reach
-            // the caller.
+            // The outer catch rethrows, so token or connection failures reach the caller.
             try
             {
                 //Clear client credentials before setting again
@@ -71,7 +70,7 @@ namespace QuadeRio
             }
             catch
             {
-
+                throw;
             }
         }
 
@@ -116,7 +115,7 @@ namespace QuadeRio
                 if (groupExpandCheck.Checked)
                 {
                     // loginUserName is passed as an SMTP address. If impersonation fails, the
-                    // error is ignored and the client keeps acting as the signed-in user.
+                    // error is rethrown rather than acting as the signed-in user.
                     try
                     {
                         //Use ewsClient impersonation to perform for the user.
@@ -124,12 +123,13 @@ namespace QuadeRio
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
             }
             catch
             {
-
+                throw;
             }
         }
         #endregion

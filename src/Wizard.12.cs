@@ -1819,6 +1819,7 @@ namespace QuadeRio
                                                             Chilkat.Email chilkat_email2 = new Chilkat.Email();
                                                             if (chilkat_email2.LoadEml(fileName2))
                                                                 success = clientImapTargetChilkat.AppendMail(folderPath, chilkat_email2);
+                                                            else success = false;
                                                         }
                                                         if (success)
                                                         {
@@ -2200,7 +2201,7 @@ namespace QuadeRio
                                     }
                                     catch { }
                                     force_tagsBreak = true;
-                                    break;
+                                    continue;
                                 }
                             }
                             if (force_tagsBreak == true)

@@ -124,7 +124,7 @@ namespace QuadeRio
                         catch { }
                         try
                         {
-                            string strContent = att.Content.ToString();
+                            string strContent = Convert.ToBase64String(att.Content);
                             if (strContent != string.Empty)
                                 sbHashAttachmentsSource.Append(strContent.Trim());
                         }
@@ -212,9 +212,9 @@ namespace QuadeRio
                 }
                 try
                 {
-                    // Recipients are added only when body, subject, sender or date gave text; if
-                    // none did, To and CC are dropped.
-                    if (sbHash.ToString().Trim() != string.Empty)
+                    // Recipients are added after body, subject, sender and date, whenever To or CC
+                    // gave text.
+                    if (sbToCCHash.ToString().Trim() != string.Empty)
                         sbHash.Append(sbToCCHash.ToString().Trim());
                 }
                 catch { }
@@ -231,7 +231,7 @@ namespace QuadeRio
 		}
 		private static string ComputeMd5Hex(string strSource)
 		{
-                using (MemoryStream bau = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(strSource)))
+                using (MemoryStream bau = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(strSource)))
                 using (MD5 md5 = MD5.Create())
                 {
                     // BitConverter gives text like "9E-10-..."; removing the dashes and

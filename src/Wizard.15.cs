@@ -5,11 +5,12 @@
  * rebuild Client and mailboxInfo, so each call works on a new connection. ResolveFolderInfo can
  * then switch mailboxInfo to another user's mailbox and maps the source path onto a well-known
  * parent folder URI taken from mailboxInfo. The resolved folder goes back through the ref
- * folderInfo parameter, and every failure is swallowed, so callers learn the outcome only from
- * folderInfo.
+ * folderInfo parameter. ConnectClient rethrows its failures; ResolveFolderInfo swallows them, so
+ * its callers learn the outcome only from folderInfo.
  */
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Microsoft.Identity.Client;
 using Aspose.Email.Clients;
@@ -22,7 +23,7 @@ namespace QuadeRio
     {
         /// <summary>
         /// Rebuilds the shared Client and mailboxInfo fields for the address in emailTextBox and
-        /// returns nothing. Any exception along the way is swallowed, so after a failure the fields
+        /// returns nothing. Any exception along the way is rethrown to the caller; the fields then
         /// keep whatever values were last assigned.
         /// </summary>
         private void ConnectClient()
@@ -56,7 +57,7 @@ namespace QuadeRio
                 mailboxInfo = Client.GetMailboxInfo(emailTextBox.Text);
 
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
@@ -103,24 +104,25 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    // If impersonation throws, the error is ignored and the
-                                    // mailbox lookup below is still attempted.
+                                    // If impersonation throws, the error is rethrown and no
+                                    // folder is resolved.
                                     Client.ImpersonateUser(ItemChoice.SmtpAddress, mailboxAddress);
                                 }
                                 catch (Exception)
                                 {
+                                    throw;
                                 }
 
                                 ExchangeMailboxInfo impersonatedMailbox = Client.GetMailboxInfo(mailboxAddress);
                                 // Replacing mailboxInfo makes every URI used below point into
-                                // mailboxAddress's mailbox. If the lookup throws, mailboxInfo
-                                // stays the signed-in user's.
+                                // mailboxAddress's mailbox. If the lookup throws, the error is
+                                // rethrown and no folder is resolved.
                                 mailboxInfo = impersonatedMailbox;
                                 
                             }
                             catch
                             {
-
+                                throw;
                             }
                         }
                     }
@@ -213,14 +215,15 @@ namespace QuadeRio
                                 relativePath.IndexOf(inboxName + @"/", StringComparison.OrdinalIgnoreCase) != -1)
                             {
                                 // The "Inbox/" prefix is removed first, then any remaining bare
-                                // inbox name. For example, with autoSave off and no earlier branch
-                                // matching, "Inbox/Projects/Alpha" becomes "Projects/Alpha", then
+                                // inbox name, both in any letter case. For example, with autoSave
+                                // off and no earlier branch matching, "Inbox/Projects/Alpha"
+                                // becomes "Projects/Alpha", then
                                 // folderName "Projects\Alpha", which is looked up and if needed
                                 // created under InboxUri.
                                 if (relativePath.IndexOf(inboxName + @"/", StringComparison.OrdinalIgnoreCase) != -1)
-                                { relativePath = relativePath.Replace(inboxName + @"/", ""); }
+                                { relativePath = Regex.Replace(relativePath, Regex.Escape(inboxName + @"/"), "", RegexOptions.IgnoreCase); }
 
-                                relativePath = relativePath.Replace(inboxName, "");
+                                relativePath = Regex.Replace(relativePath, Regex.Escape(inboxName), "", RegexOptions.IgnoreCase);
                                 folderName = relativePath.Replace(@"/", @"\");
                                 bool inboxExists = Client.FolderExists(mailboxInfo.InboxUri, folderName, out folderInfo);
 
@@ -265,11 +268,12 @@ namespace QuadeRio
                                 relativePath.IndexOf(sentItemsName + @"/", StringComparison.OrdinalIgnoreCase) != -1)
                             {
                                 // Matches either sentItemsName or the fixed text "Sent Mail". The
-                                // sentItemsName/ prefix is removed when present, then "Sent Mail"
-                                // is removed, and the rest is resolved under SentItemsUri.
+                                // sentItemsName/ prefix is removed when present, then "Sent Mail/"
+                                // and "Sent Mail", and the rest is resolved under SentItemsUri.
                                 if (relativePath.IndexOf(sentItemsName + @"/", StringComparison.OrdinalIgnoreCase) != -1)
                                 { relativePath = relativePath.Replace(sentItemsName + @"/", ""); }
 
+                                relativePath = relativePath.Replace("Sent Mail/", "");
                                 relativePath = relativePath.Replace("Sent Mail", "");
                                 folderName = relativePath.Replace(@"/", @"\");
                                 bool sentItemsExists = Client.FolderExists(mailboxInfo.SentItemsUri, folderName, out folderInfo);
@@ -378,10 +382,10 @@ namespace QuadeRio
                         string parentUri = string.Empty;
 
                         // A hidden box or a checked box uses the mailbox root. Only a visible,
-                        // unchecked box passes the literal "Inbox" as the parent argument.
+                        // unchecked box uses the inbox as the parent.
                         if (publicFolderCheckBox.Visible == false) { parentUri = mailboxInfo.RootUri; }
                         else if (publicFolderCheckBox.Checked) { parentUri = mailboxInfo.RootUri; }
-                        else { parentUri = "Inbox"; }
+                        else { parentUri = mailboxInfo.InboxUri; }
 
                         bool folderExists = Client.FolderExists(parentUri, folderPath, out folderInfo);
                     }

@@ -56,9 +56,9 @@ namespace QuadeRio
 
 		/// <summary>
 		/// FileInfo.Length is read from disk on every call, so the limit is compared against what
-		/// has actually been written so far. strTreePath is not read here. Any exception, including
-		/// one from creating the new file, is swallowed, and the ref arguments keep whatever values
-		/// had been assigned before the failure.
+		/// has actually been written so far. strTreePath is not read here. An exception from the
+		/// size check or from creating the new file reaches the caller, which logs the message as
+		/// failed; one from finding the folders in the new file leaves the writing at its root.
 		/// </summary>
 		public void CheckPstSize(ref FolderInfo folderInfo_Write, string strTreePath, string strCurrentFolder, ref FolderInfo folderInfo_WriteBkp)
 		{
@@ -185,7 +185,7 @@ namespace QuadeRio
 				}
 			}
 			catch
-			{ }
+			{ throw; }
 		}
 
 		/// <summary>

@@ -251,7 +251,8 @@ namespace QuadeRio
         /// matching node is reused, and renamed if its label differs; otherwise a node is added
         /// through Add1. The rest of the path is handled by a recursive call under that node, with
         /// iteration counting the depth. Only the node for the last segment gets strPath as its
-        /// Tag. Exceptions are swallowed, so a path may be left partly added.
+        /// Tag. Exceptions are swallowed, so a path may be left partly added. A reused node is
+        /// published in lastAddedNode too, as Add1 does for a new one.
         /// </summary>
         private void AddFolderPathToTree(string FullFolderName, ref TreeNode treeNodes, ref int iteration, string strPath, string Delimeter)
         {
@@ -392,7 +393,7 @@ namespace QuadeRio
                                 NodeA1.Tag = strPath;
                         }
                         else
-                            NodeA1 = treeNodes.Nodes[inodecnt];
+                            lastAddedNode = NodeA1 = treeNodes.Nodes[inodecnt];
                     }
                     // Drops the segment and one delimiter character, e.g. "Inbox/Work[12]" becomes
                     // "Work[12]" and is handled one level down with iteration 1.
@@ -443,7 +444,7 @@ namespace QuadeRio
                             AddFolderPathToTree(folderName, ref accountParent, ref iteration, subfolder.Uri, "");
                             ExchangeFolderInfoCollection childfolderinfocolleciton = exchnageClient.ListSubFolders(subfolder);
                             // lastAddedNode, set by the AddFolderPathToTree call above, becomes
-                            // the parent, so subfolders nest under the node created last.
+                            // the parent, so subfolders nest under the node created or reused last.
                             LoadFolderTree("", lastAddedNode, ewsClient, exchnageClient, childfolderinfocolleciton);
                         }
                         catch (Exception)
@@ -590,6 +591,8 @@ namespace QuadeRio
                             {
                             }
                         }
+                        else
+                            ewsClient.Disconnect();
                 }
                 catch
                 {
@@ -680,6 +683,8 @@ namespace QuadeRio
                             {
                             }
                         }
+                        else
+                            ewsClient.Disconnect();
                 }
                 catch
                 {

@@ -676,17 +676,17 @@ namespace QuadeRio
                             {
                                 if (cancelRequested)
                                     break;
-                                // The name is rebuilt with backslashes, for example
-                                // "INBOX/Work/Old" with separator "/" becomes "INBOX\Work\Old".
+                                // The name is rebuilt with the server's separator, so
+                                // "INBOX/Work/Old" with separator "/" stays "INBOX/Work/Old".
                                 // This rebuilt name is what SelectMailbox receives.
                                 string[] sa = mailboxes.GetName(i).Split(splitter);
                                 string strMailbox = sa[0];
                                 for (int n = 1; n < sa.Length; n++)
-                                    strMailbox += "\\" + sa[n];
+                                    strMailbox += imapClient.SeparatorChar + sa[n];
 
                                 // A mailbox that cannot be selected is skipped and gets no node.
                                 // Once selected, NumMessages gives its count, so the label reads,
-                                // for example, "INBOX\Work (12)".
+                                // for example, "INBOX/Work (12)".
                                 if (imapClient.SelectMailbox(strMailbox))
                                 {
                                     int nLength = imapClient.NumMessages;

@@ -272,6 +272,10 @@ namespace QuadeRio
 					}
 					var flag3 = imap.Disconnect();
 				}
+				else
+				{
+					flag = true;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -287,6 +291,7 @@ namespace QuadeRio
 						FolderCreated = true;
 					}
 				}
+				try { imap?.Disconnect(); } catch { }
 			}
 			if (flag)
 			{
@@ -348,14 +353,19 @@ namespace QuadeRio
 						}
 						var flag6 = imap.Disconnect();
 					}
+					else
+					{
+						flag = true;
+					}
 				}
 				catch
 				{
 					flag = true;
+					try { imap?.Disconnect(); } catch { }
 				}
 			}
-			// Provider 31 gets a third attempt on another host. text is not reset, so it still
-			// holds the name left by the second attempt, possibly prefixed.
+			// Provider 31 gets a third attempt on another host. The path is read again, as in the
+			// second attempt, so a prefix added there is dropped.
 			if (flag && ProviderType == 31)
 			{
 				if (ProviderType == 31)
@@ -367,6 +377,7 @@ namespace QuadeRio
 				try
 				{
 					UpdateStatus(0);
+					text = pathTextBox.Text;
 					var loginName = userName; // email
 					imap = new MailBee.ImapMail.Imap();
 					if (imap.Connect(serverHost, serverPort))
@@ -404,10 +415,15 @@ namespace QuadeRio
 						}
 						var flag6 = imap.Disconnect();
 					}
+					else
+					{
+						flag = true;
+					}
 				}
 				catch
 				{
 					flag = true;
+					try { imap?.Disconnect(); } catch { }
 				}
 			}
 			if (flag)

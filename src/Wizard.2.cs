@@ -147,8 +147,8 @@ namespace QuadeRio
                                 }
 
                                 // This fallback runs when the picker was not shown, was dismissed,
-                                // or returned nothing, so every contact becomes a candidate label.
-                                if (this.messageSubjects.Count == 0)
+                                // or returned nothing, so every contact (if any) becomes a candidate label.
+                                if (this.messageSubjects.Count == 0 && this.archivedContacts != null)
                                 {
                                     for (int p = 0; p < this.archivedContacts.Length; p++)
                                     {

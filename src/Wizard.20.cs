@@ -254,7 +254,7 @@ namespace QuadeRio
                         // replacements made for provider 21. The retry logs in with userName as it
                         // stands, without the appended suffix.
                         folderName = pathTextBox.Text;
-                        client.Dispose();
+                        client?.Dispose();
                         client = new Aspose.Email.Clients.Imap.ImapClient(serverHost, serverPort, userName, password);
                         client.Timeout = 15000;
                         Aspose.Email.Clients.Imap.ImapFolderInfo folderInfo = client.GetFolderInfo("INBOX");
@@ -286,7 +286,7 @@ namespace QuadeRio
                             try
                             {
 
-                                client.Dispose();
+                                client?.Dispose();
                                 client = new Aspose.Email.Clients.Imap.ImapClient(serverHost, serverPort, userName, password);
                                 client.Timeout = 15000;
                                 Aspose.Email.Clients.Imap.ImapFolderInfo folderInfo = client.GetFolderInfo("INBOX");

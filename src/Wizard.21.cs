@@ -428,7 +428,7 @@ namespace QuadeRio
                     Client.UseSlashAsFolderSeparator = true;
 
                     // If this call or client creation throws, the catch below handles it and
-                    // reports bad login details only when Client is still null.
+                    // reports bad login details.
                     mailboxInfo = Client.GetMailboxInfo();
 
                     if (Client == null)
@@ -468,20 +468,17 @@ namespace QuadeRio
                 }
                 catch (Exception)
                 {
-                    // When the client exists but a later call failed, no message is shown and
-                    // execution continues to StartMailboxThread.
-                    if (Client == null)
-                    {
-                        string messageString = @"Please provide valid login details.";
-                        DialogResult ret = MessageBox.Show(messageString, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    // Even when a client exists, a failed later call means the sign-in did not
+                    // complete, so the message is shown and nothing starts.
+                    string messageString = @"Please provide valid login details.";
+                    DialogResult ret = MessageBox.Show(messageString, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 
-                        ResetFormState();
-                        return;
-                    }
+                    ResetFormState();
+                    return;
                 }
 
-                // Reached after a successful non-admin connection, or after an admin listing or
-                // later step failed while a client was already set.
+                // Reached after a successful non-admin connection, or after an admin listing
+                // failed.
                 StartMailboxThread();
             }
             catch (Exception)

@@ -55,7 +55,7 @@ namespace QuadeRio
                 if (mailMessage.From.ToString().Length > 0)
                 {
                     sender = mailMessage.From.ToString();
-                    foreach (char invalid in new[] { ':', '*', '?', '>', '<', '|', '"', '\\', '/', '\t', '\n' })
+                    foreach (char invalid in new[] { ':', '*', '?', '>', '<', '|', '"', '\\', '/', '\t', '\n', '\r' })
                     {
                         sender = sender.Replace(invalid, '_');
                     }

@@ -104,7 +104,7 @@ namespace QuadeRio
 			{
 				_ = Process.Start(new ProcessStartInfo(StringTable.GetString(69740)));
 			}
-			else if (hasSearchCompleted && currentSection == StringTable.GetString(9976) || currentSection == StringTable.GetString(10253))
+			else if (hasSearchCompleted && (currentSection == StringTable.GetString(9976) || currentSection == StringTable.GetString(10253)))
 			{
 				_ = Process.Start(new ProcessStartInfo(StringTable.GetString(69853)));
 			}

@@ -66,8 +66,7 @@ namespace QuadeRio
                         string[] scopes = new string[1];
                         scopes[0] = App.Resources.StringTable.Get(40147);
                         // This opens the interactive sign-in window. If it is cancelled or fails,
-                        // the exception goes to the inner catch, and the outcome depends on
-                        // whether Client is already set.
+                        // the exception goes to the inner catch, which shows the message.
                         Microsoft.Identity.Client.AuthenticationResult authResult = await application.AcquireTokenInteractive(scopes).ExecuteAsync();
                         string accessToken = authResult.AccessToken;
                         credential2 = new Aspose.Email.Clients.OAuthNetworkCredential(accessToken);
@@ -142,14 +141,11 @@ namespace QuadeRio
                 }
                 catch
                 {
-                    // When Client is non-null, the exception is swallowed and StartBackgroundWork
-                    // still runs.
-                    if (Client == null)
-                    {
-                        System.Windows.Forms.MessageBox.Show(App.Resources.StringTable.Get(75418), dialogTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
-                        ResetFormState();
-                        return;
-                    }
+                    // Even when Client is non-null, the sign-in did not complete, so the message
+                    // is shown and StartBackgroundWork does not run.
+                    System.Windows.Forms.MessageBox.Show(App.Resources.StringTable.Get(75418), dialogTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+                    ResetFormState();
+                    return;
                 }
                 StartBackgroundWork();
             }

@@ -850,7 +850,7 @@ namespace QuadeRio
                                 if (success)
                                     {
                                     // Adds everything under the folder, recursively. The folder is
-                                    // deleted only when this append succeeded, and a failed delete
+                                    // deleted only when the archive was written, and a failed delete
                                     // is ignored.
                                     success = zip.AppendFiles(outputPath + "\\*", true);
                                     if (success)
@@ -860,7 +860,8 @@ namespace QuadeRio
 
                                         try
                                             {
-                                            System.IO.Directory.Delete(outputPath, true);
+                                            if (success)
+                                                System.IO.Directory.Delete(outputPath, true);
                                             }
                                         catch
                                             {
@@ -917,8 +918,9 @@ namespace QuadeRio
                                     UpdateProgressMessage(-2);
                                     try
                                         {
-                                        // Runs only after the files were appended.
-                                        System.IO.Directory.Delete(outputPath, true);
+                                        // Runs only after the archive was written.
+                                        if (success1)
+                                            System.IO.Directory.Delete(outputPath, true);
                                         }
                                     catch
                                         {
@@ -947,6 +949,8 @@ namespace QuadeRio
                     }
                 catch
                     {
+                    // A failed listing or zipping goes to the outer catch, which reports it.
+                    throw;
                     }
 
                 // The result message starts with one of two string-table texts, then a joining
@@ -977,11 +981,10 @@ namespace QuadeRio
                 else
                     {
                     rslt_msg += StringTable.GetString(29027) + resultPath;
-                    // The cut position is the last backslash in stagingFolder, applied to the path
-                    // box text. Remove keeps everything up to and including that position, and
-                    // throws when the position lies outside the text; the outer catch then reports
-                    // the error. With no backslash, resultFolder stays empty.
-                    int position4 = stagingFolder.LastIndexOf('\\');
+                    // The cut position is the last backslash in the path box text, so Remove
+                    // keeps the folder that holds the archive. With no backslash, resultFolder
+                    // stays empty.
+                    int position4 = pathTextBox.Text.LastIndexOf('\\');
                     if (position4 != -1)
                         {
                         resultFolder = pathTextBox.Text.Substring(0);
@@ -1017,8 +1020,8 @@ namespace QuadeRio
                 }
             catch (Exception ex)
                 {
-                // Errors not caught inside, such as from ReadFolderStructure or from building
-                // resultFolder, are shown as they are, and the form is still reset.
+                // Errors not caught inside, such as from ReadFolderStructure or from the zipping
+                // block, are shown as they are, and the form is still reset.
                 MessageBox.Show(ex.Message);
                 ResetFormState();
                 }

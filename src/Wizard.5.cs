@@ -21,9 +21,8 @@ namespace QuadeRio
     {
         /// <summary>
         /// Reads pathTextBox.Text and the flags accountsChosenFromDialog, useAlternateText,
-        /// showSecondMessage and hasSearchCompleted. Failures inside the archiving block are
-        /// swallowed so the final messages still appear. Anything thrown outside that block reaches
-        /// the outer catch, which shows the exception text and resets the form.
+        /// showSecondMessage and hasSearchCompleted. Anything thrown, inside the archiving block or
+        /// outside it, reaches the outer catch, which shows the exception text and resets the form.
         /// </summary>
         private void BuildArchives()
         {
@@ -97,12 +96,12 @@ namespace QuadeRio
                                         {
                                             // Drops everything from the last dot, so Acct.pst
                                             // becomes Acct and the archive path becomes
-                                            // C:\Out\Acct_Backup.zip.
+                                            // C:\Out\Acct_Backup.tar.gz.
                                             int io1 = dirPart.LastIndexOf('.');
                                             if (io1 != -1)
                                                 dirPart = dirPart.Remove(io1, dirPart.Length - io1);
 
-                                            string tarNameRelativeAddr = zippedFolder + @"\" + dirPart + "_Backup.zip";
+                                            string tarNameRelativeAddr = zippedFolder + @"\" + dirPart + "_Backup.tar.gz";
                                             tarName = tarNameRelativeAddr;
 
                                             // The source folder is deleted only when this write
@@ -180,7 +179,7 @@ namespace QuadeRio
                             if (io1 != -1)
                                 dirPart1 = dirPart1.Remove(io1, dirPart1.Length - io1);
 
-                            string tarNameRelativeAddr = zippedFolder + @"\" + dirPart1 + "_Backup.zip";
+                            string tarNameRelativeAddr = zippedFolder + @"\" + dirPart1 + "_Backup.tar.gz";
                             // Set before writing, so the log and the final message name this path
                             // even if WriteTarGz fails.
                             tarName = tarNameRelativeAddr;                            
@@ -229,7 +228,8 @@ namespace QuadeRio
                 }
                 catch (System.Exception exa)
                 {
-
+                    // A failed listing or archive goes to the outer catch, which reports it.
+                    throw;
                 }
 
 
@@ -276,9 +276,10 @@ namespace QuadeRio
 
                 msgFinalizeBk += StringTable.GetString(29027) + tarName; // only 1 final archive
 
-                // When logPath has no backslash, exportedDirToZip stays empty and no folder is
-                // opened at the end.
-                int logDirEnd = logPath.LastIndexOf('\\');
+                // Cut at the export root's own last backslash, which leaves the folder holding the
+                // archive. With no backslash, exportedDirToZip stays empty and no folder is opened
+                // at the end.
+                int logDirEnd = pathTextBox.Text.LastIndexOf('\\');
                 if (logDirEnd != -1)
                 {
                     exportedDirToZip = pathTextBox.Text.Substring(0);
@@ -320,8 +321,8 @@ namespace QuadeRio
             }
             catch (System.Exception ex)
             {
-                // Only failures outside the inner archiving block reach here; the form is reset so
-                // the wizard can be used again.
+                // Failures from the archiving block also reach here; the form is reset so the
+                // wizard can be used again.
                 MessageBox.Show(ex.Message);
                 ResetFormState();
             }
@@ -330,10 +331,11 @@ namespace QuadeRio
         /// <summary>
         /// Entry names are cut relative to sourceDirectory by its length plus one, so the path must
         /// not end in a backslash. File.Create replaces any existing output before the first entry
-        /// is written. Every exception is swallowed, so a caller gets no signal of failure.
+        /// is written. Any failure removes the unfinished archive and is thrown on to the caller.
         /// </summary>
         private void WriteZipArchive(string sourceDirectory, string outputArchiveFullPath)
         {
+            FileStream zipAddr = null;
             try
             {
                 // Stream offset at which each entry's first-pass record begins, in entry order.
@@ -346,7 +348,7 @@ namespace QuadeRio
                 // so their records come in the same order.
                 string[] files = System.IO.Directory.GetFileSystemEntries(@sourceDirectory, @"*.*", System.IO.SearchOption.AllDirectories);
 
-                FileStream zipAddr = System.IO.File.Create(outputArchiveFullPath);
+                zipAddr = System.IO.File.Create(outputArchiveFullPath);
 
                 byte[] bytes = new byte[] { 0x50, 0x4b, 0x03, 0x04, 0x2D, 0x00, 0x00, 0x08, 0x00, 0x00 };
                 int files_count = 0;
@@ -366,10 +368,9 @@ namespace QuadeRio
                         filename = filename.Remove(0, sourceDirectory.Length + 1);
                         filename = filename.Replace(@"\", "/");
 
-                        // This is an equality test, so only entries whose attributes are exactly
-                        // Directory get a trailing slash and no contents; any other combination is
-                        // handled as a file.
-                        if (finfo.Attributes == FileAttributes.Directory)
+                        // Every entry with the Directory attribute, whatever else it carries, gets a
+                        // trailing slash and no contents; everything else is handled as a file.
+                        if (finfo.Attributes.HasFlag(FileAttributes.Directory))
                             filename += "/";
 
                         files_count += 1;
@@ -390,12 +391,11 @@ namespace QuadeRio
                         }
                         catch (System.Exception ex) { MessageBox.Show(ex.Message); }
 
-                        // Stays 0 for folders or when reading fails, so such entries record a zero
-                        // length.
+                        // Stays 0 for folders, so such entries record a zero length.
                         int len = 0;
                         try
                         {
-                            if (finfo.Attributes != FileAttributes.Directory)
+                            if (!finfo.Attributes.HasFlag(FileAttributes.Directory))
                             {
                                 string path = file;
                                 byte[] byts = File.ReadAllBytes(path);
@@ -424,7 +424,8 @@ namespace QuadeRio
                                 zipAddr.Write(bytes2, 0, 4);
                             }
                         }
-                        catch (System.Exception ex) { }
+                        // A file that cannot be read fails the entry rather than leaving out its CRC.
+                        catch (System.Exception ex) { throw; }
 
 
                         // Eight 0xff bytes come before the name; the real length is written after
@@ -478,7 +479,7 @@ namespace QuadeRio
 
                         // The contents are read again and copied unchanged, without compression,
                         // directly after the record.
-                        if (finfo.Attributes != FileAttributes.Directory)
+                        if (!finfo.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             string path = file;
                             byte[] byts = File.ReadAllBytes(path);
@@ -487,7 +488,9 @@ namespace QuadeRio
 
 
                     }
-                    catch { }
+                    // An entry that fails partway fails the whole archive, so no partial record
+                    // is left for the directory to point at.
+                    catch { throw; }
                 }
 
                 // Position after the last entry's contents, where the second pass starts; it is
@@ -512,7 +515,7 @@ namespace QuadeRio
                         filename = filename.Remove(0, sourceDirectory.Length + 1);
                         filename = filename.Replace(@"\", "/");
 
-                        if (finfo.Attributes == FileAttributes.Directory)
+                        if (finfo.Attributes.HasFlag(FileAttributes.Directory))
                             filename += "/";
 
                         files_count += 1;
@@ -531,7 +534,7 @@ namespace QuadeRio
                         int len = 0;
                         try
                         {
-                            if (finfo.Attributes != FileAttributes.Directory)
+                            if (!finfo.Attributes.HasFlag(FileAttributes.Directory))
                             {
                                 string path = file2;
                                 byte[] byts = File.ReadAllBytes(path);
@@ -556,7 +559,7 @@ namespace QuadeRio
                                 zipAddr.Write(bytes2, 0, 4);
                             }
                         }
-                        catch (System.Exception ex) { }
+                        catch (System.Exception ex) { throw; }
 
 
                         byte[] uknown1 = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
@@ -631,7 +634,7 @@ namespace QuadeRio
                         files_count_2 += 1;
 
                     }
-                    catch { }
+                    catch { throw; }
                 }
 
                 // Position where the closing records start; subtracting form_begining gives the
@@ -757,6 +760,13 @@ namespace QuadeRio
             }
             catch (System.Exception exx)
             {
+                // The unfinished archive is released and removed before the caller hears of it.
+                if (zipAddr != null)
+                {
+                    zipAddr.Close();
+                    File.Delete(outputArchiveFullPath);
+                }
+                throw;
             }
         }
     }

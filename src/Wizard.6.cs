@@ -96,7 +96,7 @@ namespace QuadeRio
                                             extension = fileName.Substring(dotIndex + 1);
                                     }
 
-                                    entry = entry + ResourceStrings.StringTable.GetString(29941) + ResourceStrings.StringTable.GetString(30002) + extension
+                                    entry = entry + ResourceStrings.StringTable.GetString(29941) + ResourceStrings.StringTable.GetString(30002) + System.Net.WebUtility.HtmlEncode(extension)
                                         + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
 
                                     string sizeFormat = "0#,0";
@@ -114,7 +114,7 @@ namespace QuadeRio
                                     entry = entry + ResourceStrings.StringTable.GetString(30116) + ResourceStrings.StringTable.GetString(30002) + mapiAttachment.MimeTag.ToString()
                                         + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
 
-                                    entry = entry + ResourceStrings.StringTable.GetString(30167) + ResourceStrings.StringTable.GetString(30002) + fileName
+                                    entry = entry + ResourceStrings.StringTable.GetString(30167) + ResourceStrings.StringTable.GetString(30002) + System.Net.WebUtility.HtmlEncode(fileName)
                                         + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
 
                                     string relativePath = string.Empty;
@@ -123,7 +123,7 @@ namespace QuadeRio
 
                                     relativePath = relativePath.Replace("\\", "/");
 
-                                    entry = entry + ResourceStrings.StringTable.GetString(30204) + ResourceStrings.StringTable.GetString(30002) + relativePath
+                                    entry = entry + ResourceStrings.StringTable.GetString(30204) + ResourceStrings.StringTable.GetString(30002) + System.Net.WebUtility.HtmlEncode(relativePath)
                                         + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(30239);
 
                                     attachmentHtml = attachmentHtml + entry;
@@ -157,7 +157,7 @@ namespace QuadeRio
                                 if (dotIndex != -1)
                                     extension = mailAttachment.Name.Substring(dotIndex + 1);
 
-                                entry = entry + ResourceStrings.StringTable.GetString(29941) + ResourceStrings.StringTable.GetString(30002) + extension
+                                entry = entry + ResourceStrings.StringTable.GetString(29941) + ResourceStrings.StringTable.GetString(30002) + System.Net.WebUtility.HtmlEncode(extension)
                                     + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
 
                                 string sizeFormat = "0#,0";
@@ -169,7 +169,7 @@ namespace QuadeRio
                                 entry = entry + ResourceStrings.StringTable.GetString(30116) + ResourceStrings.StringTable.GetString(30002) + mailAttachment.ContentType.MediaType.ToString()
                                     + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
 
-                                entry = entry + ResourceStrings.StringTable.GetString(30167) + ResourceStrings.StringTable.GetString(30002) + mailAttachment.Name
+                                entry = entry + ResourceStrings.StringTable.GetString(30167) + ResourceStrings.StringTable.GetString(30002) + System.Net.WebUtility.HtmlEncode(mailAttachment.Name)
                                     + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
 
                                 string relativePath = string.Empty;
@@ -178,7 +178,7 @@ namespace QuadeRio
 
                                 relativePath = relativePath.Replace("\\", "/");
 
-                                entry = entry + ResourceStrings.StringTable.GetString(30204) + ResourceStrings.StringTable.GetString(30002) + relativePath
+                                entry = entry + ResourceStrings.StringTable.GetString(30204) + ResourceStrings.StringTable.GetString(30002) + System.Net.WebUtility.HtmlEncode(relativePath)
                                     + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(30239);
 
                                 attachmentHtml = attachmentHtml + entry;
@@ -212,9 +212,9 @@ namespace QuadeRio
 
                     if (mapiMessage.BodyType == Aspose.Email.Mapi.BodyContentType.Html)
                     {
-                        bodyStart = "<body";
+                        bodyStart = "<div class=\"message-body decorated-link-container\">";
 
-                        bodyEnd = "</body>";
+                        bodyEnd = " </div>             </div>                             </div>                 </div></div>                                </div>                            </td>";
                     }
                     else
                     {
@@ -240,8 +240,11 @@ namespace QuadeRio
                     { bodyText = mapiMessage.BodyHtml; }
                     else { bodyText = mapiMessage.Body; }
 
-                    bodyText = bodyText.Replace("<", " &lt;");
-                    bodyText = bodyText.Replace(">", " &gt;");
+                    if (mapiMessage.BodyType != Aspose.Email.Mapi.BodyContentType.Html)
+                    {
+                        bodyText = bodyText.Replace("<", " &lt;");
+                        bodyText = bodyText.Replace(">", " &gt;");
+                    }
 
                     bodyHtml = bodyStart + "<p>" + bodyText + bodyEnd;
 
@@ -263,8 +266,8 @@ namespace QuadeRio
 
                     for (int index = 0; index < mailMessage.CC.Count; index++)
                     {
-                        string userName = mailMessage.CC[index].User;
-                        string address = mailMessage.CC[index].Address;
+                        string userName = System.Net.WebUtility.HtmlEncode(mailMessage.CC[index].User);
+                        string address = System.Net.WebUtility.HtmlEncode(mailMessage.CC[index].Address);
                         ccHtml = ccHtml + ResourceStrings.StringTable.GetString(30646);
                         ccHtml = ccHtml + ResourceStrings.StringTable.GetString(30717) + ResourceStrings.StringTable.GetString(30002) + address
                             + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
@@ -306,8 +309,8 @@ namespace QuadeRio
 
                     for (int index = 0; index < mailMessage.From.Count; index++)
                     {
-                        string userName = mailMessage.From[index].User;
-                        string address = mailMessage.From[index].Address;
+                        string userName = System.Net.WebUtility.HtmlEncode(mailMessage.From[index].User);
+                        string address = System.Net.WebUtility.HtmlEncode(mailMessage.From[index].Address);
                         fromHtml = fromHtml + ResourceStrings.StringTable.GetString(30646);
                         fromHtml = fromHtml + ResourceStrings.StringTable.GetString(30717) + ResourceStrings.StringTable.GetString(30002) + address
                             + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
@@ -340,8 +343,8 @@ namespace QuadeRio
 
                     for (int index = 0; index < mailMessage.To.Count; index++)
                     {
-                        string userName = mailMessage.To[index].User;
-                        string address = mailMessage.To[index].Address;
+                        string userName = System.Net.WebUtility.HtmlEncode(mailMessage.To[index].User);
+                        string address = System.Net.WebUtility.HtmlEncode(mailMessage.To[index].Address);
                         toHtml = toHtml + ResourceStrings.StringTable.GetString(30646);
                         toHtml = toHtml + ResourceStrings.StringTable.GetString(30717) + ResourceStrings.StringTable.GetString(30002) + address
                             + ResourceStrings.StringTable.GetString(30002) + ResourceStrings.StringTable.GetString(7097);
@@ -363,7 +366,7 @@ namespace QuadeRio
                     /// Write back subject
                     string subjectStart = "<div id=\"thread-subject\" class=\"header-body--row header-body--thread-subject truncate\" data-test-thread-subject=\"\">";
 
-                    string subjectEnd = "<div id=\"thread-subject\"";
+                    string subjectEnd = "</div>";
 
                     int subjectStartIndex = html.IndexOf(subjectStart, 0);
                     int subjectEndIndex = html.IndexOf(subjectEnd, subjectStartIndex);
@@ -373,7 +376,7 @@ namespace QuadeRio
 
 
                     string subjectHtml = string.Empty;
-                    subjectHtml = subjectStart + "<p>" + mapiMessage.Subject + subjectEnd;
+                    subjectHtml = subjectStart + "<p>" + System.Net.WebUtility.HtmlEncode(mapiMessage.Subject) + subjectEnd;
 
                     html = html.Insert(subjectStartIndex, subjectHtml);
                 }
@@ -385,7 +388,7 @@ namespace QuadeRio
                 {
                     string dateStart = "<div id=\"thread-date\" class=\"header-body--row-column header-body--sent-at\" title=\"\" aria-label=\"\">";
 
-                    string dateEnd = "<div id=\"thread-date\"";
+                    string dateEnd = "</div>";
 
                     int dateStartIndex = html.IndexOf(dateStart, 0);
                     int dateEndIndex = html.IndexOf(dateEnd, dateStartIndex);

@@ -89,7 +89,8 @@ namespace QuadeRio
         /// Backs up mailbox folders before clearing them. When accounts were chosen from the dialog
         /// or batch mode is on, every top-level subfolder of the chosen path is handled on its own;
         /// otherwise only the chosen folder is. Each step sits in its own try, so a failing folder
-        /// does not stop the others or the final summary.
+        /// does not stop the others or the final summary. A folder whose archive fails is not
+        /// cleared; in the single-folder case the failure is shown instead of the summary.
         /// </summary>
         private void ArchiveSubfolders()
         {
@@ -111,8 +112,7 @@ namespace QuadeRio
 
                         for (int i = 0; i < mFolders.Length; i++)
                         {
-                            // path is reassigned from the array at the top of every pass, so the
-                            // wildcard suffix added below never carries into the next folder.
+                            // path is reassigned from the array at the top of every pass.
                             path = mFolders[i];
                             // Progress is refreshed with -1 before each folder is archived and
                             // with -2 before its deletion step.
@@ -127,18 +127,18 @@ namespace QuadeRio
                                 String nowString = now.ToString(@"yyyyMMdd_HHmmss");
                                 String foldername = @"#BKP_" + nowString + @"#";
                                 String target = path + @"\" + foldername;
-                                // A failing archive is swallowed, and the deletion step below
-                                // still runs for this folder.
+                                // A failing archive skips the deletion step below for this
+                                // folder and goes on to the next one.
                                 WriteZipArchive(path, target);
                             }
-                            catch { }
+                            catch { continue; }
 
-                            // delete all folders in the target directory
+                            // delete all folders in the target directory whose names start with #
                             try
                             {
-                                path = path + @"\" + @"#*";
                                 UpdateProgressMessage(-2);
-                                Directory.Delete(path, true);
+                                foreach (string folder in Directory.GetDirectories(path, @"#*", SearchOption.TopDirectoryOnly))
+                                    Directory.Delete(folder, true);
                             }
                             catch { }
                         }
@@ -154,14 +154,16 @@ namespace QuadeRio
                             String target = pathTextBox.Text.ToString() + @"\" + foldername;
                             WriteZipArchive(pathTextBox.Text.ToString(), target);
                         }
-                        catch { }
+                        // A failing archive goes to the outer catch, which reports it, so nothing
+                        // is deleted.
+                        catch { throw; }
 
-                        // delete all folders in the target directory
+                        // delete all folders in the target directory whose names start with #
                         try
                         {
-                            path = pathTextBox.Text.ToString() + @"\" + @"#*";
                             UpdateProgressMessage(-2);
-                            Directory.Delete(path, true);
+                            foreach (string folder in Directory.GetDirectories(pathTextBox.Text.ToString(), @"#*", SearchOption.TopDirectoryOnly))
+                                Directory.Delete(folder, true);
                         }
                         catch { }
 
@@ -365,8 +367,8 @@ namespace QuadeRio
         /// Rebuilds the IMAP connection for the selected library and prepares the target folder.
         /// The old client is closed first, then a new one is created and passed back through the
         /// matching ref parameter, so callers go on with the fresh object. Returns false on a
-        /// refused login or a thrown error; batch and preview runs return true right after
-        /// connecting, with no folder change.
+        /// failed connect, a refused login or a thrown error; batch and preview runs return true
+        /// right after connecting, with no folder change.
         /// </summary>
         bool ConnectAndManageFolder(ref Chilkat.Imap imap, ref Aspose.Email.Clients.Imap.ImapClient googleClient, ref MailBee.ImapMail.Imap mimap)
         {
@@ -426,7 +428,7 @@ namespace QuadeRio
                     success = true;
                     if (!connected)
                     {
-                        return true;
+                        return false;
                     }
 
                     // Only a successful login reaches the folder work; a refused login returns
@@ -569,8 +571,8 @@ namespace QuadeRio
                         try
                         {
                             // Folder work runs only when connect and login both succeed and batch
-                            // mode is off; a failed connect or login falls through to the final
-                            // return true.
+                            // mode is off; a failed connect returns false, a failed login falls
+                            // through to the final return true.
                             mimap = new MailBee.ImapMail.Imap();
 
                             if (mimap.Connect(serverHost, serverPort))
@@ -626,6 +628,7 @@ namespace QuadeRio
                                     }
                                 }
                             }
+                            else return false;
                         }
                         catch
                         {

@@ -60,8 +60,8 @@ namespace QuadeRio
 							return;
 						}
 						// Chilkat always connects with SSL on serverPort. If Connect or Login
-						// returns false, this block is skipped entirely, no scan runs, and
-						// execution still goes on to logging and the summary.
+						// returns false, no scan runs and the else below throws to the catch
+						// that shows the message and resets the form.
 						chilkatImap.Ssl = true;
 						chilkatImap.Port = this.serverPort;
 						if (chilkatImap.Connect(this.serverHost) && chilkatImap.Login(this.userName, this.password))
@@ -163,6 +163,10 @@ namespace QuadeRio
 							catch
 							{
 							}
+						}
+						else
+						{
+							throw new System.Exception(StringTable.GetString(47792));
 						}
 					}
 					else
@@ -563,9 +567,8 @@ namespace QuadeRio
 					string str11 = string.Empty;
 					if (this.deleteCheckBox.Checked)
 					{
-						// In delete mode only the prefix is logged, a different line from the one
-						// the IMAP path logs.
-						str11 = StringTable.GetString(28740);
+						// In delete mode the same fixed line as the IMAP path is logged.
+						str11 = StringTable.GetString(32479);
 					}
 					else
 					{
@@ -687,7 +690,7 @@ namespace QuadeRio
 					string str11 = string.Empty;
 					if (this.deleteCheckBox.Checked)
 					{
-						str11 = StringTable.GetString(28740);
+						str11 = StringTable.GetString(32479);
 					}
 					else
 					{

@@ -26,9 +26,9 @@ namespace QuadeRio
     public partial class Wizard : Form
     {
         /// <summary>
-        /// Nearly every step has its own empty catch, so a failure in the export, the dispose or
-        /// the logging does not stop the messages and file opening that follow. Only an exception
-        /// outside those blocks reaches the outer handler.
+        /// Nearly every step has its own empty catch, so a failure in the dispose or the logging
+        /// does not stop the messages and file opening that follow. A failure of the export itself,
+        /// and any exception outside those blocks, reaches the outer handler.
         /// </summary>
         private void ExportPstFile()
         {
@@ -77,7 +77,14 @@ namespace QuadeRio
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    // A failed export goes to the outer handler, which shows the error in place of
+                    // the success message.
+                    if (pstStorage != null)
+                        pstStorage.Dispose();
+                    throw;
+                }
                 // The storage is disposed before the path is reused for messages. The null check
                 // covers the modes that never created one.
                 try
@@ -187,7 +194,7 @@ namespace QuadeRio
                 // case.
                 if (Directory.Exists(folderToOpen))
                 {
-                    Process prc3 = Process.Start("notepad.exe", folderToOpen);
+                    Process prc3 = Process.Start("explorer.exe", folderToOpen);
                 }
 
             }

@@ -158,6 +158,7 @@ namespace QuadeRio
                             { }
 
                             DialogResult dialogResult = searchMails.ShowDialog();
+                            searchMails.Dispose();
 
                             if (searchMails.iButtonPressed == 2)
                             { }
@@ -195,6 +196,7 @@ namespace QuadeRio
                             { }
 
                             DialogResult dialogResult = searchMails.ShowDialog();
+                            searchMails.Dispose();
 
                             if (searchMails.iButtonPressed == 2)
                             { }

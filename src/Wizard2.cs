@@ -231,7 +231,7 @@ namespace QuadeRio
                     }
                 }
             }
-            else if (hasSearchCompleted && currentSection == StringTable.Get(9976) || currentSection == StringTable.Get(10253))
+            else if (hasSearchCompleted && (currentSection == StringTable.Get(9976) || currentSection == StringTable.Get(10253)))
             {
                 // Index 0 here becomes stage 9, with the host text, accountAddress and domainName
                 // of the stage-9 branch. Indices 1 and 2 map to stages 5 and 41 as in the previous
@@ -628,6 +628,8 @@ namespace QuadeRio
                     accountAddress = StringTable.Get(59574);
                     hostTextBox.Text = StringTable.Get(59593);
                     authGroupBox.Visible = true;
+                    passwordPromptLabel.Visible = true;
+                    userNameTextBox.Visible = true;
                 }
                 else if (authStage == 35) accountAddress = StringTable.Get(59640);
                 else if (authStage == 36) accountAddress = StringTable.Get(59659);

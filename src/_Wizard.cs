@@ -360,6 +360,7 @@ namespace QuadeRio
 								string str_statusText = lastStatusText;
 								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + str_statusText;
 								FileStream tempFileStream = File.Create(pstFilePath);
+								tempFileStream.Close();
 								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + str_statusText + StringTable.GetString(41672);
 								DirectoryInfo di = Directory.CreateDirectory(pstFilePath);
 								pathTextBox.Text = pstFilePath;

@@ -13,7 +13,12 @@ namespace QuadeRio.Tests
         // Runs the job with the field and delete boxes set as given; returns the closing message.
         static string FindDuplicates(bool delete, params string[] fields)
         {
-            using (WizardDriver wizard = WizardDriver.SignIn(2, "Duplicates"))
+            return FindDuplicatesIn("Duplicates", delete, fields);
+        }
+
+        static string FindDuplicatesIn(string folder, bool delete, params string[] fields)
+        {
+            using (WizardDriver wizard = WizardDriver.SignIn(2, folder))
             {
                 wizard.PickJob(24);
                 wizard.Do(() =>
@@ -63,9 +68,18 @@ namespace QuadeRio.Tests
         [Fact]
         public void TheFieldsTickedDecideWhatIsARepeat()
         {
-            // Recipients count only next to another field: alone they leave every fingerprint
-            // empty, so the two other messages repeat the first.
-            Assert.Equal("49542" + "11041" + "2", FindDuplicates(false, "IncludeToCheck"));
+            // Recipients alone count too: in INBOX only the third message has another To list.
+            Assert.Equal("49542" + "11041" + "1", FindDuplicatesIn("INBOX", false, "IncludeToCheck"));
+            // Attachment contents and bodies count in full: these two differ only in the content
+            // of a same-named attachment and in a non-ASCII character of the body.
+            string message = "From: Ivan Green <ivan@example.test>\nTo: alice@quaderio.test\nSubject: Price list\nMIME-Version: 1.0\n"
+                + "Content-Type: multipart/mixed; boundary=b\n\n--b\nContent-Type: text/plain; charset=utf-8\n\nPrice: 5 {0}\n"
+                + "--b\nContent-Type: text/plain; name=list.txt\nContent-Disposition: attachment; filename=list.txt\n\n{1}\n--b--\n";
+            using (MailServer.AddFolder("Prices", string.Format(message, "€", "one"), string.Format(message, "£", "two")))
+            {
+                Assert.Equal("49542" + "11041" + "0", FindDuplicatesIn("Prices", false, "IncludeAttachmentsCheck"));
+                Assert.Equal("49542" + "11041" + "0", FindDuplicatesIn("Prices", false, "IncludeBodyCheck"));
+            }
         }
     }
 }

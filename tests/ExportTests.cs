@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using BrightIdeasSoftware;
@@ -186,7 +188,7 @@ namespace QuadeRio.Tests
             WizardDriver wizard = SignIn();
             string output = Run(wizard, 14);
             Assert.Equal(5, Files(output + "41831", "43656").Length);
-            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(output), "*_Backup.zip"));
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(output), "*_Backup.tar.gz"));
         }
 
         [Fact]
@@ -225,15 +227,45 @@ namespace QuadeRio.Tests
         [Fact]
         public void TemplateJobWritesFilledTemplatesAndItsOwnZipArchive()
         {
-            WizardDriver wizard = SignIn();
-            string output = Run(wizard, 17);
+            // One more folder for this test, holding an HTML message whose subject and Cc address
+            // hold characters that HTML escapes.
+            string output;
+            WizardDriver wizard;
+            using (MailServer.AddFolder("Markup", "From: Kim Lee <kim@example.test>\nTo: alice@quaderio.test\nCc: q&a@example.test\nSubject: Q&A <draft>\n"
+                + "Date: Thu, 12 Mar 2026 08:00:00 +0000\nMIME-Version: 1.0\nContent-Type: text/html; charset=utf-8\n\n<p>Agenda: <b>budget</b></p>\n"))
+            {
+                wizard = SignIn("INBOX", "Work", "Markup");
+                // The output folder already holds an earlier #-folder and a hidden folder.
+                output = Run(wizard, 17, () =>
+                {
+                    string path = wizard.Get<TextBox>("pathTextBox").Text;
+                    Directory.CreateDirectory(Path.Combine(path, "#old"));
+                    File.WriteAllText(Path.Combine(path, "#old", "note.txt"), "earlier");
+                    Directory.CreateDirectory(Path.Combine(path, ".hidden"));
+                    File.WriteAllText(Path.Combine(path, ".hidden", "note.txt"), "hidden");
+                });
+            }
             string[] files = Files(output, "47310");
-            Assert.Equal(5, files.Length);
-            Assert.Contains(files, file => File.ReadAllText(file).Contains("<p>Invoice March"));
+            Assert.Equal(6, files.Length);
+            // The subject and date blocks are filled and closed once each.
+            Assert.Contains(files, file => File.ReadAllText(file).Contains("<p>Invoice March</div>"));
+            Assert.All(files, file => Assert.Single(Regex.Matches(File.ReadAllText(file), "id=\"thread-date\"")));
+            // The HTML message keeps the template's header blocks; its body goes into the body block.
+            string html = File.ReadAllText(files.Single(file => File.ReadAllText(file).Contains("budget")));
+            Assert.Contains("<p>Q&amp;A &lt;draft&gt;</div>", html);
+            Assert.Contains("q&amp;a@example.test", html);
+            Assert.Contains("<div class=\"message-body decorated-link-container\"><p><p>Agenda: <b>budget</b></p>", html);
             Assert.Equal(Invoice, File.ReadAllText(Files(output, "invoice.txt").Single()));
             byte[] zip = File.ReadAllBytes(Directory.GetFiles(output, "#BKP_*#").Single());
             Assert.Equal(new byte[] { 0x50, 0x4b, 0x03, 0x04 }, zip.Take(4));
             Assert.Contains("<p>Meeting notes", Encoding.UTF8.GetString(zip));
+            // Both folders are packed as folders, then the #-folder is cleared.
+            using (ZipArchive archive = new ZipArchive(new MemoryStream(zip)))
+            {
+                Assert.Equal("earlier", new StreamReader(archive.GetEntry("#old/note.txt").Open()).ReadToEnd());
+                Assert.Equal("hidden", new StreamReader(archive.GetEntry(".hidden/note.txt").Open()).ReadToEnd());
+            }
+            Assert.False(Directory.Exists(Path.Combine(output, "#old")));
         }
 
         [Fact]

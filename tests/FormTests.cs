@@ -19,6 +19,11 @@ namespace QuadeRio.Tests
                 Assert.Equal(25, wizard.Do(() => wizard.Get<ObjectListView>("ItemList").Items.Count));
                 Assert.Equal(0, wizard.Get<int>("ProviderType"));
 
+                // Source row 34 shows the sign-in group whole, also after row 41 hid part of it.
+                wizard.Do(() => wizard.Get<ObjectListView>("ProductList").SelectedIndex = 41);
+                wizard.Do(() => wizard.Get<ObjectListView>("ProductList").SelectedIndex = 34);
+                Assert.True(wizard.Do(() => wizard.Get<TextBox>("userNameTextBox").Visible && wizard.Get<Label>("passwordPromptLabel").Visible));
+
                 wizard.Do(() => wizard.Get<ObjectListView>("ItemList").SelectedIndex = 4);
                 wizard.Click("ItemList");
 

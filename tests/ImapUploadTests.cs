@@ -34,14 +34,14 @@ namespace QuadeRio.Tests
         }
 
         // Fills the target account, presses Start and waits until the job and its upload thread have ended.
-        static void Start(WizardDriver wizard, string password, bool replace = false)
+        static void Start(WizardDriver wizard, string password, bool replace = false, int port = MailServer.Port)
         {
             wizard.Do(() =>
             {
                 wizard.Get<TextBox>("emailTextBox").Text = MailServer.TargetUser;
                 wizard.Get<TextBox>("passwordTextBox").Text = password;
                 wizard.Get<TextBox>("serverTextBox").Text = MailServer.Host;
-                wizard.Get<TextBox>("portTextBox").Text = MailServer.Port.ToString();
+                wizard.Get<TextBox>("portTextBox").Text = port.ToString();
                 wizard.Get<CheckBox>("deleteCheckBox").Checked = replace;
                 typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(wizard.Get<Button>("ActionButton"), new object[] { EventArgs.Empty });
             });
@@ -112,6 +112,10 @@ namespace QuadeRio.Tests
                 Assert.Contains("Invalid folder path.", wizard.Messages);
                 Assert.Equal("&Start", wizard.Do(() => wizard.Get<Button>("ActionButton").Text));
                 Assert.Equal(new[] { "INBOX messages=1" }, TargetFolders());
+                // A port where no server listens warns the same way and starts no copy.
+                Start(wizard, MailServer.TargetPassword, port: 1);
+                Assert.Equal(2, wizard.Messages.Count(message => message == "Invalid folder path."));
+                Assert.Equal("&Start", wizard.Do(() => wizard.Get<Button>("ActionButton").Text));
             }
         }
     }

@@ -23,6 +23,9 @@ namespace QuadeRio.Tests
                 Assert.Equal(new[] { 3, 2 }, new[] { folders["INBOX"].Count(), folders["Work"].Count() });
                 Assert.Contains(folders["INBOX"], name => new StreamReader(archive.GetEntry(name).Open()).ReadToEnd().Contains("Subject: Invoice March"));
             }
+            // A store that cannot be created is reported, not announced as migrated.
+            using (WizardDriver wizard = Export.Run(0, Path.Combine(Export.NewFolder(), "missing", "box.pst"), "INBOX"))
+                Assert.DoesNotContain(wizard.Messages, message => message.StartsWith("Email(s) migrated"));
         }
 
         [Fact]
@@ -58,6 +61,11 @@ namespace QuadeRio.Tests
                     wizard.Get<PersonalStorage>("pstStorage").Dispose();
                     using (ZipArchive archive = new ZipArchive(File.OpenRead(next)))
                         Assert.NotNull(archive.GetEntry("INBOX/1.eml"));
+
+                    // A next file that cannot be created fails the message that asked for it.
+                    wizard.Set("basePstPath", Path.Combine(folder, "missing", "box.pst"));
+                    wizard.Set("currentPstPath", big);
+                    Assert.Throws<TargetInvocationException>(() => check.Invoke(wizard.Form, arguments));
                 }
             }
             finally

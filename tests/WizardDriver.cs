@@ -62,6 +62,32 @@ namespace QuadeRio.Tests
             return Run("doveadm", "-c /tmp/quaderio-mail/dovecot.conf " + arguments);
         }
 
+        /// <summary>Adds a folder to alice's mailbox holding the messages given, for as long as the
+        /// result is not disposed.</summary>
+        public static IDisposable AddFolder(string folder, params string[] messages)
+        {
+            Doveadm("mailbox create -u " + User + " " + folder);
+            foreach (string message in messages)
+            {
+                string file = Path.GetTempFileName();
+                File.WriteAllText(file, message.Replace("\n", "\r\n"));
+                Run("/bin/sh", "-c \"doveadm -c /tmp/quaderio-mail/dovecot.conf save -u " + User + " -m " + folder + " < " + file + "\"");
+                File.Delete(file);
+            }
+            return new Removal(() =>
+            {
+                Doveadm("expunge -u " + User + " mailbox " + folder + " all");
+                Doveadm("mailbox delete -u " + User + " " + folder);
+            });
+        }
+
+        sealed class Removal : IDisposable
+        {
+            readonly Action remove;
+            public Removal(Action remove) { this.remove = remove; }
+            public void Dispose() { remove(); }
+        }
+
         static string Run(string file, string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
