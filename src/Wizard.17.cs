@@ -121,8 +121,8 @@ namespace QuadeRio
         }
 
         /// <summary>
-        /// While scanThread is alive, the thread is paused, a warning is shown, the thread is
-        /// resumed and the close is cancelled. Otherwise the user confirms: Yes deletes
+        /// While scanThread is alive, a warning is shown (the thread keeps running) and the close
+        /// is cancelled. Otherwise the user confirms: Yes deletes
         /// dataFolderPath with its contents and ends the process, No keeps the window open. Any
         /// exception is swallowed, and then the close proceeds.
         /// </summary>
@@ -133,18 +133,16 @@ namespace QuadeRio
                 bool IsSomeThreadRunning = false;
                 if (scanThread != null)
                 {
-                    // If pausing or resuming the thread throws, the catch treats the scan as not
-                    // running and falls through to the normal close prompt.
+                    // If the warning throws, the catch treats the scan as not running and falls
+                    // through to the normal close prompt.
                     try
                     {
                         if (scanThread.IsAlive)
                         {
-                            scanThread.Suspend();
                             IsSomeThreadRunning = true;
                             string message1 = "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!";
                             System.Windows.Forms.MessageBoxButtons buttons1 = System.Windows.Forms.MessageBoxButtons.OK;
                             DialogResult result1 = MessageBox.Show(message1, dialogTitle, buttons1, MessageBoxIcon.Warning);
-                            scanThread.Resume();
                             // Cancelling keeps the window open until the scan thread has finished.
                             e.Cancel = true;
                         }

@@ -859,28 +859,25 @@ namespace QuadeRio
                 {
                     try
                     {
-                        // A running scan thread is paused while the warning is shown and resumed
-                        // afterwards; the user cannot quit while a scan is running.
+                        // A running scan thread keeps running while the warning is shown; the
+                        // user cannot quit while a scan is running.
                         if (this.scanThread.IsAlive)
                         {
-                            this.scanThread.Suspend();
                             suspended = true;
                             MessageBox.Show(@"The app is currently processing your request, Please wait for it to finish before closing down the app.", dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                            this.scanThread.Resume();
                         }
                     }
                     catch
                     {
-                        // If pausing or resuming throws (for example because the thread stopped in
-                        // between), the code goes on as if nothing was running and asks the quit
-                        // question.
+                        // If the warning throws, the code goes on as if nothing was running and
+                        // asks the quit question.
                         suspended = false;
 
                     }
                 }
 
-                // The quit question is asked only when no scan is running, or when the thread
-                // could not be paused.
+                // The quit question is asked only when no scan is running, or when the warning
+                // could not be shown.
                 if (!suspended)
                 {
                     string str = "Are you sure you want to cancel the email duplicates utility?";

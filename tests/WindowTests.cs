@@ -128,17 +128,35 @@ namespace QuadeRio.Tests
         {
             using (WizardDriver wizard = WizardDriver.SignIn(2, "INBOX"))
             {
-                PickExport(wizard);
-                // Answering No keeps the process alive should a quit question come.
-                wizard.Answers = new[] { DialogResult.No, DialogResult.OK };
-                wizard.Do(() =>
+                string output = PickExport(wizard);
+                ToolStripItem exit = wizard.Do(() => wizard.Get<ToolStrip>("wizardToolStrip").Items.Cast<ToolStripItem>().First(item => item.Text == "Exit"));
+                string warning = "The app is currently processing your request, Please wait for it to finish before closing down the app.";
+                // The mail server is held, so the job is still reading when Exit and Close come.
+                MailServer.Hold(true);
+                try
                 {
-                    Press(wizard.Get<Button>("ActionButton"));
-                    wizard.Get<ToolStrip>("wizardToolStrip").Items.Cast<ToolStripItem>().First(item => item.Text == "Exit").PerformClick();
-                    wizard.Form.Close();
-                });
-                Assert.Equal(new[] { "The app is currently processing your request, Please wait for it to finish before closing down the app.", "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!" }, wizard.Messages.Take(2).ToArray());
-                Assert.True(wizard.WaitUntil(() => wizard.JobEnded(), 120));
+                    // Answering No keeps the process alive should a quit question come.
+                    wizard.Answers = new[] { DialogResult.No, DialogResult.OK };
+                    wizard.Do(() =>
+                    {
+                        Press(wizard.Get<Button>("ActionButton"));
+                        exit.PerformClick();
+                        wizard.Form.Close();
+                    });
+                    Assert.Equal(new[] { warning, "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!" }, wizard.Messages.Take(2).ToArray());
+                    // While the warning stays open, the job goes on and writes its files.
+                    wizard.Answers = new DialogResult[0];
+                    wizard.Form.BeginInvoke(new MethodInvoker(exit.PerformClick));
+                    Assert.True(wizard.WaitUntil(() => Application.OpenForms.Cast<Form>().Any(form => form.GetType().Name == "MessageBoxForm")));
+                }
+                finally
+                {
+                    MailServer.Hold(false);
+                }
+                bool wrote = wizard.WaitUntil(() => Directory.Exists(output) && Directory.GetFiles(output, "*", SearchOption.AllDirectories).Length >= 3, 30);
+                wizard.Answers = new[] { DialogResult.No, DialogResult.OK };
+                Assert.True(wrote);
+                Assert.True(wizard.WaitUntil(() => wizard.JobEnded() && wizard.Messages.Count(message => message == warning) == 2, 120));
 
                 wizard.Do(() => wizard.Form.Close());
                 Assert.Contains("Are you sure want to close this window?", wizard.Messages);

@@ -88,6 +88,12 @@ namespace QuadeRio.Tests
             public void Dispose() { remove(); }
         }
 
+        /// <summary>Holds the server's processes (a held server answers nothing) or lets them go on.</summary>
+        public static void Hold(bool hold)
+        {
+            Run("pkill", (hold ? "-STOP" : "-CONT") + " -f dovecot");
+        }
+
         static string Run(string file, string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
@@ -165,7 +171,8 @@ namespace QuadeRio.Tests
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
             {
-                if (box.GetType() != messageBoxForm || box.Tag as string == "answered")
+                // A box that another thread's dialog has disabled ignores a click: it is answered later.
+                if (box.GetType() != messageBoxForm || box.Tag as string == "answered" || !box.Enabled)
                     continue;
                 Button[] buttons = (Button[])messageBoxForm.GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
                 // Mono's message box buttons carry no DialogResult: their caption names it.
