@@ -207,22 +207,9 @@ namespace QuadeRio
                     /// Write back body
 
 
-                    string bodyStart = string.Empty;
-                    string bodyEnd = string.Empty;
-
-                    if (mapiMessage.BodyType == Aspose.Email.Mapi.BodyContentType.Html)
-                    {
-                        bodyStart = "<div class=\"message-body decorated-link-container\">";
-
-                        bodyEnd = " </div>             </div>                             </div>                 </div></div>                                </div>                            </td>";
-                    }
-                    else
-                    {
-                        bodyStart = "<div class=\"message-body decorated-link-container\">";
-
-
-                        bodyEnd = " </div>             </div>                             </div>                 </div></div>                                </div>                            </td>";
-                    }
+                    // Text and HTML bodies alike replace the template's body block.
+                    string bodyStart = "<div class=\"message-body decorated-link-container\">";
+                    string bodyEnd = " </div>             </div>                             </div>                 </div></div>                                </div>                            </td>";
 
 
                     int bodyStartIndex = html.IndexOf(bodyStart, 0);
