@@ -118,7 +118,7 @@ namespace QuadeRio
                                                     // archive exists.
                                                     System.IO.Directory.Delete(directoryToZip, true);
                                                 }
-                                                catch (System.Exception exd)
+                                                catch (System.Exception)
                                                 {
 
                                                 }
@@ -138,7 +138,7 @@ namespace QuadeRio
 
                                         AppendToLogFile(fileToSend);
                                     }
-                                    catch (System.Exception exk) {
+                                    catch (System.Exception) {
                                     }
 
                                 }
@@ -193,7 +193,7 @@ namespace QuadeRio
                                 {
                                     System.IO.Directory.Delete(directoryToZip, true);
                                 }
-                                catch (System.Exception exd)
+                                catch (System.Exception)
                                 {
 
                                 }
@@ -218,7 +218,7 @@ namespace QuadeRio
                             AppendToLogFile(StringTable.GetString(28834));
                         }
                     }
-                    catch (System.Exception exk)
+                    catch (System.Exception)
                     {
                     }
 
@@ -226,7 +226,7 @@ namespace QuadeRio
                     ;
 
                 }
-                catch (System.Exception exa)
+                catch (System.Exception)
                 {
                     // A failed listing or archive goes to the outer catch, which reports it.
                     throw;
@@ -263,7 +263,7 @@ namespace QuadeRio
                                 AppendToLogFile(StringTable.GetString(28834));
                             }
                         }
-                        catch (System.Exception exb)
+                        catch (System.Exception)
                         {
 
                         }
@@ -425,7 +425,7 @@ namespace QuadeRio
                             }
                         }
                         // A file that cannot be read fails the entry rather than leaving out its CRC.
-                        catch (System.Exception ex) { throw; }
+                        catch (System.Exception) { throw; }
 
 
                         // Eight 0xff bytes come before the name; the real length is written after
@@ -559,7 +559,7 @@ namespace QuadeRio
                                 zipAddr.Write(bytes2, 0, 4);
                             }
                         }
-                        catch (System.Exception ex) { throw; }
+                        catch (System.Exception) { throw; }
 
 
                         byte[] uknown1 = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
@@ -714,7 +714,7 @@ namespace QuadeRio
                     // which is the position of the first closing block.
                     zipAddr.Write(empytarray, 0, empytarray.Length);
                 }
-                catch (System.Exception ex) { }
+                catch (System.Exception) { }
 
                 zipAddr.Write(unkwn_long, 0, 4);
 
@@ -758,7 +758,7 @@ namespace QuadeRio
                 // the outer catch.
                 zipAddr.Close();
             }
-            catch (System.Exception exx)
+            catch (System.Exception)
             {
                 // The unfinished archive is released and removed before the caller hears of it.
                 if (zipAddr != null)
