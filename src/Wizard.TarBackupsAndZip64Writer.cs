@@ -39,9 +39,9 @@ namespace QuadeRio
                 try
                 {
                     // Both start as the export root; the branches below overwrite them, and
-                    // zippedFolder ends up as the parent folder that receives the archive.
+                    // archiveFolder ends up as the parent folder that receives the archive.
                     string directoryToZip = pathTextBox.Text;
-                    string zippedFolder = pathTextBox.Text;
+                    string archiveFolder = pathTextBox.Text;
 
                     // All three conditions must hold (accounts chosen from the dialog, option
                     // checked and visible) for each subfolder to get its own archive; otherwise
@@ -51,7 +51,7 @@ namespace QuadeRio
                             if (SingleFileOptionCheckBox.Visible)
                             {
                                 // zip each directory separately
-                                string[] subFolders = Directory.GetDirectories(zippedFolder, StringTable.GetString(28674), SearchOption.TopDirectoryOnly);
+                                string[] subFolders = Directory.GetDirectories(archiveFolder, StringTable.GetString(28674), SearchOption.TopDirectoryOnly);
                                 // Only top-level subfolders matching the string-table pattern are
                                 // enumerated; each archive is written beside its folder, inside
                                 // the export root.
@@ -61,19 +61,19 @@ namespace QuadeRio
                                     // not log the previous folder's path.
                                     tarName = string.Empty;
 
-                                    directoryToZip = zippedFolder = subFolders[k];
+                                    directoryToZip = archiveFolder = subFolders[k];
 
                                     // Splits at the last backslash: C:\Out\Acct.pst gives
-                                    // zippedFolder C:\Out and dirPart Acct.pst. With no backslash,
-                                    // zippedFolder stays the full path and dirPart stays empty.
-                                    int io = directoryToZip.LastIndexOf('\\');
+                                    // archiveFolder C:\Out and dirPart Acct.pst. With no backslash,
+                                    // archiveFolder stays the full path and dirPart stays empty.
+                                    int slashPos = directoryToZip.LastIndexOf('\\');
 
                                     string dirPart = string.Empty;
 
-                                    if (io != -1)
+                                    if (slashPos != -1)
                                     {
-                                        zippedFolder = directoryToZip.Substring(0, io);
-                                        dirPart = directoryToZip.Substring(io+1);
+                                        archiveFolder = directoryToZip.Substring(0, slashPos);
+                                        dirPart = directoryToZip.Substring(slashPos+1);
 
                                     }
 
@@ -97,16 +97,16 @@ namespace QuadeRio
                                             // Drops everything from the last dot, so Acct.pst
                                             // becomes Acct and the archive path becomes
                                             // C:\Out\Acct_Backup.tar.gz.
-                                            int io1 = dirPart.LastIndexOf('.');
-                                            if (io1 != -1)
-                                                dirPart = dirPart.Remove(io1, dirPart.Length - io1);
+                                            int lastDot = dirPart.LastIndexOf('.');
+                                            if (lastDot != -1)
+                                                dirPart = dirPart.Remove(lastDot, dirPart.Length - lastDot);
 
-                                            string tarNameRelativeAddr = zippedFolder + @"\" + dirPart + "_Backup.tar.gz";
-                                            tarName = tarNameRelativeAddr;
+                                            string archivePath = archiveFolder + @"\" + dirPart + "_Backup.tar.gz";
+                                            tarName = archivePath;
 
                                             // The source folder is deleted only when this write
                                             // reports success.
-                                            success = tar.WriteTarGz(tarNameRelativeAddr);
+                                            success = tar.WriteTarGz(archivePath);
                                             if (success == true)
                                             {
                                                 UpdateProgressMessage(-2);
@@ -134,9 +134,9 @@ namespace QuadeRio
                                         // Logged for every subfolder, whether or not it was
                                         // archived; when this folder failed, tarName is empty and
                                         // only the prefix is logged.
-                                        string fileToSend = @"file://" + tarName;
+                                        string fileLink = @"file://" + tarName;
 
-                                        AppendToLogFile(fileToSend);
+                                        AppendToLogFile(fileLink);
                                     }
                                     catch (System.Exception) {
                                     }
@@ -149,17 +149,17 @@ namespace QuadeRio
 
                     // Reached only when the per-folder branch did not run, so directoryToZip is
                     // still the export root.
-                    string dirPart1 = string.Empty;
+                    string rootDirPart = string.Empty;
 
-                    // dpo is taken from directoryToZip, but zippedFolder holds the same string
-                    // here, so the cut yields the root's parent folder and last name just as in
-                    // the loop.
-                    int dpo = directoryToZip.LastIndexOf('\\');
+                    // rootSlashPos is taken from directoryToZip, but archiveFolder holds the same
+                    // string here, so the cut yields the root's parent folder and last name just as
+                    // in the loop.
+                    int rootSlashPos = directoryToZip.LastIndexOf('\\');
 
-                    if (dpo != -1)
+                    if (rootSlashPos != -1)
                     {
-                        zippedFolder = zippedFolder.Substring(0, dpo);
-                        dirPart1 = directoryToZip.Substring(dpo + 1);
+                        archiveFolder = archiveFolder.Substring(0, rootSlashPos);
+                        rootDirPart = directoryToZip.Substring(rootSlashPos + 1);
 
                     }
 
@@ -175,16 +175,16 @@ namespace QuadeRio
                         success1 = tar1.AddDirRoot(directoryToZip);
                         if (success1 == true)
                         {
-                            int io1 = dirPart1.LastIndexOf('.');
-                            if (io1 != -1)
-                                dirPart1 = dirPart1.Remove(io1, dirPart1.Length - io1);
+                            int lastDot = rootDirPart.LastIndexOf('.');
+                            if (lastDot != -1)
+                                rootDirPart = rootDirPart.Remove(lastDot, rootDirPart.Length - lastDot);
 
-                            string tarNameRelativeAddr = zippedFolder + @"\" + dirPart1 + "_Backup.tar.gz";
+                            string archivePath = archiveFolder + @"\" + rootDirPart + "_Backup.tar.gz";
                             // Set before writing, so the log and the final message name this path
                             // even if WriteTarGz fails.
-                            tarName = tarNameRelativeAddr;                            
+                            tarName = archivePath;                            
 
-                            success1 = tar1.WriteTarGz(tarNameRelativeAddr);
+                            success1 = tar1.WriteTarGz(archivePath);
                             if (success1 == true)
                             {
                                 UpdateProgressMessage(-2);
@@ -203,11 +203,11 @@ namespace QuadeRio
 
                     try
                     {
-                        string fileToSend = @"file://" + tarName;
+                        string fileLink = @"file://" + tarName;
 
                         // The archive line is logged first, then one of two closing lines chosen
                         // by useAlternateText.
-                        AppendToLogFile(fileToSend);
+                        AppendToLogFile(fileLink);
 
                         if (useAlternateText)
                         {
@@ -235,14 +235,14 @@ namespace QuadeRio
 
                 // The base text is chosen by useAlternateText; the archive or folder path is
                 // appended below.
-                string msgFinalizeBk = string.Empty;
+                string finalMessage = string.Empty;
 
                 if (useAlternateText)
-                    msgFinalizeBk = StringTable.GetString(28919);
+                    finalMessage = StringTable.GetString(28919);
                 else
-                    msgFinalizeBk = StringTable.GetString(28958);
+                    finalMessage = StringTable.GetString(28958);
 
-                string exportedDirToZip = string.Empty;
+                string folderToOpen = string.Empty;
 
                 // Same three conditions as the per-folder branch. Because there are several
                 // archives, the message names the export root and that root is the folder opened
@@ -250,8 +250,8 @@ namespace QuadeRio
                 if ((accountsChosenFromDialog) && (SingleFileOptionCheckBox.Checked))
                     if (SingleFileOptionCheckBox.Visible)
                     {
-                        msgFinalizeBk += StringTable.GetString(29027) + pathTextBox.Text.ToString();
-                        exportedDirToZip = pathTextBox.Text.ToString();
+                        finalMessage += StringTable.GetString(29027) + pathTextBox.Text.ToString();
+                        folderToOpen = pathTextBox.Text.ToString();
                         try
                         {
                             if (useAlternateText)
@@ -274,16 +274,16 @@ namespace QuadeRio
 
                     }
 
-                msgFinalizeBk += StringTable.GetString(29027) + tarName; // only 1 final archive
+                finalMessage += StringTable.GetString(29027) + tarName; // only 1 final archive
 
                 // Cut at the export root's own last backslash, which leaves the folder holding the
-                // archive. With no backslash, exportedDirToZip stays empty and no folder is opened
+                // archive. With no backslash, folderToOpen stays empty and no folder is opened
                 // at the end.
-                int logDirEnd = pathTextBox.Text.LastIndexOf('\\');
-                if (logDirEnd != -1)
+                int pathSlashPos = pathTextBox.Text.LastIndexOf('\\');
+                if (pathSlashPos != -1)
                 {
-                    exportedDirToZip = pathTextBox.Text.Substring(0);
-                    exportedDirToZip = exportedDirToZip.Remove(logDirEnd + 1);
+                    folderToOpen = pathTextBox.Text.Substring(0);
+                    folderToOpen = folderToOpen.Remove(pathSlashPos + 1);
                 }
 
             Final_Message:
@@ -292,18 +292,18 @@ namespace QuadeRio
                 // The form is reset before any dialog is shown.
                 ResetFormState();
 
-                Wizard.TopMostMessageBox.Show(msgFinalizeBk, dialogTitle);
+                Wizard.TopMostMessageBox.Show(finalMessage, dialogTitle);
 
                 // A second dialog appears only when showSecondMessage is set; alternatePrefix is
                 // prepended only when hasSearchCompleted is true.
                 if (showSecondMessage)
                 {
                     if (hasSearchCompleted)
-                        msgFinalizeBk = alternatePrefix + StringTable.GetString(29094);
+                        finalMessage = alternatePrefix + StringTable.GetString(29094);
                     else
-                        msgFinalizeBk = StringTable.GetString(29304);
+                        finalMessage = StringTable.GetString(29304);
 
-                    Wizard.TopMostMessageBox.Show(msgFinalizeBk, dialogTitle);
+                    Wizard.TopMostMessageBox.Show(finalMessage, dialogTitle);
                 }
 
                 // The log is opened only if it exists, with the program named in the string table.
@@ -316,8 +316,8 @@ namespace QuadeRio
                     System.Diagnostics.Process.Start(StringTable.GetString(29581), tarOutputLog);
                 }
 
-                if (Directory.Exists(exportedDirToZip))
-                    System.Diagnostics.Process.Start(StringTable.GetString(29581), exportedDirToZip);
+                if (Directory.Exists(folderToOpen))
+                    System.Diagnostics.Process.Start(StringTable.GetString(29581), folderToOpen);
             }
             catch (System.Exception ex)
             {
