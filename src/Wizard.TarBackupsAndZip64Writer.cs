@@ -335,22 +335,22 @@ namespace QuadeRio
         /// </summary>
         private void WriteZipArchive(string sourceDirectory, string outputArchiveFullPath)
         {
-            FileStream zipAddr = null;
+            FileStream zipStream = null;
             try
             {
                 // Stream offset at which each entry's first-pass record begins, in entry order.
                 // The second pass reads it back by index, and its Count is written as the entry
                 // count.
-                List<long> poss = new List<long>();
+                List<long> entryOffsets = new List<long>();
 
                 string filename = "";
                 // Returns both files and folders at every depth. Both passes walk this same array,
                 // so their records come in the same order.
                 string[] files = System.IO.Directory.GetFileSystemEntries(@sourceDirectory, @"*.*", System.IO.SearchOption.AllDirectories);
 
-                zipAddr = System.IO.File.Create(outputArchiveFullPath);
+                zipStream = System.IO.File.Create(outputArchiveFullPath);
 
-                byte[] bytes = new byte[] { 0x50, 0x4b, 0x03, 0x04, 0x2D, 0x00, 0x00, 0x08, 0x00, 0x00 };
+                byte[] localHeaderStart = new byte[] { 0x50, 0x4b, 0x03, 0x04, 0x2D, 0x00, 0x00, 0x08, 0x00, 0x00 };
                 int files_count = 0;
 
                 foreach (string file in files)
@@ -377,17 +377,16 @@ namespace QuadeRio
 
                         // Taken before the record's first byte so the second pass can point back
                         // to the start of this record.
-                        var pos = zipAddr.Position;
-                        poss.Add(pos);
+                        entryOffsets.Add(zipStream.Position);
 
                         // Each record opens with these ten fixed bytes and the four fixed bytes
                         // below; none of them depend on the entry.
-                        zipAddr.Write(bytes, 0, 10);
+                        zipStream.Write(localHeaderStart, 0, 10);
 
                         try
                         {
-                            byte[] bytes2 = new byte[] { 0x23, 0x3e, 0xa7, 0x4c };
-                            zipAddr.Write(bytes2, 0, 4);
+                            byte[] modifiedTimeDate = new byte[] { 0x23, 0x3e, 0xa7, 0x4c };
+                            zipStream.Write(modifiedTimeDate, 0, 4);
                         }
                         catch (System.Exception ex) { MessageBox.Show(ex.Message); }
 
@@ -397,12 +396,11 @@ namespace QuadeRio
                         {
                             if (!finfo.Attributes.HasFlag(FileAttributes.Directory))
                             {
-                                string path = file;
-                                byte[] byts = File.ReadAllBytes(path);
+                                byte[] fileBytes = File.ReadAllBytes(file);
                                 var w3crc = 0U;
                                 // The whole file is read into memory to compute the CRC with
                                 // W3CRC.
-                                w3crc = W3CRC.CRC32Calc(byts);
+                                w3crc = W3CRC.CRC32Calc(fileBytes);
 
                                 // put crc checksum
                                 byte[] crc = new byte[4];
@@ -414,14 +412,14 @@ namespace QuadeRio
                                 crc[1] = (byte)((w3crc >> 0x08) & 0xFF);
                                 crc[0] = (byte)((w3crc >> 0x00) & 0xFF);
 
-                                zipAddr.Write(crc, 0, 4);
+                                zipStream.Write(crc, 0, 4);
 
-                                len = byts.Length;
+                                len = fileBytes.Length;
                             }
                             else
                             {
-                                byte[] bytes2 = new byte[] { 0x00, 0x00, 0x00, 0x00 };
-                                zipAddr.Write(bytes2, 0, 4);
+                                byte[] zeroCrc = new byte[] { 0x00, 0x00, 0x00, 0x00 };
+                                zipStream.Write(zeroCrc, 0, 4);
                             }
                         }
                         // A file that cannot be read fails the entry rather than leaving out its CRC.
@@ -430,36 +428,35 @@ namespace QuadeRio
 
                         // Eight 0xff bytes come before the name; the real length is written after
                         // the name, twice.
-                        byte[] uknown1 = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff};
-                        zipAddr.Write(uknown1, 0, 8);
+                        byte[] zip64SizeMarkers = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff};
+                        zipStream.Write(zip64SizeMarkers, 0, 8);
 
 
                         // filename length
-                        string tmpFilename = filename;
                         // Counts UTF-8 bytes rather than characters, so names with non-ASCII
                         // characters get the length of their encoded form.
-                        int fileNameLen = System.Text.Encoding.UTF8.GetByteCount(tmpFilename);
+                        int fileNameLen = System.Text.Encoding.UTF8.GetByteCount(filename);
 
                         var lenByte = (byte)fileNameLen;
                         // Two bytes, low first: a 300-byte name (0x12C) is written as 2C 01.
-                        zipAddr.WriteByte(lenByte);
+                        zipStream.WriteByte(lenByte);
 
                         {
                             var secondByte = (byte)(fileNameLen >> 8);
-                            zipAddr.WriteByte(secondByte);
+                            zipStream.WriteByte(secondByte);
 
-                            byte[] uknown4_14 = new byte[] { 0x14, 0x00};
-                            zipAddr.Write(uknown4_14, 0, 2);
+                            byte[] extraFieldLength = new byte[] { 0x14, 0x00};
+                            zipStream.Write(extraFieldLength, 0, 2);
                         }
 
                         // write filename
-                        byte[] bytes_tmpFilename = System.Text.Encoding.UTF8.GetBytes(tmpFilename);
-                        zipAddr.Write(bytes_tmpFilename, 0, bytes_tmpFilename.Length);
+                        byte[] filenameBytes = System.Text.Encoding.UTF8.GetBytes(filename);
+                        zipStream.Write(filenameBytes, 0, filenameBytes.Length);
 
                         // After four fixed bytes, len is written twice, each copy followed by four
                         // zero bytes, forming two 8-byte values whose upper halves are zero.
-                        byte[] uknown2 = new byte[] { 0x01, 0x00, 0x10, 0x00};
-                        zipAddr.Write(uknown2, 0, 4);
+                        byte[] zip64ExtraHeader = new byte[] { 0x01, 0x00, 0x10, 0x00};
+                        zipStream.Write(zip64ExtraHeader, 0, 4);
 
                         // write unpacked length
                         byte[] length_bytes = new byte[4];
@@ -468,22 +465,21 @@ namespace QuadeRio
                         length_bytes[2] = (byte)((len >> 0x10) & 0xFF);
                         length_bytes[1] = (byte)((len >> 0x08) & 0xFF);
                         length_bytes[0] = (byte)((len >> 0x00) & 0xFF);
-                        zipAddr.Write(length_bytes, 0, 4);
+                        zipStream.Write(length_bytes, 0, 4);
 
                         //empty [4]
-                        byte[] unknnwn = new byte[4];
-                        zipAddr.Write(unknnwn, 0, 4);
+                        byte[] zeroHighHalf = new byte[4];
+                        zipStream.Write(zeroHighHalf, 0, 4);
 
-                        zipAddr.Write(length_bytes, 0, 4);
-                        zipAddr.Write(unknnwn, 0, 4);
+                        zipStream.Write(length_bytes, 0, 4);
+                        zipStream.Write(zeroHighHalf, 0, 4);
 
                         // The contents are read again and copied unchanged, without compression,
                         // directly after the record.
                         if (!finfo.Attributes.HasFlag(FileAttributes.Directory))
                         {
-                            string path = file;
-                            byte[] byts = File.ReadAllBytes(path);
-                            zipAddr.Write(byts, 0, byts.Length);
+                            byte[] fileBytes = File.ReadAllBytes(file);
+                            zipStream.Write(fileBytes, 0, fileBytes.Length);
                         }
 
 
@@ -495,22 +491,22 @@ namespace QuadeRio
 
                 // Position after the last entry's contents, where the second pass starts; it is
                 // later written as an 8-byte offset and used to size the second-pass block.
-                var form_begining = zipAddr.Position;
+                var centralDirectoryStart = zipStream.Position;
 
                 // central dirstructure start ?
-                byte[] central_dir = new byte[] { 0x50, 0x4b, 0x01, 0x02, 0x2D, 0x00, 0x0a, 0x00, 0x00, 0x08, 0x00, 0x00 };
-                int files_count_2 = 0;
+                byte[] centralHeaderStart = new byte[] { 0x50, 0x4b, 0x01, 0x02, 0x2D, 0x00, 0x0a, 0x00, 0x00, 0x08, 0x00, 0x00 };
+                int centralEntryIndex = 0;
 
                 files_count = 0;
 
-                foreach (string file2 in files)
+                foreach (string file in files)
                 {
                     try
                     {
-                        FileInfo finfo = new FileInfo(file2);
+                        FileInfo finfo = new FileInfo(file);
                         filename = "";
 
-                        filename = file2;
+                        filename = file;
 
                         filename = filename.Remove(0, sourceDirectory.Length + 1);
                         filename = filename.Replace(@"\", "/");
@@ -522,12 +518,12 @@ namespace QuadeRio
 
                         // The second pass rebuilds the name, CRC and length for each entry in the
                         // same way, with different fixed bytes and an added offset.
-                        zipAddr.Write(central_dir, 0, 12);
+                        zipStream.Write(centralHeaderStart, 0, 12);
 
                         try
                         {
-                            byte[] bytes2 = new byte[] { 0x23, 0x3e, 0xa7, 0x4c };
-                            zipAddr.Write(bytes2, 0, 4);
+                            byte[] modifiedTimeDate = new byte[] { 0x23, 0x3e, 0xa7, 0x4c };
+                            zipStream.Write(modifiedTimeDate, 0, 4);
                         }
                         catch (System.Exception ex) { MessageBox.Show(ex.Message); }
 
@@ -536,10 +532,9 @@ namespace QuadeRio
                         {
                             if (!finfo.Attributes.HasFlag(FileAttributes.Directory))
                             {
-                                string path = file2;
-                                byte[] byts = File.ReadAllBytes(path);
+                                byte[] fileBytes = File.ReadAllBytes(file);
                                 var w3crc = 0U;
-                                w3crc = W3CRC.CRC32Calc(byts);
+                                w3crc = W3CRC.CRC32Calc(fileBytes);
 
                                 // put crc checksum
                                 byte[] crc = new byte[4];
@@ -549,56 +544,55 @@ namespace QuadeRio
                                 crc[1] = (byte)((w3crc >> 0x08) & 0xFF);
                                 crc[0] = (byte)((w3crc >> 0x00) & 0xFF);
 
-                                zipAddr.Write(crc, 0, 4);
+                                zipStream.Write(crc, 0, 4);
 
-                                len = byts.Length;
+                                len = fileBytes.Length;
                             }
                             else
                             {
-                                byte[] bytes2 = new byte[] { 0x00, 0x00, 0x00, 0x00 };
-                                zipAddr.Write(bytes2, 0, 4);
+                                byte[] zeroCrc = new byte[] { 0x00, 0x00, 0x00, 0x00 };
+                                zipStream.Write(zeroCrc, 0, 4);
                             }
                         }
                         catch (System.Exception) { throw; }
 
 
-                        byte[] uknown1 = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
-                        zipAddr.Write(uknown1, 0, 8);
+                        byte[] zip64SizeMarkers = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
+                        zipStream.Write(zip64SizeMarkers, 0, 8);
 
 
                         // filename length
-                        string tmpFilename = filename;
-                        int fileNameLen = System.Text.Encoding.UTF8.GetByteCount(tmpFilename);
+                        int fileNameLen = System.Text.Encoding.UTF8.GetByteCount(filename);
 
                         var lenByte = (byte)fileNameLen;
-                        zipAddr.WriteByte(lenByte);
+                        zipStream.WriteByte(lenByte);
 
                         {
                             var secondByte = (byte)(fileNameLen >> 8);
-                            zipAddr.WriteByte(secondByte);
+                            zipStream.WriteByte(secondByte);
 
-                            byte[] uknown4_14 = new byte[] { 0x1c, 0x00 };
-                            zipAddr.Write(uknown4_14, 0, 2);
+                            byte[] extraFieldLength = new byte[] { 0x1c, 0x00 };
+                            zipStream.Write(extraFieldLength, 0, 2);
                         }
 
                         // write filename
-                        byte[] bytes_tmpFilename = System.Text.Encoding.UTF8.GetBytes(tmpFilename);
+                        byte[] filenameBytes = System.Text.Encoding.UTF8.GetBytes(filename);
 
                         {
                             // Eight zero bytes and six fixed bytes sit between the name length and
                             // the name in this record.
-                            byte[] uknown7 = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, };
-                            zipAddr.Write(uknown7, 0, 8);
+                            byte[] zeroFields = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, };
+                            zipStream.Write(zeroFields, 0, 8);
 
-                            byte[] uknown8 = new byte[] { 0xed, 0x41, 0xff, 0xff, 0xff, 0xff};
-                            zipAddr.Write(uknown8, 0, 6);
+                            byte[] dirModeAndOffsetMarker = new byte[] { 0xed, 0x41, 0xff, 0xff, 0xff, 0xff};
+                            zipStream.Write(dirModeAndOffsetMarker, 0, 6);
                         }
 
 
-                        zipAddr.Write(bytes_tmpFilename, 0, bytes_tmpFilename.Length);
+                        zipStream.Write(filenameBytes, 0, filenameBytes.Length);
 
-                        byte[] uknown2 = new byte[] { 0x01, 0x00,0x18, 0x00 };
-                        zipAddr.Write(uknown2, 0, 4);
+                        byte[] zip64ExtraHeader = new byte[] { 0x01, 0x00,0x18, 0x00 };
+                        zipStream.Write(zip64ExtraHeader, 0, 4);
 
                         // write unpacked length
                         byte[] length_bytes = new byte[4];
@@ -607,163 +601,161 @@ namespace QuadeRio
                         length_bytes[2] = (byte)((len >> 0x10) & 0xFF);
                         length_bytes[1] = (byte)((len >> 0x08) & 0xFF);
                         length_bytes[0] = (byte)((len >> 0x00) & 0xFF);
-                        zipAddr.Write(length_bytes, 0, 4);
+                        zipStream.Write(length_bytes, 0, 4);
 
                         //empty [4]
-                        byte[] unknnwn = new byte[4];
-                        zipAddr.Write(unknnwn, 0, 4);
+                        byte[] zeroHighHalf = new byte[4];
+                        zipStream.Write(zeroHighHalf, 0, 4);
 
-                        zipAddr.Write(length_bytes, 0, 4);
-                        zipAddr.Write(unknnwn, 0, 4);
+                        zipStream.Write(length_bytes, 0, 4);
+                        zipStream.Write(zeroHighHalf, 0, 4);
 
-                        byte[] len_position_bytes = new byte[8];
+                        byte[] localHeaderOffsetBytes = new byte[8];
 
                         // The record ends with this entry's first-pass offset as 8 bytes: an entry
-                        // starting at 0x1234 is written as 34 12 00 00 00 00 00 00. files_count_2
-                        // selects the offset and advances only after a record has been fully
-                        // written.
-                        len_position_bytes[7] = (byte)((poss[files_count_2] >> 0x38) & 0xFF);
-                        len_position_bytes[6] = (byte)((poss[files_count_2] >> 0x30) & 0xFF);
-                        len_position_bytes[5] = (byte)((poss[files_count_2] >> 0x28) & 0xFF);
-                        len_position_bytes[4] = (byte)((poss[files_count_2] >> 0x20) & 0xFF);
-                        len_position_bytes[3] = (byte)((poss[files_count_2] >> 0x18) & 0xFF);
-                        len_position_bytes[2] = (byte)((poss[files_count_2] >> 0x10) & 0xFF);
-                        len_position_bytes[1] = (byte)((poss[files_count_2] >> 0x08) & 0xFF);
-                        len_position_bytes[0] = (byte)((poss[files_count_2] >> 0x00) & 0xFF);
-                        zipAddr.Write(len_position_bytes, 0, 8);
-                        files_count_2 += 1;
+                        // starting at 0x1234 is written as 34 12 00 00 00 00 00 00.
+                        // centralEntryIndex selects the offset and advances only after a record has
+                        // been fully written.
+                        localHeaderOffsetBytes[7] = (byte)((entryOffsets[centralEntryIndex] >> 0x38) & 0xFF);
+                        localHeaderOffsetBytes[6] = (byte)((entryOffsets[centralEntryIndex] >> 0x30) & 0xFF);
+                        localHeaderOffsetBytes[5] = (byte)((entryOffsets[centralEntryIndex] >> 0x28) & 0xFF);
+                        localHeaderOffsetBytes[4] = (byte)((entryOffsets[centralEntryIndex] >> 0x20) & 0xFF);
+                        localHeaderOffsetBytes[3] = (byte)((entryOffsets[centralEntryIndex] >> 0x18) & 0xFF);
+                        localHeaderOffsetBytes[2] = (byte)((entryOffsets[centralEntryIndex] >> 0x10) & 0xFF);
+                        localHeaderOffsetBytes[1] = (byte)((entryOffsets[centralEntryIndex] >> 0x08) & 0xFF);
+                        localHeaderOffsetBytes[0] = (byte)((entryOffsets[centralEntryIndex] >> 0x00) & 0xFF);
+                        zipStream.Write(localHeaderOffsetBytes, 0, 8);
+                        centralEntryIndex += 1;
 
                     }
                     catch { throw; }
                 }
 
-                // Position where the closing records start; subtracting form_begining gives the
-                // byte size of the second pass.
-                var form_end = zipAddr.Position;
+                // Position where the closing records start; subtracting centralDirectoryStart
+                // gives the byte size of the second pass.
+                var centralDirectoryEnd = zipStream.Position;
 
                 //end of central dir record start 
 
-                byte[] end_of_cent_dir = new byte[] { 0x50, 0x4b, 0x06, 0x06, 0x2C, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x2D, 0x00, 0x0a, 0x00};
+                byte[] zip64EndRecordStart = new byte[] { 0x50, 0x4b, 0x06, 0x06, 0x2C, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x2D, 0x00, 0x0a, 0x00};
                 try
                 {
                     // The closing part opens with this fixed 16-byte block, followed by eight zero
                     // bytes.
-                    zipAddr.Write(end_of_cent_dir, 0, end_of_cent_dir.Length);
+                    zipStream.Write(zip64EndRecordStart, 0, zip64EndRecordStart.Length);
                 }
                 catch { }
 
-                byte[] unkwn_long = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-                zipAddr.Write(unkwn_long, 0, 8);
+                byte[] zeros = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+                zipStream.Write(zeros, 0, 8);
 
                 // files_count
                 byte[] files_count_bytes = new byte[4];
                 // The entry count is written twice, each copy followed by four zero bytes, so each
                 // reads as an 8-byte value.
-                files_count_bytes[3] = (byte)((poss.Count >> 0x18) & 0xFF);
-                files_count_bytes[2] = (byte)((poss.Count >> 0x10) & 0xFF);
-                files_count_bytes[1] = (byte)((poss.Count >> 0x08) & 0xFF);
-                files_count_bytes[0] = (byte)((poss.Count >> 0x00) & 0xFF);
-                zipAddr.Write(files_count_bytes, 0, 4);
+                files_count_bytes[3] = (byte)((entryOffsets.Count >> 0x18) & 0xFF);
+                files_count_bytes[2] = (byte)((entryOffsets.Count >> 0x10) & 0xFF);
+                files_count_bytes[1] = (byte)((entryOffsets.Count >> 0x08) & 0xFF);
+                files_count_bytes[0] = (byte)((entryOffsets.Count >> 0x00) & 0xFF);
+                zipStream.Write(files_count_bytes, 0, 4);
 
-                zipAddr.Write(unkwn_long, 0, 4);
+                zipStream.Write(zeros, 0, 4);
 
-                zipAddr.Write(files_count_bytes, 0, 4);
+                zipStream.Write(files_count_bytes, 0, 4);
 
-                zipAddr.Write(unkwn_long, 0, 4);
+                zipStream.Write(zeros, 0, 4);
 
                 // length ?
-                byte[] Test0000 = new byte[8];
+                byte[] valueBytes = new byte[8];
 
-                // Size of the second pass as 8 bytes: form_begining 1000 and form_end 1460 give
-                // 460 (0x1CC), written as CC 01 00 00 00 00 00 00.
-                Test0000[7] = (byte)((form_end - form_begining >> 0x38) & 0xFF);
-                Test0000[6] = (byte)((form_end - form_begining >> 0x30) & 0xFF);
-                Test0000[5] = (byte)((form_end - form_begining >> 0x28) & 0xFF);
-                Test0000[4] = (byte)((form_end - form_begining >> 0x20) & 0xFF);
-                Test0000[3] = (byte)((form_end - form_begining >> 0x18) & 0xFF);
-                Test0000[2] = (byte)((form_end - form_begining >> 0x10) & 0xFF);
-                Test0000[1] = (byte)((form_end - form_begining >> 0x08) & 0xFF);
-                Test0000[0] = (byte)((form_end - form_begining >> 0x00) & 0xFF);
+                // Size of the second pass as 8 bytes: centralDirectoryStart 1000 and
+                // centralDirectoryEnd 1460 give 460 (0x1CC), written as CC 01 00 00 00 00 00 00.
+                valueBytes[7] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x38) & 0xFF);
+                valueBytes[6] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x30) & 0xFF);
+                valueBytes[5] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x28) & 0xFF);
+                valueBytes[4] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x20) & 0xFF);
+                valueBytes[3] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x18) & 0xFF);
+                valueBytes[2] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x10) & 0xFF);
+                valueBytes[1] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x08) & 0xFF);
+                valueBytes[0] = (byte)((centralDirectoryEnd - centralDirectoryStart >> 0x00) & 0xFF);
 
-                zipAddr.Write(Test0000, 0, 8);
+                zipStream.Write(valueBytes, 0, 8);
 
 
 
                 // Start offset of the second pass, written as 8 bytes after its size.
-                var zp = form_begining;
-
                 // fill begining 
-                byte[] form_beg = new byte[8];
+                byte[] centralDirectoryStartBytes = new byte[8];
 
-                form_beg[7] = (byte)((zp >> 0x38) & 0xFF);
-                form_beg[6] = (byte)((zp >> 0x30) & 0xFF);
-                form_beg[5] = (byte)((zp >> 0x28) & 0xFF);
-                form_beg[4] = (byte)((zp >> 0x20) & 0xFF);
-                form_beg[3] = (byte)((zp >> 0x18) & 0xFF);
-                form_beg[2] = (byte)((zp >> 0x10) & 0xFF);
-                form_beg[1] = (byte)((zp >> 0x08) & 0xFF);
-                form_beg[0] = (byte)((zp >> 0x00) & 0xFF);
+                centralDirectoryStartBytes[7] = (byte)((centralDirectoryStart >> 0x38) & 0xFF);
+                centralDirectoryStartBytes[6] = (byte)((centralDirectoryStart >> 0x30) & 0xFF);
+                centralDirectoryStartBytes[5] = (byte)((centralDirectoryStart >> 0x28) & 0xFF);
+                centralDirectoryStartBytes[4] = (byte)((centralDirectoryStart >> 0x20) & 0xFF);
+                centralDirectoryStartBytes[3] = (byte)((centralDirectoryStart >> 0x18) & 0xFF);
+                centralDirectoryStartBytes[2] = (byte)((centralDirectoryStart >> 0x10) & 0xFF);
+                centralDirectoryStartBytes[1] = (byte)((centralDirectoryStart >> 0x08) & 0xFF);
+                centralDirectoryStartBytes[0] = (byte)((centralDirectoryStart >> 0x00) & 0xFF);
 
-                zipAddr.Write(form_beg, 0, 8);
+                zipStream.Write(centralDirectoryStartBytes, 0, 8);
 
-                byte[] empytarray = new byte[] { 0x50, 0x4b, 0x06, 0x07 };
+                byte[] zip64LocatorSignature = new byte[] { 0x50, 0x4b, 0x06, 0x07 };
 
                 try
                 {
-                    // After these four fixed bytes come four zero bytes, then form_end as 8 bytes,
-                    // which is the position of the first closing block.
-                    zipAddr.Write(empytarray, 0, empytarray.Length);
+                    // After these four fixed bytes come four zero bytes, then centralDirectoryEnd as
+                    // 8 bytes, which is the position of the first closing block.
+                    zipStream.Write(zip64LocatorSignature, 0, zip64LocatorSignature.Length);
                 }
                 catch (System.Exception) { }
 
-                zipAddr.Write(unkwn_long, 0, 4);
+                zipStream.Write(zeros, 0, 4);
 
-                // Test0000 is reused; all eight bytes are overwritten, so nothing from the size
+                // valueBytes is reused; all eight bytes are overwritten, so nothing from the size
                 // value remains.
-                Test0000[7] = (byte)((form_end) >> 0x38 & 0xFF);
-                Test0000[6] = (byte)((form_end) >> 0x30 & 0xFF);
-                Test0000[5] = (byte)((form_end) >> 0x28 & 0xFF);
-                Test0000[4] = (byte)((form_end) >> 0x20 & 0xFF);
-                Test0000[3] = (byte)((form_end) >> 0x18 & 0xFF);
-                Test0000[2] = (byte)((form_end) >> 0x10 & 0xFF);
-                Test0000[1] = (byte)((form_end) >> 0x08 & 0xFF);
-                Test0000[0] = (byte)((form_end) >> 0x00 & 0xFF);
+                valueBytes[7] = (byte)((centralDirectoryEnd) >> 0x38 & 0xFF);
+                valueBytes[6] = (byte)((centralDirectoryEnd) >> 0x30 & 0xFF);
+                valueBytes[5] = (byte)((centralDirectoryEnd) >> 0x28 & 0xFF);
+                valueBytes[4] = (byte)((centralDirectoryEnd) >> 0x20 & 0xFF);
+                valueBytes[3] = (byte)((centralDirectoryEnd) >> 0x18 & 0xFF);
+                valueBytes[2] = (byte)((centralDirectoryEnd) >> 0x10 & 0xFF);
+                valueBytes[1] = (byte)((centralDirectoryEnd) >> 0x08 & 0xFF);
+                valueBytes[0] = (byte)((centralDirectoryEnd) >> 0x00 & 0xFF);
 
-                zipAddr.Write(Test0000, 0, 8);
+                zipStream.Write(valueBytes, 0, 8);
 
                 // A single 0x01 byte followed by three zero bytes.
-                zipAddr.WriteByte(0x01);
-                zipAddr.Write(unkwn_long, 0, 3);
+                zipStream.WriteByte(0x01);
+                zipStream.Write(zeros, 0, 3);
 
 
                 // last part ?
-                byte[] l_part = new byte[] { 0x50, 0x4b, 0x05, 0x06};
+                byte[] endRecordSignature = new byte[] { 0x50, 0x4b, 0x05, 0x06};
                 try
                 {
                     // The archive ends with this four-byte block and the fixed 18 bytes below:
                     // sixteen 0xff bytes and two zero bytes.
-                    zipAddr.Write(l_part, 0, l_part.Length);
+                    zipStream.Write(endRecordSignature, 0, endRecordSignature.Length);
                 }
                 catch { }
 
-                byte[] final = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0x00, 0x00 };
+                byte[] endRecordFields = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0x00, 0x00 };
 
                 try
                 {
-                    zipAddr.Write(final, 0, final.Length);
+                    zipStream.Write(endRecordFields, 0, endRecordFields.Length);
                 }
                 catch { }
 
                 // Flushes and releases the file. It is reached only when no exception escapes to
                 // the outer catch.
-                zipAddr.Close();
+                zipStream.Close();
             }
             catch (System.Exception)
             {
                 // The unfinished archive is released and removed before the caller hears of it.
-                if (zipAddr != null)
+                if (zipStream != null)
                 {
-                    zipAddr.Close();
+                    zipStream.Close();
                     File.Delete(outputArchiveFullPath);
                 }
                 throw;
