@@ -243,7 +243,7 @@ namespace QuadeRio
                     iCriteria++;
                     if (FromDetails.Length > 0)
                         {
-                        string IsFormCaption = FromDetails.Trim();
+                        FromDetails.Trim();
                         FromDetails = FromDetails.Replace(':', '_');
                         FromDetails = FromDetails.Replace('*', '_');
                         FromDetails = FromDetails.Replace('?', '_');
@@ -258,11 +258,11 @@ namespace QuadeRio
                         }
                     // The sender keyword is ExtraTextBox, not AuthorTextBox, which feeds the
                     // recipient filter below.
-                    string keyword_sentto = ExtraTextBox.Text.ToString();
+                    string keyword_from = ExtraTextBox.Text.ToString();
 
                     if (FromDetails.Length > 0)
-                        if (keyword_sentto.Length > 0)
-                            if (FromDetails.ToLower().IndexOf(keyword_sentto.ToLower(), 0) != -1)
+                        if (keyword_from.Length > 0)
+                            if (FromDetails.ToLower().IndexOf(keyword_from.ToLower(), 0) != -1)
                                 iCriteriaMatch++;
                     }
                 }
@@ -280,7 +280,7 @@ namespace QuadeRio
                     iCriteria++;
                     if (strTo.Length > 0)
                         {
-                        string IsFormCaption = strTo.Trim();
+                        strTo.Trim();
                         strTo = strTo.Replace(':', '_');
                         strTo = strTo.Replace('*', '_');
                         strTo = strTo.Replace('?', '_');
@@ -294,10 +294,10 @@ namespace QuadeRio
                         strTo = strTo.Replace('\n', '_');
                         }
                     // AuthorTextBox holds the recipient keyword.
-                    string sentTo = AuthorTextBox.Text.ToString();
-                    if (strTo.Length > 0 && sentTo.Length > 0)
+                    string keyword_sentto = AuthorTextBox.Text.ToString();
+                    if (strTo.Length > 0 && keyword_sentto.Length > 0)
                         {
-                        if (strTo.ToLower().IndexOf(sentTo.ToLower(), 0) != -1)
+                        if (strTo.ToLower().IndexOf(keyword_sentto.ToLower(), 0) != -1)
                             iCriteriaMatch++;
                         }
                     }
@@ -842,9 +842,9 @@ namespace QuadeRio
                                 // example becomes "...\Out\Scan_Results_at_A.zip". Two folders
                                 // that differ only after their last dot therefore map to the same
                                 // archive path.
-                                int position1 = name.LastIndexOf('.');
-                                if (position1 != -1)
-                                    name = name.Remove(position1, (name.Length - position1));
+                                int lastDot = name.LastIndexOf('.');
+                                if (lastDot != -1)
+                                    name = name.Remove(lastDot, (name.Length - lastDot));
                                 zippath = savepath + "\\" + name + ".zip";
                                 success = zip.NewZip(zippath);
                                 if (success)
@@ -888,27 +888,27 @@ namespace QuadeRio
                         // it, e.g. "...\Out\Run" gives "...\Out\Run.zip". If the path has no
                         // backslash, savepath stays whole and the name is empty, giving
                         // "path\.zip".
-                        string name1 = String.Empty;
-                        int position2 = outputPath.LastIndexOf('\\');
-                        if (position2 != -1)
+                        string name = String.Empty;
+                        int position = outputPath.LastIndexOf('\\');
+                        if (position != -1)
                             {
-                            savepath = savepath.Substring(0, position2);
-                            name1 = outputPath.Substring(position2 + 1);
+                            savepath = savepath.Substring(0, position);
+                            name = outputPath.Substring(position + 1);
                             }
 
                         UpdateProgressMessage(-1);
                         Chilkat.Zip zip1 = new Chilkat.Zip();
                         bool success1 = zip1.UnlockComponent("CHILKAT_UNLOCK_CODE");
 
-                        String Savepath = (savepath + "\\" + name1 + ".zip");
+                        String archivePath = savepath + "\\" + name + ".zip";
 
                         if (success1)
                             {
-                            int position3 = name1.LastIndexOf('.');
-                            if (position3 != -1)
-                                name1 = name1.Remove(position3, (name1.Length - position3));
+                            int lastDot = name.LastIndexOf('.');
+                            if (lastDot != -1)
+                                name = name.Remove(lastDot, (name.Length - lastDot));
 
-                            success1 = zip1.NewZip(Savepath);
+                            success1 = zip1.NewZip(archivePath);
                             if (success1)
                                 {
                                 success1 = zip1.AppendFiles(outputPath + "\\*", true);
@@ -930,7 +930,7 @@ namespace QuadeRio
                             }
                         // Recorded even when unlocking or zipping failed, because the archive path
                         // was built beforehand.
-                        resultPath = Savepath;
+                        resultPath = archivePath;
                         try
                             {
                             string message = "Removed/Scaned result File Stored Path: " + resultPath;
@@ -984,18 +984,18 @@ namespace QuadeRio
                     // The cut position is the last backslash in the path box text, so Remove
                     // keeps the folder that holds the archive. With no backslash, resultFolder
                     // stays empty.
-                    int position4 = pathTextBox.Text.LastIndexOf('\\');
-                    if (position4 != -1)
+                    int position = pathTextBox.Text.LastIndexOf('\\');
+                    if (position != -1)
                         {
                         resultFolder = pathTextBox.Text.Substring(0);
-                        resultFolder = resultFolder.Remove(position4 + 1);
+                        resultFolder = resultFolder.Remove(position + 1);
                         }
                     }
 
                 // The reset runs before the message boxes block, so it does not wait for the user
                 // to close them.
                 ResetFormState();
-                DialogResult DialogBox = Wizard.TopMostMessageBox.Show(rslt_msg, dialogTitle);
+                Wizard.TopMostMessageBox.Show(rslt_msg, dialogTitle);
 
                 // Optional second message, with its text chosen by hasSearchCompleted.
                 if (showSecondMessage)
@@ -1005,7 +1005,7 @@ namespace QuadeRio
                     else
                         rslt_msg = StringTable.GetString(29304);
 
-                    DialogResult resDialogBox = Wizard.TopMostMessageBox.Show(rslt_msg, dialogTitle);
+                    Wizard.TopMostMessageBox.Show(rslt_msg, dialogTitle);
                     }
 
 
