@@ -414,17 +414,17 @@ namespace QuadeRio
                         ExtraOptionsCheckBox.Enabled = false;
                         ExtraOptionACheckBox.Enabled = false;
                         ArchiveCheckBox.Enabled = false;
-                        ExtraCheckBox.Enabled = false;
-                        AdvancedCheckBox.Enabled = false;
-                        IncludeTagsCheckBox.Enabled = false;
+                        DateFilterCheckBox.Enabled = false;
+                        SenderFilterCheckBox.Enabled = false;
+                        SubjectFilterCheckBox.Enabled = false;
                         IncludeRedirectsCheckBox.Enabled = false;
-                        HeaderCheckBox.Enabled = false;
+                        RecipientFilterCheckBox.Enabled = false;
                         EndDatePicker.Enabled = false;
                         StartDatePicker.Enabled = false;
-                        ExtraTextBox.Enabled = false;
+                        SenderTextBox.Enabled = false;
                         subjectTextBox.Enabled = false;
                         MaxResultsTextBox.Enabled = false;
-                        AuthorTextBox.Enabled = false;
+                        RecipientTextBox.Enabled = false;
                     }
                     scanThread.Start();
                 }

@@ -252,17 +252,17 @@ namespace QuadeRio
                         ArchiveCheckBox.Enabled = false;
                     }
 
-                    ExtraCheckBox.Enabled = true;
-                    AdvancedCheckBox.Enabled = true;
-                    IncludeTagsCheckBox.Enabled = true;
+                    DateFilterCheckBox.Enabled = true;
+                    SenderFilterCheckBox.Enabled = true;
+                    SubjectFilterCheckBox.Enabled = true;
                     IncludeRedirectsCheckBox.Enabled = true;
-                    HeaderCheckBox.Enabled = true;
+                    RecipientFilterCheckBox.Enabled = true;
                     EndDatePicker.Enabled = true;
                     StartDatePicker.Enabled = true;
-                    ExtraTextBox.Enabled = true;
+                    SenderTextBox.Enabled = true;
                     subjectTextBox.Enabled = true;
                     MaxResultsTextBox.Enabled = true;
-                    AuthorTextBox.Enabled = true;
+                    RecipientTextBox.Enabled = true;
                     ItemComboBox.Enabled = true;
                     IncludeHistoryCheckBox.Enabled = true;
 

@@ -28,18 +28,18 @@ namespace QuadeRio
 			if (this.IncludeHistoryCheckBox.Checked)
 			{
 				this.filtersPanel.Visible = true;
-				this.ExtraCheckBox.Visible = true;
-				this.AdvancedCheckBox.Visible = true;
-				this.IncludeTagsCheckBox.Visible = true;
+				this.DateFilterCheckBox.Visible = true;
+				this.SenderFilterCheckBox.Visible = true;
+				this.SubjectFilterCheckBox.Visible = true;
 				this.insertCheckBox.Visible = true;
 				this.IncludeRedirectsCheckBox.Visible = true;
-				this.HeaderCheckBox.Visible = true;
+				this.RecipientFilterCheckBox.Visible = true;
 				this.filterSubjectLabel.Visible = true;
 				this.EndDatePicker.Visible = true;
 				this.StartDatePicker.Visible = true;
 				this.filterFromLabel.Visible = true;
-				this.ExtraTextBox.Visible = true;
-				this.AuthorTextBox.Visible = true;
+				this.SenderTextBox.Visible = true;
+				this.RecipientTextBox.Visible = true;
 				this.subjectTextBox.Visible = true;
 				this.MaxResultsTextBox.Visible = true;
 				this.insertTextBox.Visible = true;
@@ -49,17 +49,17 @@ namespace QuadeRio
 				return;
 			}
 			this.filtersPanel.Visible = false;
-			this.ExtraCheckBox.Visible = false;
-			this.AdvancedCheckBox.Visible = false;
-			this.IncludeTagsCheckBox.Visible = false;
+			this.DateFilterCheckBox.Visible = false;
+			this.SenderFilterCheckBox.Visible = false;
+			this.SubjectFilterCheckBox.Visible = false;
 			this.IncludeRedirectsCheckBox.Visible = false;
-			this.HeaderCheckBox.Visible = false;
+			this.RecipientFilterCheckBox.Visible = false;
 			this.filterSubjectLabel.Visible = false;
 			this.EndDatePicker.Visible = false;
 			this.StartDatePicker.Visible = false;
 			this.filterFromLabel.Visible = false;
-			this.ExtraTextBox.Visible = false;
-			this.AuthorTextBox.Visible = false;
+			this.SenderTextBox.Visible = false;
+			this.RecipientTextBox.Visible = false;
 			this.subjectTextBox.Visible = false;
 			this.MaxResultsTextBox.Visible = false;
 			this.insertCheckBox.Visible = false;

@@ -75,28 +75,28 @@ namespace QuadeRio
 
 
         /// <summary>
-        /// Enables the sender filter, whose keyword comes from ExtraTextBox.
+        /// Enables the sender filter, whose keyword comes from SenderTextBox.
         /// </summary>
-        private CheckBox AdvancedCheckBox;
+        private CheckBox SenderFilterCheckBox;
 
 
         /// <summary>
         /// Keyword searched for, ignoring case, in the sender name and address when
-        /// AdvancedCheckBox is checked.
+        /// SenderFilterCheckBox is checked.
         /// </summary>
-        private TextBox ExtraTextBox;
+        private TextBox SenderTextBox;
 
 
         /// <summary>
         /// Enables the date filter built from EndDatePicker and StartDatePicker.
         /// </summary>
-        private CheckBox ExtraCheckBox;
+        private CheckBox DateFilterCheckBox;
 
 
         /// <summary>
-        /// Keyword searched for in the recipient list when HeaderCheckBox is checked.
+        /// Keyword searched for in the recipient list when RecipientFilterCheckBox is checked.
         /// </summary>
-        private TextBox AuthorTextBox;
+        private TextBox RecipientTextBox;
 
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace QuadeRio
 
 
         /// <summary>
-        /// Keyword searched for in the subject when IncludeTagsCheckBox is checked.
+        /// Keyword searched for in the subject when SubjectFilterCheckBox is checked.
         /// </summary>
         private TextBox subjectTextBox;
 
@@ -121,13 +121,13 @@ namespace QuadeRio
         /// <summary>
         /// Enables the subject filter.
         /// </summary>
-        private CheckBox IncludeTagsCheckBox;
+        private CheckBox SubjectFilterCheckBox;
 
 
         /// <summary>
         /// Enables the recipient filter.
         /// </summary>
-        private CheckBox HeaderCheckBox;
+        private CheckBox RecipientFilterCheckBox;
 
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace QuadeRio
             int iCriteriaMatch = 0;
             try
                 {
-                if (IncludeTagsCheckBox.Checked)       //Keyword Match in Subject Line ---->CHILKAT
+                if (SubjectFilterCheckBox.Checked)       //Keyword Match in Subject Line ---->CHILKAT
                     {
                     // The criterion is counted before any value is read, so an empty subject still
                     // counts and leaves the message failing.
@@ -237,7 +237,7 @@ namespace QuadeRio
                 }
             try
                 {
-                if (AdvancedCheckBox.Checked)       //Keyword Match in From ---->CHILKAT
+                if (SenderFilterCheckBox.Checked)       //Keyword Match in From ---->CHILKAT
                     {
                     // Same scheme as the subject filter, applied to the sender text.
                     iCriteria++;
@@ -256,9 +256,9 @@ namespace QuadeRio
                         FromDetails = FromDetails.Replace('\t', '_');
                         FromDetails = FromDetails.Replace('\n', '_');
                         }
-                    // The sender keyword is ExtraTextBox, not AuthorTextBox, which feeds the
+                    // The sender keyword is SenderTextBox, not RecipientTextBox, which feeds the
                     // recipient filter below.
-                    string keyword_from = ExtraTextBox.Text.ToString();
+                    string keyword_from = SenderTextBox.Text.ToString();
 
                     if (FromDetails.Length > 0)
                         if (keyword_from.Length > 0)
@@ -271,7 +271,7 @@ namespace QuadeRio
                 }
             try
                 {
-                if (HeaderCheckBox.Checked)       //Filter By Send To ----------> CHILKAT
+                if (RecipientFilterCheckBox.Checked)       //Filter By Send To ----------> CHILKAT
 
 
                     {
@@ -293,8 +293,8 @@ namespace QuadeRio
                         strTo = strTo.Replace('\t', '_');
                         strTo = strTo.Replace('\n', '_');
                         }
-                    // AuthorTextBox holds the recipient keyword.
-                    string keyword_sentto = AuthorTextBox.Text.ToString();
+                    // RecipientTextBox holds the recipient keyword.
+                    string keyword_sentto = RecipientTextBox.Text.ToString();
                     if (strTo.Length > 0 && keyword_sentto.Length > 0)
                         {
                         if (strTo.ToLower().IndexOf(keyword_sentto.ToLower(), 0) != -1)
@@ -307,7 +307,7 @@ namespace QuadeRio
                 }
             try
                 {
-                if (ExtraCheckBox.Checked)     //Filter By Send Date --------->CHILKAT
+                if (DateFilterCheckBox.Checked)     //Filter By Send Date --------->CHILKAT
 
 
                     {
@@ -437,7 +437,7 @@ namespace QuadeRio
                 {
                 try
                     {
-                    if (IncludeTagsCheckBox.Checked)       //Keyword Match in Subject Line
+                    if (SubjectFilterCheckBox.Checked)       //Keyword Match in Subject Line
                         {
                         // Subject, sender and recipient tests work as in MatchesEmailFilter:
                         // counted first, listed characters replaced with "_", then a
@@ -470,7 +470,7 @@ namespace QuadeRio
                 catch { }
                 try
                     {
-                    if (AdvancedCheckBox.Checked)     //Keyword Match in From
+                    if (SenderFilterCheckBox.Checked)     //Keyword Match in From
                         {
                         iCriteria++;
                         if (FromDetails.Length > 0)
@@ -488,7 +488,7 @@ namespace QuadeRio
                             FromDetails = FromDetails.Replace('\t', '_');
                             FromDetails = FromDetails.Replace('\n', '_');
                             }
-                        string keyword_from = ExtraTextBox.Text.ToString();
+                        string keyword_from = SenderTextBox.Text.ToString();
                         if (FromDetails.Length > 0)
                             if (keyword_from.Length > 0)
                                 if (FromDetails.ToLower().IndexOf(keyword_from.ToLower(), 0) != -1)
@@ -498,7 +498,7 @@ namespace QuadeRio
                 catch { }
                 try
                     {
-                    if (HeaderCheckBox.Checked)       //Keyword Match in Sent To
+                    if (RecipientFilterCheckBox.Checked)       //Keyword Match in Sent To
                         {
                         iCriteria++;
                         if (s_to.Length > 0)
@@ -516,7 +516,7 @@ namespace QuadeRio
                             s_to = s_to.Replace('\t', '_');
                             s_to = s_to.Replace('\n', '_');
                             }
-                        string keyword_sentto = AuthorTextBox.Text.ToString();
+                        string keyword_sentto = RecipientTextBox.Text.ToString();
                         if (s_to.Length > 0)
                             if (keyword_sentto.Length > 0)
                                 if (s_to.ToLower().IndexOf(keyword_sentto.ToLower(), 0) != -1)
@@ -526,7 +526,7 @@ namespace QuadeRio
                 catch { }
                 try
                     {
-                    if (ExtraCheckBox.Checked)     //Filter By Send Date
+                    if (DateFilterCheckBox.Checked)     //Filter By Send Date
                         {
                         // Same day window as MatchesEmailFilter: the EndDatePicker day is
                         // inclusive and the StartDatePicker day is exclusive.
@@ -660,7 +660,7 @@ namespace QuadeRio
                     {
                     try
                         {
-                        if (IncludeTagsCheckBox.Checked)       //Keyword Match in Subject Line
+                        if (SubjectFilterCheckBox.Checked)       //Keyword Match in Subject Line
                             {
                             iCriteria++;
                             if (s_subj.Length > 0)
@@ -690,7 +690,7 @@ namespace QuadeRio
                     catch { }
                     try
                         {
-                        if (AdvancedCheckBox.Checked)     //Keyword Match in From
+                        if (SenderFilterCheckBox.Checked)     //Keyword Match in From
                             {
                             iCriteria++;
                             if (FromDetails.Length > 0)
@@ -708,7 +708,7 @@ namespace QuadeRio
                                 FromDetails = FromDetails.Replace('\t', '_');
                                 FromDetails = FromDetails.Replace('\n', '_');
                                 }
-                            string keyword_from = ExtraTextBox.Text.ToString();
+                            string keyword_from = SenderTextBox.Text.ToString();
                             if (FromDetails.Length > 0)
                                 if (keyword_from.Length > 0)
                                     if (FromDetails.ToLower().IndexOf(keyword_from.ToLower(), 0) != -1)
@@ -718,7 +718,7 @@ namespace QuadeRio
                     catch { }
                     try
                         {
-                        if (HeaderCheckBox.Checked)       //Keyword Match in Sent To
+                        if (RecipientFilterCheckBox.Checked)       //Keyword Match in Sent To
                             {
                             iCriteria++;
                             if (s_to.Length > 0)
@@ -736,7 +736,7 @@ namespace QuadeRio
                                 s_to = s_to.Replace('\t', '_');
                                 s_to = s_to.Replace('\n', '_');
                                 }
-                            string keyword_sentto = AuthorTextBox.Text.ToString();
+                            string keyword_sentto = RecipientTextBox.Text.ToString();
                             if (s_to.Length > 0)
                                 if (keyword_sentto.Length > 0)
                                     if (s_to.ToLower().IndexOf(keyword_sentto.ToLower(), 0) != -1)
@@ -748,7 +748,7 @@ namespace QuadeRio
                         {
                         // Same window rule: the EndDatePicker day is inclusive and the
                         // StartDatePicker day is exclusive.
-                        if (ExtraCheckBox.Checked)     //Filter By Send Date
+                        if (DateFilterCheckBox.Checked)     //Filter By Send Date
                             {
                             iCriteria++;
                             DateTime fromDate = EndDatePicker.Value;

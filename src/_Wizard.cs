@@ -54,7 +54,7 @@ namespace QuadeRio
 					// just spaces passes.
 					if (IncludeHistoryCheckBox.Checked == true)
 					{
-						if (IncludeTagsCheckBox.Checked == true)
+						if (SubjectFilterCheckBox.Checked == true)
 						{
 							// The subject text is required only when both this box and the outer
 							// history box are ticked.
@@ -65,17 +65,17 @@ namespace QuadeRio
 							}
 						}
 
-						if (AdvancedCheckBox.Checked == true)
+						if (SenderFilterCheckBox.Checked == true)
 						{
-							if (ExtraTextBox.Text.Length == 0)
+							if (SenderTextBox.Text.Length == 0)
 							{
 								DialogResult dialogResult = MessageBox.Show(StringTable.GetString(63729), dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 								return;
 							}
 						}
-						if (HeaderCheckBox.Checked == true)
+						if (RecipientFilterCheckBox.Checked == true)
 						{
-							if (AuthorTextBox.Text.Length == 0)
+							if (RecipientTextBox.Text.Length == 0)
 							{
 								DialogResult dialogResult = MessageBox.Show(StringTable.GetString(63800), dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 								return;
@@ -261,17 +261,17 @@ namespace QuadeRio
 							ExtraOptionsCheckBox.Enabled = false;
 							ExtraOptionACheckBox.Enabled = false;
 							ArchiveCheckBox.Enabled = false;
-							ExtraCheckBox.Enabled = false;
-							AdvancedCheckBox.Enabled = false;
-							IncludeTagsCheckBox.Enabled = false;
+							DateFilterCheckBox.Enabled = false;
+							SenderFilterCheckBox.Enabled = false;
+							SubjectFilterCheckBox.Enabled = false;
 							IncludeRedirectsCheckBox.Enabled = false;
-							HeaderCheckBox.Enabled = false;
+							RecipientFilterCheckBox.Enabled = false;
 							EndDatePicker.Enabled = false;
 							StartDatePicker.Enabled = false;
-							ExtraTextBox.Enabled = false;
+							SenderTextBox.Enabled = false;
 							subjectTextBox.Enabled = false;
 							MaxResultsTextBox.Enabled = false;
-							AuthorTextBox.Enabled = false;
+							RecipientTextBox.Enabled = false;
 							ItemComboBox.Enabled = false;
 							chilkatCheckBox.Enabled = false;
 							advancedGroupBox.Enabled = false;
@@ -403,17 +403,17 @@ namespace QuadeRio
 								ExtraOptionsCheckBox.Enabled = false;
 								ExtraOptionACheckBox.Enabled = false;
 								ArchiveCheckBox.Enabled = false;
-								ExtraCheckBox.Enabled = false;
-								AdvancedCheckBox.Enabled = false;
-								IncludeTagsCheckBox.Enabled = false;
+								DateFilterCheckBox.Enabled = false;
+								SenderFilterCheckBox.Enabled = false;
+								SubjectFilterCheckBox.Enabled = false;
 								IncludeRedirectsCheckBox.Enabled = false;
-								HeaderCheckBox.Enabled = false;
+								RecipientFilterCheckBox.Enabled = false;
 								EndDatePicker.Enabled = false;
 								StartDatePicker.Enabled = false;
-								ExtraTextBox.Enabled = false;
+								SenderTextBox.Enabled = false;
 								subjectTextBox.Enabled = false;
 								MaxResultsTextBox.Enabled = false;
-								AuthorTextBox.Enabled = false;
+								RecipientTextBox.Enabled = false;
 								ItemComboBox.Enabled = false;
 								chilkatCheckBox.Enabled = false;
 								advancedGroupBox.Enabled = false;
@@ -443,17 +443,17 @@ namespace QuadeRio
 								ExtraOptionsCheckBox.Enabled = false;
 								ExtraOptionACheckBox.Enabled = false;
 								ArchiveCheckBox.Enabled = false;
-								ExtraCheckBox.Enabled = false;
-								AdvancedCheckBox.Enabled = false;
-								IncludeTagsCheckBox.Enabled = false;
+								DateFilterCheckBox.Enabled = false;
+								SenderFilterCheckBox.Enabled = false;
+								SubjectFilterCheckBox.Enabled = false;
 								IncludeRedirectsCheckBox.Enabled = false;
-								HeaderCheckBox.Enabled = false;
+								RecipientFilterCheckBox.Enabled = false;
 								EndDatePicker.Enabled = false;
 								StartDatePicker.Enabled = false;
-								ExtraTextBox.Enabled = false;
+								SenderTextBox.Enabled = false;
 								subjectTextBox.Enabled = false;
 								MaxResultsTextBox.Enabled = false;
-								AuthorTextBox.Enabled = false;
+								RecipientTextBox.Enabled = false;
 								ItemComboBox.Enabled = false;
 								chilkatCheckBox.Enabled = false;
 								advancedGroupBox.Enabled = false;

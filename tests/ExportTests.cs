@@ -323,13 +323,13 @@ namespace QuadeRio.Tests
             WizardDriver wizard = SignIn();
             Assert.Equal(new[] { "Invoice March" }, Filtered(wizard, () =>
             {
-                wizard.Get<CheckBox>("IncludeTagsCheckBox").Checked = true;
+                wizard.Get<CheckBox>("SubjectFilterCheckBox").Checked = true;
                 wizard.Get<TextBox>("subjectTextBox").Text = "INVOICE";
             }));
             Assert.Empty(Filtered(wizard, () =>
             {
-                wizard.Get<CheckBox>("AdvancedCheckBox").Checked = true;
-                wizard.Get<TextBox>("ExtraTextBox").Text = "dave";
+                wizard.Get<CheckBox>("SenderFilterCheckBox").Checked = true;
+                wizard.Get<TextBox>("SenderTextBox").Text = "dave";
             }));
         }
 
@@ -339,8 +339,8 @@ namespace QuadeRio.Tests
             WizardDriver wizard = SignIn();
             Assert.Equal(new[] { "Lunch on Friday" }, Filtered(wizard, () =>
             {
-                wizard.Get<CheckBox>("AdvancedCheckBox").Checked = true;
-                wizard.Get<TextBox>("ExtraTextBox").Text = "Smith dave@";
+                wizard.Get<CheckBox>("SenderFilterCheckBox").Checked = true;
+                wizard.Get<TextBox>("SenderTextBox").Text = "Smith dave@";
             }));
         }
 
@@ -350,8 +350,8 @@ namespace QuadeRio.Tests
             WizardDriver wizard = SignIn();
             Assert.Equal(new[] { "Invoice March" }, Filtered(wizard, () =>
             {
-                wizard.Get<CheckBox>("HeaderCheckBox").Checked = true;
-                wizard.Get<TextBox>("AuthorTextBox").Text = "frank@example";
+                wizard.Get<CheckBox>("RecipientFilterCheckBox").Checked = true;
+                wizard.Get<TextBox>("RecipientTextBox").Text = "frank@example";
             }));
         }
 
@@ -361,7 +361,7 @@ namespace QuadeRio.Tests
             WizardDriver wizard = SignIn();
             Assert.Equal(new[] { "Invoice March", "Lunch on Friday" }, Filtered(wizard, () =>
             {
-                wizard.Get<CheckBox>("ExtraCheckBox").Checked = true;
+                wizard.Get<CheckBox>("DateFilterCheckBox").Checked = true;
                 wizard.Get<DateTimePicker>("EndDatePicker").Value = new DateTime(2026, 3, 3);
                 wizard.Get<DateTimePicker>("StartDatePicker").Value = new DateTime(2026, 3, 5);
             }));
@@ -386,7 +386,7 @@ namespace QuadeRio.Tests
             wizard.Do(() =>
             {
                 wizard.Get<CheckBox>("IncludeHistoryCheckBox").Checked = true;
-                wizard.Get<CheckBox>("HeaderCheckBox").Checked = true;
+                wizard.Get<CheckBox>("RecipientFilterCheckBox").Checked = true;
             });
             wizard.Click("ActionButton");
             Assert.True(wizard.WaitUntil(() => wizard.Messages.Contains("63800")));
