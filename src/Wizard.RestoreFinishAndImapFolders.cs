@@ -58,7 +58,7 @@ namespace QuadeRio
                 // one just processed, whatever the reset does to the form.
                 String path = pathTextBox.Text;
                 ResetFormState();
-                DialogResult dialogResult = TopMostMessageBox.Show(result, dialogTitle);
+                TopMostMessageBox.Show(result, dialogTitle);
 
                 // The second box appears only when showSecondMessage is set; hasSearchCompleted
                 // decides whether its log path is built from alternatePrefix or the fixed
@@ -67,7 +67,7 @@ namespace QuadeRio
                 {
                     if (hasSearchCompleted) result = alternatePrefix + @"\ExchangeRestore.log";
                     else result = @"c:\ProgramData\ExchangeRestore.log";
-                    DialogResult dr = TopMostMessageBox.Show(result, dialogTitle);
+                    TopMostMessageBox.Show(result, dialogTitle);
                 }
 
                 // Explorer is launched only for an error log and a folder that exist, so nothing
@@ -75,11 +75,11 @@ namespace QuadeRio
                 String MigrationResultsLog = outputFolder + @"\error.log";
                 if (File.Exists(MigrationResultsLog)) Process.Start("explorer.exe", MigrationResultsLog);
 
-                if (Directory.Exists(path)) { Process p = Process.Start("explorer.exe", path); }
+                if (Directory.Exists(path)) { Process.Start("explorer.exe", path); }
             }
             catch (Exception exc)
             {
-                DialogResult dr = MessageBox.Show(exc.Message);
+                MessageBox.Show(exc.Message);
                 ResetFormState();
             }
         }
@@ -207,22 +207,22 @@ namespace QuadeRio
 
                 // ResetFormState runs before the summary boxes, as in the other finishing methods.
                 ResetFormState();
-                DialogResult dialogResult = TopMostMessageBox.Show(result, dialogTitle);
+                TopMostMessageBox.Show(result, dialogTitle);
                 if (showSecondMessage)
                 {
                     if (hasSearchCompleted) result = alternatePrefix + @"\ExchangeRestore.log";
                     else result = @"c:\ProgramData\ExchangeRestore.log";
-                    DialogResult dr = TopMostMessageBox.Show(result, dialogTitle);
+                    TopMostMessageBox.Show(result, dialogTitle);
                 }
 
                 String MigrationResultsLog = outputFolder + @"\error.log";
                 if (File.Exists(MigrationResultsLog)) Process.Start("explorer.exe", MigrationResultsLog);
 
-                if (Directory.Exists(openPath)) { Process p = Process.Start("explorer.exe", openPath); }
+                if (Directory.Exists(openPath)) { Process.Start("explorer.exe", openPath); }
             }
             catch (Exception exc)
             {
-                DialogResult dr = MessageBox.Show(exc.Message); ResetFormState();
+                MessageBox.Show(exc.Message); ResetFormState();
             }
         }
 
@@ -294,7 +294,7 @@ namespace QuadeRio
                 catch
                 {
                     strErrorMessage = @"Local database creation failed! Script will now exit.";
-                    DialogResult dbResult = TopMostMessageBox.Show(strErrorMessage, dialogTitle, MessageBoxButtons.OK);
+                    TopMostMessageBox.Show(strErrorMessage, dialogTitle, MessageBoxButtons.OK);
                     ResetFormState();
                     return;
                 }
@@ -340,24 +340,24 @@ namespace QuadeRio
                 else path = pathTextBox.Text;
 
                 ResetFormState();
-                DialogResult dialogResult = TopMostMessageBox.Show(result, dialogTitle);
+                TopMostMessageBox.Show(result, dialogTitle);
 
                 if (showSecondMessage)
                 {
                     if (hasSearchCompleted) result = alternatePrefix + @"\ExchangeRestore.log";
                     else result = @"c:\ProgramData\ExchangeRestore.log";
-                    DialogResult dr = TopMostMessageBox.Show(result, dialogTitle);
+                    TopMostMessageBox.Show(result, dialogTitle);
                 }
 
                 // strErrorMessage is reused here to hold the error log path.
                 strErrorMessage = outputFolder + @"\error.log";
-                if (File.Exists(strErrorMessage)) { Process e = Process.Start("explorer.exe", strErrorMessage); }
-                if (Directory.Exists(path)) { Process p = Process.Start("explorer.exe", path); }
+                if (File.Exists(strErrorMessage)) { Process.Start("explorer.exe", strErrorMessage); }
+                if (Directory.Exists(path)) { Process.Start("explorer.exe", path); }
             }
 
             catch (Exception exc)
             {
-                DialogResult dr = MessageBox.Show(exc.Message);
+                MessageBox.Show(exc.Message);
                 ResetFormState();
             }
         }
@@ -381,7 +381,7 @@ namespace QuadeRio
                     // logout
                     try
                     {
-                        bool success = imap.Disconnect();
+                        imap.Disconnect();
                     }
                     catch { }
                 }
@@ -480,7 +480,7 @@ namespace QuadeRio
                             {
                                 try
                                 {
-                                    bool deleted = imap.DeleteMailbox(folderName);
+                                    imap.DeleteMailbox(folderName);
                                 }
                                 catch { }
                                 folderName = String.Empty;
