@@ -72,8 +72,8 @@ namespace QuadeRio
 
                 // Explorer is launched only for an error log and a folder that exist, so nothing
                 // opens when the run wrote no error log or the path is gone.
-                String MigrationResultsLog = outputFolder + @"\error.log";
-                if (File.Exists(MigrationResultsLog)) Process.Start("explorer.exe", MigrationResultsLog);
+                String errorLogPath = outputFolder + @"\error.log";
+                if (File.Exists(errorLogPath)) Process.Start("explorer.exe", errorLogPath);
 
                 if (Directory.Exists(path)) { Process.Start("explorer.exe", path); }
             }
@@ -104,16 +104,16 @@ namespace QuadeRio
                     String path = pathTextBox.Text;
                     if (accountsChosenFromDialog || BatchModeCheckBox.Checked)
                     {
-                        string[] mFolders;
+                        string[] subfolders;
 
                         // Only direct children are listed; a path with no subfolders gives an
                         // empty array and the loop does nothing.
-                        mFolders = Directory.GetDirectories(path, @"*", SearchOption.TopDirectoryOnly);
+                        subfolders = Directory.GetDirectories(path, @"*", SearchOption.TopDirectoryOnly);
 
-                        for (int i = 0; i < mFolders.Length; i++)
+                        for (int i = 0; i < subfolders.Length; i++)
                         {
                             // path is reassigned from the array at the top of every pass.
-                            path = mFolders[i];
+                            path = subfolders[i];
                             // Progress is refreshed with -1 before each folder is archived and
                             // with -2 before its deletion step.
                             UpdateProgressMessage(-1);
@@ -125,8 +125,8 @@ namespace QuadeRio
                                 // folder being archived.
                                 DateTime now = DateTime.Now;
                                 String nowString = now.ToString(@"yyyyMMdd_HHmmss");
-                                String foldername = @"#BKP_" + nowString + @"#";
-                                String target = path + @"\" + foldername;
+                                String backupName = @"#BKP_" + nowString + @"#";
+                                String target = path + @"\" + backupName;
                                 // A failing archive skips the deletion step below for this
                                 // folder and goes on to the next one.
                                 WriteZipArchive(path, target);
@@ -150,8 +150,8 @@ namespace QuadeRio
                         try
                         {
                             String nowString = DateTime.Now.ToString(@"yyyyMMdd_HHmmss");
-                            String foldername = @"#BKP_" + nowString + @"#";
-                            String target = pathTextBox.Text.ToString() + @"\" + foldername;
+                            String backupName = @"#BKP_" + nowString + @"#";
+                            String target = pathTextBox.Text.ToString() + @"\" + backupName;
                             WriteZipArchive(pathTextBox.Text.ToString(), target);
                         }
                         // A failing archive goes to the outer catch, which reports it, so nothing
@@ -215,8 +215,8 @@ namespace QuadeRio
                     TopMostMessageBox.Show(result, dialogTitle);
                 }
 
-                String MigrationResultsLog = outputFolder + @"\error.log";
-                if (File.Exists(MigrationResultsLog)) Process.Start("explorer.exe", MigrationResultsLog);
+                String errorLogPath = outputFolder + @"\error.log";
+                if (File.Exists(errorLogPath)) Process.Start("explorer.exe", errorLogPath);
 
                 if (Directory.Exists(openPath)) { Process.Start("explorer.exe", openPath); }
             }
@@ -239,7 +239,7 @@ namespace QuadeRio
             {
                 archiveFile = String.Empty;
                 String strErrorMessage;
-                Domino.NotesDatabase NAB = null;
+                Domino.NotesDatabase templateDatabase = null;
                 try
                 {
                     UpdateProgressStatus(-1);
@@ -247,14 +247,14 @@ namespace QuadeRio
                     // this block is reported as an authentication failure.
                     notesSession = new Domino.NotesSessionClass();
                     notesSession.Initialize(String.Empty);
-                    String nversion = notesSession.NotesVersion;
-                    nversion = nversion.Replace("Release ", "");
+                    String notesVersion = notesSession.NotesVersion;
+                    notesVersion = notesVersion.Replace("Release ", "");
                     // The template number comes from the first three characters of the version
                     // once "Release " is stripped, with dots and spaces then removed: "Release
                     // 9.0.1" becomes "9.0.1", then "9.0", then "90", giving "mail90.nsf" below. A
                     // version shorter than three characters throws and lands in the authentication
                     // message.
-                    archiveFile = nversion.Substring(0, 3);
+                    archiveFile = notesVersion.Substring(0, 3);
                     if (archiveFile.Length > 0)
                     {
                         archiveFile = archiveFile.Replace(".", "");
@@ -268,7 +268,7 @@ namespace QuadeRio
                     ResetFormState();
                     return;
                 }
-                NAB = null;
+                templateDatabase = null;
                 try
                 {
                     notesTempDatabase = null;
@@ -278,16 +278,16 @@ namespace QuadeRio
                     if (!BatchModeCheckBox.Checked)
                     {
                         String dbName = pathTextBox.Text;
-                        String strDbLocation = @"mail" + archiveFile + @".nsf";
+                        String templateFileName = @"mail" + archiveFile + @".nsf";
 
                         // The empty server name points at the local data directory, and the
                         // template is opened with the third argument set to true.
-                        NAB = notesSession.GetDatabase(String.Empty, strDbLocation, true);
+                        templateDatabase = notesSession.GetDatabase(String.Empty, templateFileName, true);
 
                         // The new database is written at the path typed in pathTextBox, with the
                         // inherit flag set and a maximum size of 0, and Anonymous is then given
                         // reader access.
-                        newDatabase = NAB.CreateFromTemplate(String.Empty, dbName, true, 0);
+                        newDatabase = templateDatabase.CreateFromTemplate(String.Empty, dbName, true, 0);
                         newDatabase.GrantAccess(@"Anonymous", Domino.ACLLEVEL.ACLLEVEL_READER);
                     }
                 }
@@ -305,7 +305,7 @@ namespace QuadeRio
                     // databases are no longer held by the form.
                     notesTempDatabase = null;
                     newDatabase = null;
-                    NAB = null;
+                    templateDatabase = null;
                     notesSession = null;
                 }
                 catch { }
@@ -370,7 +370,7 @@ namespace QuadeRio
         /// failed connect, a refused login or a thrown error; batch and preview runs return true
         /// right after connecting, with no folder change.
         /// </summary>
-        bool ConnectAndManageFolder(ref Chilkat.Imap imap, ref Aspose.Email.Clients.Imap.ImapClient googleClient, ref MailBee.ImapMail.Imap mimap)
+        bool ConnectAndManageFolder(ref Chilkat.Imap imap, ref Aspose.Email.Clients.Imap.ImapClient asposeClient, ref MailBee.ImapMail.Imap mimap)
         {
             try
             {
@@ -390,7 +390,7 @@ namespace QuadeRio
                     // Stage 0 uses the Aspose client and any other stage MailBee; the same test
                     // picks which client is created below.
                     if (Stage == 0)
-                        googleClient.Dispose();
+                        asposeClient.Dispose();
                     else
                         mimap.Disconnect();
                 }
@@ -508,9 +508,9 @@ namespace QuadeRio
                     {
                         // The Aspose client gets a 400000 ms timeout and automatic security
                         // selection; the ref parameter now points at this new client.
-                        googleClient = new ImapClient(serverHost, serverPort, userName, password);
-                        googleClient.Timeout = 400000;
-                        googleClient.SecurityOptions = Aspose.Email.Clients.SecurityOptions.Auto;
+                        asposeClient = new ImapClient(serverHost, serverPort, userName, password);
+                        asposeClient.Timeout = 400000;
+                        asposeClient.SecurityOptions = Aspose.Email.Clients.SecurityOptions.Auto;
 
                         if (BatchModeCheckBox.Checked || PreviewCheckBox.Checked)
                         {
@@ -539,7 +539,7 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        googleClient.DeleteFolder(folderName);
+                                        asposeClient.DeleteFolder(folderName);
                                     }
                                     catch { }
                                     folderName = String.Empty;
@@ -549,14 +549,14 @@ namespace QuadeRio
                             {
                                 // The folder is created only when ExistFolder reports it missing,
                                 // so an existing target is reused.
-                                if (!googleClient.ExistFolder(folderName))
-                                    googleClient.CreateFolder(folderName);
+                                if (!asposeClient.ExistFolder(folderName))
+                                    asposeClient.CreateFolder(folderName);
                             }
                             else
                             {
                                 try
                                 {
-                                    googleClient.DeleteFolder(folderName);
+                                    asposeClient.DeleteFolder(folderName);
                                 }
                                 catch { }
                                 folderName = String.Empty;
@@ -652,7 +652,7 @@ namespace QuadeRio
         /// follows the same choice, chilkatCheckBox first and then Stage. Returns false only when
         /// something outside the swallowed delete calls throws.
         /// </summary>
-        bool ManageMailbox(Chilkat.Imap imap, Aspose.Email.Clients.Imap.ImapClient googleClient, MailBee.ImapMail.Imap mimap)
+        bool ManageMailbox(Chilkat.Imap imap, Aspose.Email.Clients.Imap.ImapClient asposeClient, MailBee.ImapMail.Imap mimap)
         {
             try
             {
@@ -681,14 +681,14 @@ namespace QuadeRio
                     {
                         if (!deleteCheckBox.Checked)
                         {
-                            if (!googleClient.ExistFolder(folderName))
-                                googleClient.CreateFolder(folderName);
+                            if (!asposeClient.ExistFolder(folderName))
+                                asposeClient.CreateFolder(folderName);
                         }
                         else
                         {
                             try
                             {
-                                googleClient.DeleteFolder(folderName);
+                                asposeClient.DeleteFolder(folderName);
                             }
                             catch { }
                             folderName = string.Empty;
