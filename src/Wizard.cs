@@ -63,9 +63,9 @@ namespace QuadeRio
 
             try
             {
-                DateTime dt = DateTime.Now;
-                string dp = dt.ToString("MM-dd-yyyy-HH-mm");
-                dataFolderPath = dataFolderPath + "\\EmailDuplicateTools" + "_" + dp;
+                DateTime now = DateTime.Now;
+                string timeStamp = now.ToString("MM-dd-yyyy-HH-mm");
+                dataFolderPath = dataFolderPath + "\\EmailDuplicateTools" + "_" + timeStamp;
 
                 try
                 {
@@ -99,21 +99,21 @@ namespace QuadeRio
         }
         #region Stift
 
-        void UpdateStatus(int f)
+        void UpdateStatus(int status)
         {
             try
             {
                 if(StatusLabel.InvokeRequired)
                 {
-                    Invoke(new MethodInvoker(() => UpdateStatus(f)));
+                    Invoke(new MethodInvoker(() => UpdateStatus(status)));
                     return;
                 }
-                if (f == 0)
+                if (status == 0)
                 {
                     StatusLabel.Visible = true;
                     StatusLabel.Text = "Processing, please wait…";
                 }
-                else if (f == 1)
+                else if (status == 1)
                 {
                     if (hasSearchCompleted == true)
                     {
@@ -325,7 +325,7 @@ namespace QuadeRio
 
                 }
 
-                else if (f == -1)
+                else if (status == -1)
                 {
                     //Invalid Credential, UnAuthorised access
                     CancelButton.Enabled = true;
@@ -336,7 +336,7 @@ namespace QuadeRio
                     StatusLabel.Visible = true;
                     StatusLabel.Text = "You are not authorized to access this mailbox.";
                 }
-                else if (f == -2)
+                else if (status == -2)
                 {
                     StatusLabel.Visible = true;
                     StatusLabel.Text = "Invalid connection, server is wrong or not running.";
