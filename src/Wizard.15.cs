@@ -158,27 +158,25 @@ namespace QuadeRio
 
                         try
                         {
-                            string path = sourcePath;
-
                             // The branches are tried in order and the first match wins. The
                             // EndsWith tests come first and use fixed English names, so a path
                             // whose last part is a well-known folder maps to that folder itself.
                             // For example, "Archive/Inbox" resolves to InboxUri, not to a
                             // subfolder. An ending of ".nsf" or ".olktk" selects NotesUri or
                             // TasksUri.
-                            if (path.ToLower().EndsWith(".nsf")) { folderInfo = Client.GetFolderInfo(mailboxInfo.NotesUri); }
-                            else if (path.ToLower().EndsWith(".olktk")) { folderInfo = Client.GetFolderInfo(mailboxInfo.TasksUri); }
-                            else if (path.ToLower().EndsWith("Inbox".ToLower()))
+                            if (sourcePath.ToLower().EndsWith(".nsf")) { folderInfo = Client.GetFolderInfo(mailboxInfo.NotesUri); }
+                            else if (sourcePath.ToLower().EndsWith(".olktk")) { folderInfo = Client.GetFolderInfo(mailboxInfo.TasksUri); }
+                            else if (sourcePath.ToLower().EndsWith("Inbox".ToLower()))
                             { folderInfo = Client.GetFolderInfo(mailboxInfo.InboxUri); }
-                            else if (path.ToLower().EndsWith("Deleted Items".ToLower()) || path.ToLower().EndsWith("trash"))
+                            else if (sourcePath.ToLower().EndsWith("Deleted Items".ToLower()) || sourcePath.ToLower().EndsWith("trash"))
                             { folderInfo = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri); }
-                            else if (path.ToLower().EndsWith("Drafts".ToLower()))
+                            else if (sourcePath.ToLower().EndsWith("Drafts".ToLower()))
                             { folderInfo = Client.GetFolderInfo(mailboxInfo.DraftsUri); }
-                            else if (path.ToLower().EndsWith("Sent Items".ToLower()) || path.ToLower().EndsWith("sent"))
+                            else if (sourcePath.ToLower().EndsWith("Sent Items".ToLower()) || sourcePath.ToLower().EndsWith("sent"))
                             { folderInfo = Client.GetFolderInfo(mailboxInfo.SentItemsUri); }
-                            else if (path.ToLower().EndsWith("Outbox".ToLower()))
+                            else if (sourcePath.ToLower().EndsWith("Outbox".ToLower()))
                             { folderInfo = Client.GetFolderInfo(mailboxInfo.OutboxUri); }
-                            else if (path.ToLower().EndsWith("journal"))
+                            else if (sourcePath.ToLower().EndsWith("journal"))
                             { folderInfo = Client.GetFolderInfo(mailboxInfo.JournalUri); }
                             else if (relativePath.IndexOf(secondaryImageKey, StringComparison.OrdinalIgnoreCase) != -1)
                             {
