@@ -101,51 +101,51 @@ namespace QuadeRio
                 {
                     UpdateProgressStatus(-1);
 
-                    string Email = string.Empty;
+                    string domainSuffix = string.Empty;
 
                     // Each branch sets a suffix to append to a bare user name, plus the host and
                     // port for the first connection attempt. Port 993 is the standard IMAPS port.
                     if (ProviderType == 18 || ProviderType == 29)
                     {
-                        Email = "@gmail.com";
+                        domainSuffix = "@gmail.com";
                         serverHost = "imap.gmail.com";
                         serverPort = 993;
                     }
                     else if (ProviderType == 20)
                     {
-                        Email = "@mail-domain.example";
+                        domainSuffix = "@mail-domain.example";
                         serverHost = "imap.gmail.com";
                         serverPort = 993;
                     }
                     else if (ProviderType == 21)
                     {
-                        Email = "@mail-domain.example";
+                        domainSuffix = "@mail-domain.example";
                         serverHost = "imap.gmail.com";
                         serverPort = 993;
                     }
                     else if (ProviderType == 30)
                     {
-                        Email = "";
+                        domainSuffix = "";
                         serverHost = "imap.gmail.com";
                         serverPort = 993;
                     }
                     else if (ProviderType == 31)
                     {
-                        Email = "";
+                        domainSuffix = "";
                         serverHost = "imap.gmail.com";
                         serverPort = 993;
                     }
                     else if (ProviderType == 32)
                     {
-                        Email = "";
-                        int indOfserver = emailTextBox.Text.IndexOf('@');
-                        if (indOfserver != -1)
-                            serverHost = emailTextBox.Text.Substring(indOfserver + 1);
+                        domainSuffix = "";
+                        int atIndex = emailTextBox.Text.IndexOf('@');
+                        if (atIndex != -1)
+                            serverHost = emailTextBox.Text.Substring(atIndex + 1);
                         serverPort = 993;
                     }
                     else if (ProviderType == 28)
                     {
-                        Email = "";
+                        domainSuffix = "";
                         // Provider 28 takes host and port from the form. An empty server box gives
                         // the user-name warning, and otherwise an empty port box gives the
                         // PST-name warning.
@@ -164,22 +164,22 @@ namespace QuadeRio
                         }
                         else
                         {
-                            Email = "";
+                            domainSuffix = "";
                             serverHost = serverTextBox.Text;
                             // int.TryParse sets serverPort to 0 when the text is not a number; the
-                            // result flag is not checked.
-                            bool flag = int.TryParse(portTextBox.Text, out serverPort);
+                            // result is not checked.
+                            int.TryParse(portTextBox.Text, out serverPort);
                         }
                     }
                     userName = emailTextBox.Text;
                     password = passwordTextBox.Text;
                     string emailAddress = userName;
-                    if (userName.ToLower().Trim().Contains(Email))
+                    if (userName.ToLower().Trim().Contains(domainSuffix))
                         client = new Aspose.Email.Clients.Imap.ImapClient(serverHost, serverPort, emailAddress, password);
                     else
                     {
-                        client = new Aspose.Email.Clients.Imap.ImapClient(serverHost, serverPort, emailAddress + Email, password);
-                        emailAddress += Email;
+                        client = new Aspose.Email.Clients.Imap.ImapClient(serverHost, serverPort, emailAddress + domainSuffix, password);
+                        emailAddress += domainSuffix;
                     }
 
                     // The timeout is in milliseconds, so a stalled server fails after 15 seconds
@@ -190,20 +190,20 @@ namespace QuadeRio
                     // server, so wrong credentials or host fail here and reach the retry catch
                     // below.
                     Aspose.Email.Clients.Imap.ImapFolderInfo folderInfo = client.GetFolderInfo("INBOX");
-                    string Seperator = "";
+                    string separator = "";
 
-                        // If reading the delimiter throws, Seperator stays empty and the else
+                        // If reading the delimiter throws, separator stays empty and the else
                         // branch below tries a plain folder creation first.
                         try
                         {
-                            Seperator = client.Delimiter;
+                            separator = client.Delimiter;
                         }
                         catch { }
 
                     // Provider 21 never checks for or creates the target folder.
                     if (ProviderType != 21)
                         if (!client.ExistFolder(folderName))
-                            if (Seperator == "/")
+                            if (separator == "/")
                             {
                                 // With a "/" delimiter, the folder is always created under
                                 // "[Wizard]/", so "Backup" becomes "[Wizard]/Backup".
@@ -503,9 +503,9 @@ namespace QuadeRio
                 {
                     // Calls itself on the UI thread with the same text. That call then takes the
                     // direct branch, and Invoke waits until the text is set. Errors are swallowed.
-                    StringCallback b = new StringCallback(SetFolderText);
+                    StringCallback d = new StringCallback(SetFolderText);
                     object[] args = { text };
-                    object returnValue = this.Invoke(b, args);   
+                    object returnValue = this.Invoke(d, args);   
                 }
             }
             catch { }
