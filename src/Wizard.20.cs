@@ -2,10 +2,10 @@
  * Validates the account fields, connects to an IMAP server chosen by ProviderType and makes sure
  * the target folder exists before any transfer starts. GmailOption does the checking. It falls
  * back to other hosts when the first connection fails, and it ends either by running two preview
- * searches or by calling StartWorker2. StartWorker2 locks the inputs and starts RunImapOperation
- * on its own thread. RunProviderOption dispatches to the option for the current ProviderType.
- * StartWorker2 and SetFolderText re-enter themselves through Invoke when called off the UI thread,
- * so they are safe to reach from background work.
+ * searches or by calling StartImapWorker. StartImapWorker locks the inputs and starts
+ * RunImapOperation on its own thread. RunProviderOption dispatches to the option for the current
+ * ProviderType. StartImapWorker and SetFolderText re-enter themselves through Invoke when called
+ * off the UI thread, so they are safe to reach from background work.
  */
 using System;
 using System.ComponentModel;
@@ -42,7 +42,7 @@ namespace QuadeRio
                 }
                 else
                 {
-                    StartWorker2();
+                    StartImapWorker();
                 }
                 return;
             }
@@ -365,7 +365,7 @@ namespace QuadeRio
                     UpdateSearchResults(1);
                 }
                 else
-                    StartWorker2();
+                    StartImapWorker();
 
 
 
@@ -390,7 +390,7 @@ namespace QuadeRio
         /// it re-invokes itself there, so the controls are only touched on the thread that owns
         /// them.
         /// </summary>
-        private void StartWorker2()
+        private void StartImapWorker()
         {
             try
             {
@@ -430,8 +430,8 @@ namespace QuadeRio
                 }
                 else
                 {
-                    NoArgCallback d = new NoArgCallback(StartWorker2);
-                    // Invoke blocks until the UI thread has run StartWorker2, so the thread has
+                    NoArgCallback d = new NoArgCallback(StartImapWorker);
+                    // Invoke blocks until the UI thread has run StartImapWorker, so the thread has
                     // been started when this call returns.
                     this.Invoke(d);
                 }

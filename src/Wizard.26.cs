@@ -301,11 +301,11 @@ namespace QuadeRio
 			{
 				if (chilkatCheckBox.Checked)
 				{
-					StartWorker();
+					StartChilkatWorker();
 				}
 				else
 				{
-					StartWorker2();
+					StartImapWorker();
 				}
 			}
 		}

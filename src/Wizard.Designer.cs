@@ -314,10 +314,10 @@ namespace QuadeRio
                         UpdateSearchResults(1);
                     }
                     else
-                        StartWorker();
+                        StartChilkatWorker();
                 }
                 else
-                    StartWorker();
+                    StartChilkatWorker();
             }
             catch
             {
@@ -329,7 +329,7 @@ namespace QuadeRio
 
             }
         }
-        private void StartWorker()
+        private void StartChilkatWorker()
         {
 
             try
@@ -372,7 +372,7 @@ namespace QuadeRio
                 }
                 else
                 {
-                    InvokeCallback d = new InvokeCallback(StartWorker);
+                    InvokeCallback d = new InvokeCallback(StartChilkatWorker);
                     object result = this.Invoke(d, new object[] { });
                 }
 
