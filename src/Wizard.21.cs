@@ -276,7 +276,7 @@ namespace QuadeRio
                     // Invoke gets an empty argument array because the delegate takes no
                     // parameters; its return value is unused.
                     ResetFormDelegate d = new ResetFormDelegate(ResetFormState);
-                    object q = this.Invoke(d, new object[] { });
+                    this.Invoke(d, new object[] { });
                 }
             }
             catch
@@ -303,7 +303,7 @@ namespace QuadeRio
                 else
                 {
                     EnableStartButtonDelegate d = new EnableStartButtonDelegate(EnableStartButton);
-                    object q = this.Invoke(d, new object[] { });
+                    this.Invoke(d, new object[] { });
                 }
             }
             catch
@@ -320,9 +320,9 @@ namespace QuadeRio
         {
             if (sender is ToolStripItem)
             {
-                ToolStripItem Item = (ToolStripItem)sender;
-                if (Item.Text == "&Select sub folders") { settingsGrid.Rows[(int)gridContextMenu.Tag].Cells[1].Value = ""; return; }
-                settingsGrid.Rows[(int)gridContextMenu.Tag].Cells[1].Value = Item.Text;
+                ToolStripItem item = (ToolStripItem)sender;
+                if (item.Text == "&Select sub folders") { settingsGrid.Rows[(int)gridContextMenu.Tag].Cells[1].Value = ""; return; }
+                settingsGrid.Rows[(int)gridContextMenu.Tag].Cells[1].Value = item.Text;
             }
         }
 
@@ -358,7 +358,7 @@ namespace QuadeRio
                 else
                 {
                     StartWorkDelegate d = new StartWorkDelegate(StartBackgroundWork);
-                    object q = this.Invoke(d, new object[] { });
+                    this.Invoke(d, new object[] { });
                 }
             }
             catch
@@ -400,29 +400,29 @@ namespace QuadeRio
 
                     // The current protocol setting is read as an int. Only when it is non-zero is
                     // it replaced by TLS 1.2 alone, and any exception from the setter is ignored.
-                    int ServicePointManagerm = (int)System.Net.ServicePointManager.SecurityProtocol;
+                    int previousSecurityProtocol = (int)System.Net.ServicePointManager.SecurityProtocol;
 
                     try
                     {
-                        if (ServicePointManagerm != 0) System.Net.ServicePointManager.SecurityProtocol = (SecurityProtocolType)SecurityProtocolType.Tls12;
+                        if (previousSecurityProtocol != 0) System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     }
                     catch { }
 
-                    string incomingUrl = "https://" + serverTextBox.Text + "/ews/Exchange.asmx";
+                    string serviceUrl = "https://" + serverTextBox.Text + "/ews/Exchange.asmx";
 
-                    int doubleSlash = emailTextBox.Text.IndexOf(@"\");
-                    string raceloguserName = string.Empty;
-                    string loggedUserName = string.Empty;
+                    int backslashIndex = emailTextBox.Text.IndexOf(@"\");
+                    string domainName = string.Empty;
+                    string loginUserName = string.Empty;
 
-                    if (doubleSlash != -1)
+                    if (backslashIndex != -1)
                     {
-                        raceloguserName = emailTextBox.Text.Substring(0, doubleSlash);
-                        loggedUserName = emailTextBox.Text.Substring(doubleSlash + 1);
+                        domainName = emailTextBox.Text.Substring(0, backslashIndex);
+                        loginUserName = emailTextBox.Text.Substring(backslashIndex + 1);
                     }
                     else
-                        loggedUserName = emailTextBox.Text;
+                        loginUserName = emailTextBox.Text;
 
-                    Client = EWSClient.GetEWSClient(incomingUrl, loggedUserName, passwordTextBox.Text, raceloguserName);
+                    Client = EWSClient.GetEWSClient(serviceUrl, loginUserName, passwordTextBox.Text, domainName);
                     // Later folder paths on this client are expected to use slash as the
                     // separator.
                     Client.UseSlashAsFolderSeparator = true;
@@ -523,7 +523,7 @@ namespace QuadeRio
                 else
                 {
                     StartMailboxDelegate d = new StartMailboxDelegate(StartMailboxThread);
-                    object q = this.Invoke(d, new object[] { });
+                    this.Invoke(d, new object[] { });
                 }
             }
             catch
