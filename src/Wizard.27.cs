@@ -52,8 +52,8 @@ namespace QuadeRio
                     {
                         System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                     }
-                    System.Net.NetworkCredential credential = null;
-                    Aspose.Email.Clients.OAuthNetworkCredential credential2 = null;
+                    System.Net.NetworkCredential passwordCredential = null;
+                    Aspose.Email.Clients.OAuthNetworkCredential tokenCredential = null;
                     if (ProviderType == 25)
                     {
                         // selectedFileName is passed as the MSAL client ID. The authority is the
@@ -69,15 +69,13 @@ namespace QuadeRio
                         // the exception goes to the inner catch, which shows the message.
                         Microsoft.Identity.Client.AuthenticationResult authResult = await application.AcquireTokenInteractive(scopes).ExecuteAsync();
                         string accessToken = authResult.AccessToken;
-                        credential2 = new Aspose.Email.Clients.OAuthNetworkCredential(accessToken);
+                        tokenCredential = new Aspose.Email.Clients.OAuthNetworkCredential(accessToken);
                         clientApplication = application;
                     }
                     else
                     {
-                        string userName = emailTextBox.Text;
-                        string password = passwordTextBox.Text;
                         // The domain is left empty, so the user name is sent as typed.
-                        credential = new System.Net.NetworkCredential(userName, password, "");
+                        passwordCredential = new System.Net.NetworkCredential(emailTextBox.Text, passwordTextBox.Text, "");
                     }
                     System.Collections.Generic.List<string> endpoints = new System.Collections.Generic.List<string>();
                     endpoints.Add(App.Resources.StringTable.Get(70523));
@@ -94,11 +92,11 @@ namespace QuadeRio
                         {
                             if (ProviderType == 25)
                             {
-                                Client = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(endpoints[index], (System.Net.ICredentials) credential2);
+                                Client = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(endpoints[index], tokenCredential);
                             }
                             else
                             {
-                                Client = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(endpoints[index], (System.Net.ICredentials) credential);
+                                Client = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(endpoints[index], passwordCredential);
                             }
                             // The endpoint that connected is recorded in secondaryImageKey.
                             secondaryImageKey = endpoints[index];
