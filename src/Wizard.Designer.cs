@@ -16,42 +16,42 @@ namespace QuadeRio
                 Stage = 0;
                 if (emailTextBox.Text.Trim() == "" || passwordTextBox.Text.Trim() == "")
                 {
-                    string str = "";
+                    string strMessage = "";
 
                     if (ProviderType == 18)
                     {
-                        str = "Please enter your full gmail email username and password.";
+                        strMessage = "Please enter your full gmail email username and password.";
                     }
                     else if (ProviderType == 29)
                     {
-                        str = "Please enter your full yahoo email username and password.";
+                        strMessage = "Please enter your full yahoo email username and password.";
                     }
                     else if (ProviderType == 20)
                     {
-                        str = "Please enter your full AOL email username and password.";
+                        strMessage = "Please enter your full AOL email username and password.";
                     }
                     else if (ProviderType == 21)
                     {
-                        str = "Please enter your full Office 365 email username and password.";
+                        strMessage = "Please enter your full Office 365 email username and password.";
                     }
                     else if (ProviderType == 30)
                     {
-                        str = "Please enter your full iCloud email username and password.";
+                        strMessage = "Please enter your full iCloud email username and password.";
                     }
                     else if (ProviderType == 31)
                     {
-                        str = "Please enter your full Exchange email username and password.";
+                        strMessage = "Please enter your full Exchange email username and password.";
                     }
                     else if (ProviderType == 32)
                     {
-                        str = "Please enter your full Yahoo.ru email username and password.";
+                        strMessage = "Please enter your full Yahoo.ru email username and password.";
                     }
                     else if (ProviderType == 28)
                     {
-                        str = "Please enter your full GoDaddy email username and password.";
+                        strMessage = "Please enter your full GoDaddy email username and password.";
                     }
 
-                    DialogResult result1 = MessageBox.Show(str, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    DialogResult result = MessageBox.Show(strMessage, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     PreviewCheckBox.Checked = false;
                     ResetFormState();
                     return;
@@ -126,20 +126,20 @@ namespace QuadeRio
                     {
                         if (serverTextBox.Text.Trim() == "" || portTextBox.Text.Trim() == "")
                         {
-                            string str = "";
+                            string strMessage = "";
                             if (serverTextBox.Text.Trim() == "")
-                                str = "Please enter IMAP server name for other server";
+                                strMessage = "Please enter IMAP server name for other server";
                             else
-                                str = "Please enter IMAP port for other server";
+                                strMessage = "Please enter IMAP port for other server";
 
-                            DialogResult result1 = MessageBox.Show(str, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            DialogResult result = MessageBox.Show(strMessage, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             PreviewCheckBox.Checked = false;
                             ResetFormState();
                             return;
 
                         }
                         serverHost = serverTextBox.Text;
-                        bool b = Int32.TryParse(portTextBox.Text, out serverPort);
+                        Int32.TryParse(portTextBox.Text, out serverPort);
 
 
                     }
@@ -177,7 +177,7 @@ namespace QuadeRio
 
                             }
 
-                            bool success3 = imap.Disconnect();
+                            bool disconnected = imap.Disconnect();
                         }
 
                         if (!boolLogin)
@@ -214,7 +214,7 @@ namespace QuadeRio
 
                                         }
 
-                                        bool success3 = imap.Disconnect();
+                                        bool disconnected = imap.Disconnect();
                                     }
                                     if (!boolLogin)
                                     {
@@ -246,7 +246,7 @@ namespace QuadeRio
 
                                                 }
 
-                                                bool success3 = imap.Disconnect();
+                                                bool disconnected = imap.Disconnect();
                                             }
                                         }
 
