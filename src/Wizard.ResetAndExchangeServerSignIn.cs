@@ -411,18 +411,18 @@ namespace QuadeRio
                     string serviceUrl = "https://" + serverTextBox.Text + "/ews/Exchange.asmx";
 
                     int backslashIndex = emailTextBox.Text.IndexOf(@"\");
-                    string domainName = string.Empty;
+                    string loginDomain = string.Empty;
                     string loginUserName = string.Empty;
 
                     if (backslashIndex != -1)
                     {
-                        domainName = emailTextBox.Text.Substring(0, backslashIndex);
+                        loginDomain = emailTextBox.Text.Substring(0, backslashIndex);
                         loginUserName = emailTextBox.Text.Substring(backslashIndex + 1);
                     }
                     else
                         loginUserName = emailTextBox.Text;
 
-                    Client = EWSClient.GetEWSClient(serviceUrl, loginUserName, passwordTextBox.Text, domainName);
+                    Client = EWSClient.GetEWSClient(serviceUrl, loginUserName, passwordTextBox.Text, loginDomain);
                     // Later folder paths on this client are expected to use slash as the
                     // separator.
                     Client.UseSlashAsFolderSeparator = true;
