@@ -1,6 +1,6 @@
 /*
  * Wizard form handlers that run a numbered folder scan on the path typed in pathTextBox, then
- * report, log and open the result. Each RunFolderOperation method passes its own mode number to
+ * report, log and open the result. Each ExportFolders method passes its own mode number to
  * ReadFolderStructure, builds a summary from string-table entries and the trimmed path, resets the
  * form and shows one or two top-most messages. It then starts the program named by entry 29581 on
  * the report file under outputFolder and on the scanned folder. The link handlers pick a target
@@ -30,7 +30,7 @@ namespace QuadeRio
         /// scan, the messages or the process starts lands in the outer catch, which shows only
         /// ex.Message and resets the form, so nothing is opened after a failure.
         /// </summary>
-        void RunFolderOperation6() {
+        void ExportFoldersWithMailPrinter() {
             try {
                 ReadFolderStructure(6, null, null, pathTextBox.Text, "", "", null, null, null);
                 string text;
@@ -86,9 +86,9 @@ namespace QuadeRio
             }
         }
         /// <summary>
-        /// Same sequence as RunFolderOperation6, with mode 7 passed to ReadFolderStructure.
+        /// Same sequence as ExportFoldersWithMailPrinter, with mode 7 passed to ReadFolderStructure.
         /// </summary>
-        void RunFolderOperation7() {
+        void ExportFoldersToRtf() {
             try {
                 ReadFolderStructure(7, null, null, pathTextBox.Text, "", "", null, null, null);
                 string text;
@@ -132,9 +132,9 @@ namespace QuadeRio
             }
         }
         /// <summary>
-        /// Same sequence as RunFolderOperation6, with mode 8 passed to ReadFolderStructure.
+        /// Same sequence as ExportFoldersWithMailPrinter, with mode 8 passed to ReadFolderStructure.
         /// </summary>
-        void RunFolderOperation8() {
+        void ExportFoldersToDoc() {
             try {
                 ReadFolderStructure(8, null, null, pathTextBox.Text, "", "", null, null, null);
                 string text;
@@ -178,11 +178,11 @@ namespace QuadeRio
             }
         }
         /// <summary>
-        /// Differs from the other RunFolderOperation methods in two ways: it passes mode 12, and
+        /// Differs from the other ExportFolders methods in two ways: it passes mode 12, and
         /// its summary puts entry 52973 before the path instead of 29027. It also writes no log
         /// lines, so no error-swallowing inner try is needed.
         /// </summary>
-        void RunFolderOperation12() {
+        void ExportFoldersToProfileMbox() {
             try {
                 ReadFolderStructure(12, null, null, pathTextBox.Text, "", "", null, null, null);
                 string text;
@@ -217,9 +217,9 @@ namespace QuadeRio
             }
         }
         /// <summary>
-        /// Same sequence as RunFolderOperation6, with mode 4 passed to ReadFolderStructure.
+        /// Same sequence as ExportFoldersWithMailPrinter, with mode 4 passed to ReadFolderStructure.
         /// </summary>
-        void RunFolderOperation4() {
+        void ExportFoldersToMbox() {
             try {
                 ReadFolderStructure(4, null, null, pathTextBox.Text, "", "", null, null, null);
                 string text;
@@ -263,9 +263,9 @@ namespace QuadeRio
             }
         }
         /// <summary>
-        /// Same sequence as RunFolderOperation6, with mode 3 passed to ReadFolderStructure.
+        /// Same sequence as ExportFoldersWithMailPrinter, with mode 3 passed to ReadFolderStructure.
         /// </summary>
-        void RunFolderOperation3() {
+        void ExportFoldersToHtml() {
             try {
                 ReadFolderStructure(3, null, null, pathTextBox.Text, "", "", null, null, null);
                 string text;

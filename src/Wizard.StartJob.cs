@@ -315,18 +315,18 @@ namespace QuadeRio
 								scanThread = new Thread(new ThreadStart(ScanFoldersOpenDir));
 
 							else if (ProviderType == 4)
-								scanThread = new Thread(new ThreadStart(RunFolderOperation4));
+								scanThread = new Thread(new ThreadStart(ExportFoldersToMbox));
 
 							else if (ProviderType == 5)
 								scanThread = new Thread(new ThreadStart(ScanFoldersPlain));
 							else if ((ProviderType == 6) || (ProviderType == 7))
-								scanThread = new Thread(new ThreadStart(RunFolderOperation3));
+								scanThread = new Thread(new ThreadStart(ExportFoldersToHtml));
 							else if (ProviderType == 8)
-								scanThread = new Thread(new ThreadStart(RunFolderOperation6));
+								scanThread = new Thread(new ThreadStart(ExportFoldersWithMailPrinter));
 							else if (ProviderType == 9)
-								scanThread = new Thread(new ThreadStart(RunFolderOperation7));
+								scanThread = new Thread(new ThreadStart(ExportFoldersToRtf));
 							else if (ProviderType == 10)
-								scanThread = new Thread(new ThreadStart(RunFolderOperation8));
+								scanThread = new Thread(new ThreadStart(ExportFoldersToDoc));
 
 							else if (ProviderType == 11)
 								scanThread = new Thread(new ThreadStart(ScanFoldersFull));
@@ -364,7 +364,7 @@ namespace QuadeRio
 								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + str_statusText + StringTable.GetString(41672);
 								DirectoryInfo di = Directory.CreateDirectory(pstFilePath);
 								pathTextBox.Text = pstFilePath;
-								scanThread = new Thread(new ThreadStart(RunFolderOperation12));
+								scanThread = new Thread(new ThreadStart(ExportFoldersToProfileMbox));
 							}
 							else if (ProviderType == 16)
 							{
