@@ -33,20 +33,20 @@ namespace QuadeRio
         void ExportFoldersWithMailPrinter() {
             try {
                 ReadFolderStructure(6, null, null, pathTextBox.Text, "", "", null, null, null);
-                string text;
+                string message;
                 // useAlternateText picks the first part of the summary, and the same flag later
                 // picks which line is logged, so the message and the log stay in step.
                 if (useAlternateText) {
-                    text = StringTable.GetString(28919);
+                    message = StringTable.GetString(28919);
                 } else {
-                    text = StringTable.GetString(28958);
+                    message = StringTable.GetString(28958);
                 }
-                text = text + StringTable.GetString(29027) + pathTextBox.Text.Trim();
+                message = message + StringTable.GetString(29027) + pathTextBox.Text.Trim();
                 // Logging is best-effort: the empty catch drops any error from AppendToLogFile, so
                 // a log failure never stops the messages or the report from opening.
                 try {
-                    string text2 = StringTable.GetString(28740) + pathTextBox.Text.Trim();
-                    AppendToLogFile(text2);
+                    string logLine = StringTable.GetString(28740) + pathTextBox.Text.Trim();
+                    AppendToLogFile(logLine);
                     if (useAlternateText) {
                         AppendToLogFile(StringTable.GetString(28779));
                     } else {
@@ -56,29 +56,29 @@ namespace QuadeRio
                 }
                 // The path is read before ResetFormState runs, so the folder opened at the end is
                 // the one just scanned even if the reset changes the text box.
-                string text3 = pathTextBox.Text;
+                string scannedFolder = pathTextBox.Text;
                 ResetFormState();
-                TopMostMessageBox.Show(text, dialogTitle);
+                TopMostMessageBox.Show(message, dialogTitle);
                 // A second message is shown only when showSecondMessage is set. hasSearchCompleted
                 // then chooses between alternatePrefix followed by entry 29094, and entry 29304 on
                 // its own.
                 if (showSecondMessage) {
                     if (hasSearchCompleted) {
-                        text = alternatePrefix + StringTable.GetString(29094);
+                        message = alternatePrefix + StringTable.GetString(29094);
                     } else {
-                        text = StringTable.GetString(29304);
+                        message = StringTable.GetString(29304);
                     }
-                    TopMostMessageBox.Show(text, dialogTitle);
+                    TopMostMessageBox.Show(message, dialogTitle);
                 }
                 // The report path is outputFolder with entry 29552 appended directly, with no
                 // separator added here. The report is opened only if that file exists, and the
                 // scanned folder is opened after it, again only if it exists.
-                string text4 = outputFolder + StringTable.GetString(29552);
-                if (File.Exists(text4)) {
-                    Process.Start(StringTable.GetString(29581), text4);
+                string reportPath = outputFolder + StringTable.GetString(29552);
+                if (File.Exists(reportPath)) {
+                    Process.Start(StringTable.GetString(29581), reportPath);
                 }
-                if (Directory.Exists(text3)) {
-                    Process.Start(StringTable.GetString(29581), text3);
+                if (Directory.Exists(scannedFolder)) {
+                    Process.Start(StringTable.GetString(29581), scannedFolder);
                 }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
@@ -91,16 +91,16 @@ namespace QuadeRio
         void ExportFoldersToRtf() {
             try {
                 ReadFolderStructure(7, null, null, pathTextBox.Text, "", "", null, null, null);
-                string text;
+                string message;
                 if (useAlternateText) {
-                    text = StringTable.GetString(28919);
+                    message = StringTable.GetString(28919);
                 } else {
-                    text = StringTable.GetString(28958);
+                    message = StringTable.GetString(28958);
                 }
-                text = text + StringTable.GetString(29027) + pathTextBox.Text.Trim();
+                message = message + StringTable.GetString(29027) + pathTextBox.Text.Trim();
                 try {
-                    string text2 = StringTable.GetString(28740) + pathTextBox.Text.Trim();
-                    AppendToLogFile(text2);
+                    string logLine = StringTable.GetString(28740) + pathTextBox.Text.Trim();
+                    AppendToLogFile(logLine);
                     if (useAlternateText) {
                         AppendToLogFile(StringTable.GetString(28779));
                     } else {
@@ -108,23 +108,23 @@ namespace QuadeRio
                     }
                 } catch {
                 }
-                string text3 = pathTextBox.Text;
+                string scannedFolder = pathTextBox.Text;
                 ResetFormState();
-                TopMostMessageBox.Show(text, dialogTitle);
+                TopMostMessageBox.Show(message, dialogTitle);
                 if (showSecondMessage) {
                     if (hasSearchCompleted) {
-                        text = alternatePrefix + StringTable.GetString(29094);
+                        message = alternatePrefix + StringTable.GetString(29094);
                     } else {
-                        text = StringTable.GetString(29304);
+                        message = StringTable.GetString(29304);
                     }
-                    TopMostMessageBox.Show(text, dialogTitle);
+                    TopMostMessageBox.Show(message, dialogTitle);
                 }
-                string text4 = outputFolder + StringTable.GetString(29552);
-                if (File.Exists(text4)) {
-                    Process.Start(StringTable.GetString(29581), text4);
+                string reportPath = outputFolder + StringTable.GetString(29552);
+                if (File.Exists(reportPath)) {
+                    Process.Start(StringTable.GetString(29581), reportPath);
                 }
-                if (Directory.Exists(text3)) {
-                    Process.Start(StringTable.GetString(29581), text3);
+                if (Directory.Exists(scannedFolder)) {
+                    Process.Start(StringTable.GetString(29581), scannedFolder);
                 }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
@@ -137,16 +137,16 @@ namespace QuadeRio
         void ExportFoldersToDoc() {
             try {
                 ReadFolderStructure(8, null, null, pathTextBox.Text, "", "", null, null, null);
-                string text;
+                string message;
                 if (useAlternateText) {
-                    text = StringTable.GetString(28919);
+                    message = StringTable.GetString(28919);
                 } else {
-                    text = StringTable.GetString(28958);
+                    message = StringTable.GetString(28958);
                 }
-                text = text + StringTable.GetString(29027) + pathTextBox.Text.Trim();
+                message = message + StringTable.GetString(29027) + pathTextBox.Text.Trim();
                 try {
-                    string text2 = StringTable.GetString(28740) + pathTextBox.Text.Trim();
-                    AppendToLogFile(text2);
+                    string logLine = StringTable.GetString(28740) + pathTextBox.Text.Trim();
+                    AppendToLogFile(logLine);
                     if (useAlternateText) {
                         AppendToLogFile(StringTable.GetString(28779));
                     } else {
@@ -154,23 +154,23 @@ namespace QuadeRio
                     }
                 } catch {
                 }
-                string text3 = pathTextBox.Text;
+                string scannedFolder = pathTextBox.Text;
                 ResetFormState();
-                TopMostMessageBox.Show(text, dialogTitle);
+                TopMostMessageBox.Show(message, dialogTitle);
                 if (showSecondMessage) {
                     if (hasSearchCompleted) {
-                        text = alternatePrefix + StringTable.GetString(29094);
+                        message = alternatePrefix + StringTable.GetString(29094);
                     } else {
-                        text = StringTable.GetString(29304);
+                        message = StringTable.GetString(29304);
                     }
-                    TopMostMessageBox.Show(text, dialogTitle);
+                    TopMostMessageBox.Show(message, dialogTitle);
                 }
-                string text4 = outputFolder + StringTable.GetString(29552);
-                if (File.Exists(text4)) {
-                    Process.Start(StringTable.GetString(29581), text4);
+                string reportPath = outputFolder + StringTable.GetString(29552);
+                if (File.Exists(reportPath)) {
+                    Process.Start(StringTable.GetString(29581), reportPath);
                 }
-                if (Directory.Exists(text3)) {
-                    Process.Start(StringTable.GetString(29581), text3);
+                if (Directory.Exists(scannedFolder)) {
+                    Process.Start(StringTable.GetString(29581), scannedFolder);
                 }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
@@ -185,31 +185,31 @@ namespace QuadeRio
         void ExportFoldersToProfileMbox() {
             try {
                 ReadFolderStructure(12, null, null, pathTextBox.Text, "", "", null, null, null);
-                string text;
+                string message;
                 if (useAlternateText) {
-                    text = StringTable.GetString(28919);
+                    message = StringTable.GetString(28919);
                 } else {
-                    text = StringTable.GetString(28958);
+                    message = StringTable.GetString(28958);
                 }
-                string text2 = pathTextBox.Text.Trim();
-                text = text + StringTable.GetString(52973) + text2;
-                string text3 = pathTextBox.Text;
+                string trimmedPath = pathTextBox.Text.Trim();
+                message = message + StringTable.GetString(52973) + trimmedPath;
+                string scannedFolder = pathTextBox.Text;
                 ResetFormState();
-                TopMostMessageBox.Show(text, dialogTitle);
+                TopMostMessageBox.Show(message, dialogTitle);
                 if (showSecondMessage) {
                     if (hasSearchCompleted) {
-                        text = alternatePrefix + StringTable.GetString(29094);
+                        message = alternatePrefix + StringTable.GetString(29094);
                     } else {
-                        text = StringTable.GetString(29304);
+                        message = StringTable.GetString(29304);
                     }
-                    TopMostMessageBox.Show(text, dialogTitle);
+                    TopMostMessageBox.Show(message, dialogTitle);
                 }
-                string text4 = outputFolder + StringTable.GetString(29552);
-                if (File.Exists(text4)) {
-                    Process.Start(StringTable.GetString(29581), text4);
+                string reportPath = outputFolder + StringTable.GetString(29552);
+                if (File.Exists(reportPath)) {
+                    Process.Start(StringTable.GetString(29581), reportPath);
                 }
-                if (Directory.Exists(text3)) {
-                    Process.Start(StringTable.GetString(29581), text3);
+                if (Directory.Exists(scannedFolder)) {
+                    Process.Start(StringTable.GetString(29581), scannedFolder);
                 }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
@@ -222,16 +222,16 @@ namespace QuadeRio
         void ExportFoldersToMbox() {
             try {
                 ReadFolderStructure(4, null, null, pathTextBox.Text, "", "", null, null, null);
-                string text;
+                string message;
                 if (useAlternateText) {
-                    text = StringTable.GetString(28919);
+                    message = StringTable.GetString(28919);
                 } else {
-                    text = StringTable.GetString(28958);
+                    message = StringTable.GetString(28958);
                 }
-                text = text + StringTable.GetString(29027) + pathTextBox.Text.Trim();
+                message = message + StringTable.GetString(29027) + pathTextBox.Text.Trim();
                 try {
-                    string text2 = StringTable.GetString(28740) + pathTextBox.Text.Trim();
-                    AppendToLogFile(text2);
+                    string logLine = StringTable.GetString(28740) + pathTextBox.Text.Trim();
+                    AppendToLogFile(logLine);
                     if (useAlternateText) {
                         AppendToLogFile(StringTable.GetString(28779));
                     } else {
@@ -239,23 +239,23 @@ namespace QuadeRio
                     }
                 } catch {
                 }
-                string text3 = pathTextBox.Text;
+                string scannedFolder = pathTextBox.Text;
                 ResetFormState();
-                TopMostMessageBox.Show(text, dialogTitle);
+                TopMostMessageBox.Show(message, dialogTitle);
                 if (showSecondMessage) {
                     if (hasSearchCompleted) {
-                        text = alternatePrefix + StringTable.GetString(29094);
+                        message = alternatePrefix + StringTable.GetString(29094);
                     } else {
-                        text = StringTable.GetString(29304);
+                        message = StringTable.GetString(29304);
                     }
-                    TopMostMessageBox.Show(text, dialogTitle);
+                    TopMostMessageBox.Show(message, dialogTitle);
                 }
-                string text4 = outputFolder + StringTable.GetString(29552);
-                if (File.Exists(text4)) {
-                    Process.Start(StringTable.GetString(29581), text4);
+                string reportPath = outputFolder + StringTable.GetString(29552);
+                if (File.Exists(reportPath)) {
+                    Process.Start(StringTable.GetString(29581), reportPath);
                 }
-                if (Directory.Exists(text3)) {
-                    Process.Start(StringTable.GetString(29581), text3);
+                if (Directory.Exists(scannedFolder)) {
+                    Process.Start(StringTable.GetString(29581), scannedFolder);
                 }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
@@ -268,16 +268,16 @@ namespace QuadeRio
         void ExportFoldersToHtml() {
             try {
                 ReadFolderStructure(3, null, null, pathTextBox.Text, "", "", null, null, null);
-                string text;
+                string message;
                 if (useAlternateText) {
-                    text = StringTable.GetString(28919);
+                    message = StringTable.GetString(28919);
                 } else {
-                    text = StringTable.GetString(28958);
+                    message = StringTable.GetString(28958);
                 }
-                text = text + StringTable.GetString(29027) + pathTextBox.Text.Trim();
+                message = message + StringTable.GetString(29027) + pathTextBox.Text.Trim();
                 try {
-                    string text2 = StringTable.GetString(28740) + pathTextBox.Text.Trim();
-                    AppendToLogFile(text2);
+                    string logLine = StringTable.GetString(28740) + pathTextBox.Text.Trim();
+                    AppendToLogFile(logLine);
                     if (useAlternateText) {
                         AppendToLogFile(StringTable.GetString(28779));
                     } else {
@@ -285,23 +285,23 @@ namespace QuadeRio
                     }
                 } catch {
                 }
-                string text3 = pathTextBox.Text;
+                string scannedFolder = pathTextBox.Text;
                 ResetFormState();
-                TopMostMessageBox.Show(text, dialogTitle);
+                TopMostMessageBox.Show(message, dialogTitle);
                 if (showSecondMessage) {
                     if (hasSearchCompleted) {
-                        text = alternatePrefix + StringTable.GetString(29094);
+                        message = alternatePrefix + StringTable.GetString(29094);
                     } else {
-                        text = StringTable.GetString(29304);
+                        message = StringTable.GetString(29304);
                     }
-                    TopMostMessageBox.Show(text, dialogTitle);
+                    TopMostMessageBox.Show(message, dialogTitle);
                 }
-                string text4 = outputFolder + StringTable.GetString(29552);
-                if (File.Exists(text4)) {
-                    Process.Start(StringTable.GetString(29581), text4);
+                string reportPath = outputFolder + StringTable.GetString(29552);
+                if (File.Exists(reportPath)) {
+                    Process.Start(StringTable.GetString(29581), reportPath);
                 }
-                if (Directory.Exists(text3)) {
-                    Process.Start(StringTable.GetString(29581), text3);
+                if (Directory.Exists(scannedFolder)) {
+                    Process.Start(StringTable.GetString(29581), scannedFolder);
                 }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
@@ -314,9 +314,9 @@ namespace QuadeRio
         /// input is returned unchanged. A null PathName throws.
         /// </summary>
         private string GetParentPath(string PathName) {
-            int num = PathName.LastIndexOf(StringTable.GetString(9754));
-            if (num != -1) {
-                return PathName.Substring(0, num);
+            int separatorIndex = PathName.LastIndexOf(StringTable.GetString(9754));
+            if (separatorIndex != -1) {
+                return PathName.Substring(0, separatorIndex);
             }
             return PathName;
         }
@@ -385,7 +385,7 @@ namespace QuadeRio
         /// </summary>
         void LaunchInstaller(object sender, EventArgs e) {
             try {
-                string text = outputFolder + StringTable.GetString(9754) + StringTable.GetString(53278);
+                string installedToolPath = outputFolder + StringTable.GetString(9754) + StringTable.GetString(53278);
                 // A bare file name given to File.Exists is resolved against the current working
                 // directory, so this copy is preferred over the one under outputFolder.
                 if (File.Exists(StringTable.GetString(53278))) {
@@ -399,10 +399,10 @@ namespace QuadeRio
                     // whatever it wrote to the registry.
                     ConfigureFromRegistry();
                     InitializeOptions();
-                } else if (File.Exists(text)) {
+                } else if (File.Exists(installedToolPath)) {
                     isSyncing = true;
-                    Process process2 = Process.Start(text, registryKeyName);
-                    process2.WaitForExit();
+                    Process process = Process.Start(installedToolPath, registryKeyName);
+                    process.WaitForExit();
                     ConfigureFromRegistry();
                     InitializeOptions();
                 }
@@ -416,58 +416,57 @@ namespace QuadeRio
         /// collected.
         /// </summary>
         private List<string> GetCheckedNodePaths(TreeNodeCollection nodes, ref List<string> folderTags) {
-            List<string> list = new List<string>();
+            List<string> paths = new List<string>();
             if (nodes != null) {
                 IEnumerator enumerator = nodes.GetEnumerator();
                 while (enumerator.MoveNext()) {
                     TreeNode treeNode = (TreeNode)enumerator.Current;
-                    // flag starts true for every node and is only turned off by a matching
+                    // include starts true for every node and is only turned off by a matching
                     // exclusion term, so one node's exclusion never carries over to the next.
-                    bool flag = true;
+                    bool include = true;
                     if (treeNode.Checked) {
                         try {
                             // Every occurrence of the machine name followed by entry 9754 is
                             // removed, not only the leading one. The machine-name node itself is
                             // handled by the else branch and adds an empty path.
-                            string acTXT = Environment.MachineName + StringTable.GetString(9754);
+                            string machinePrefix = Environment.MachineName + StringTable.GetString(9754);
                             if (treeNode.FullPath != Environment.MachineName) {
-                                string text = treeNode.FullPath.Replace(acTXT, "");
+                                string relativePath = treeNode.FullPath.Replace(machinePrefix, "");
                                 // Exclusion applies only when both IncludeHistoryCheckBox and
                                 // insertCheckBox are checked. insertTextBox.Text is split on
                                 // commas and the terms are not trimmed.
                                 if (IncludeHistoryCheckBox.Checked && insertCheckBox.Checked) {
                                     try {
-                                        string text2 = insertTextBox.Text;
-                                        IEnumerator enumerator2 = text2.Split(',').GetEnumerator();
-                                        while (enumerator2.MoveNext()) {
-                                            string text4 = (string)enumerator2.Current;
-                                            text2 = text4;
+                                        string exclusionText = insertTextBox.Text;
+                                        IEnumerator termEnumerator = exclusionText.Split(',').GetEnumerator();
+                                        while (termEnumerator.MoveNext()) {
+                                            string term = (string)termEnumerator.Current;
                                             // Empty terms are skipped, and a match is a
                                             // case-insensitive substring test. For example, the
                                             // text "Archive, Junk" gives "Archive" and " Junk", so
                                             // "Old Junk Mail" is excluded but "OldJunk" is kept
                                             // because of the leading space.
-                                            if (text.Length > 0 && text2.Length > 0 && text.IndexOf(text2, 0, StringComparison.OrdinalIgnoreCase) != -1) {
-                                                flag = false;
+                                            if (relativePath.Length > 0 && term.Length > 0 && relativePath.IndexOf(term, 0, StringComparison.OrdinalIgnoreCase) != -1) {
+                                                include = false;
                                             }
                                         }
                                     } catch {
                                     }
                                 }
-                                if (flag) {
-                                    list.Add(text);
+                                if (include) {
+                                    paths.Add(relativePath);
                                 }
-                            } else if (flag) {
-                                list.Add("");
+                            } else if (include) {
+                                paths.Add("");
                             }
                             // A null Tag makes ToString throw. The catch then adds an empty tag
                             // instead, so each added path still gets exactly one tag entry.
                             try {
-                                if (flag) {
+                                if (include) {
                                     folderTags.Add(treeNode.Tag.ToString());
                                 }
                             } catch {
-                                if (flag) {
+                                if (include) {
                                     folderTags.Add("");
                                 }
                             }
@@ -476,10 +475,10 @@ namespace QuadeRio
                     }
                     // Runs for every node, checked or not. Child results are appended after the
                     // parent's own entry, which keeps pre-order.
-                    list.AddRange(GetCheckedNodePaths(treeNode.Nodes, ref folderTags));
+                    paths.AddRange(GetCheckedNodePaths(treeNode.Nodes, ref folderTags));
                 }
             }
-            return list;
+            return paths;
         }
         /// <summary>
         /// Tab index is 1, plus 1 if BatchModeCheckBox is checked, plus 1 if
