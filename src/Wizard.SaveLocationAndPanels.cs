@@ -168,7 +168,7 @@ namespace QuadeRio
 					// existing folder if it is already there, and throws on an invalid or
 					// inaccessible path. Nothing here catches that, so pathTextBox is set only
 					// once the folder exists.
-					DirectoryInfo directoryInfo = Directory.CreateDirectory(path);
+					Directory.CreateDirectory(path);
 					this.pathTextBox.Text = path;
 					this.defaultExportName = StringTable.GetString(56866);
 					return;
@@ -194,18 +194,18 @@ namespace QuadeRio
 							return;
 						}
 						DateTime now = DateTime.Now;
-						string date2 = now.ToString(StringTable.GetString(9757));
-						string text = archiveFolderDialog.SelectedPath;
+						string date = now.ToString(StringTable.GetString(9757));
+						string folder = archiveFolderDialog.SelectedPath;
 						if (this.hasSearchCompleted)
 						{
-							text += StringTable.GetString(9754) + this.baseFileName + StringTable.GetString(9819) + date2;
+							folder += StringTable.GetString(9754) + this.baseFileName + StringTable.GetString(9819) + date;
 						}
 						else
 						{
-							text += StringTable.GetString(42619) + date2;
+							folder += StringTable.GetString(42619) + date;
 						}
-						DirectoryInfo directoryInfo2 = Directory.CreateDirectory(text);
-						this.pathTextBox.Text = text;
+						Directory.CreateDirectory(folder);
+						this.pathTextBox.Text = folder;
 						this.defaultExportName = StringTable.GetString(57207);
 						return;
 					}
@@ -213,8 +213,8 @@ namespace QuadeRio
 					// timestamp, with no baseFileName prefix.
 					if (this.accountsChosenFromDialog)
 					{
-						string text2 = DateTime.Now.ToString(StringTable.GetString(9757));
-						SaveDialog.FileName = text2;
+						string stampName = DateTime.Now.ToString(StringTable.GetString(9757));
+						SaveDialog.FileName = stampName;
 						if (SaveDialog.ShowDialog() != DialogResult.OK)
 						{
 							return;
@@ -223,21 +223,21 @@ namespace QuadeRio
 						// Putting the suggestion back into FileName means the chosen full path
 						// lives only in pathTextBox, and the next ShowDialog starts from the
 						// suggestion again.
-						SaveDialog.FileName = text2;
+						SaveDialog.FileName = stampName;
 						this.defaultExportName = StringTable.GetString(57207);
 						return;
 					}
-					string text3 = DateTime.Now.ToString(StringTable.GetString(9757));
+					string stamp = DateTime.Now.ToString(StringTable.GetString(9757));
 					string fileName = string.Empty;
 					// Otherwise the suggestion is baseFileName, entry 9819 and the timestamp after
 					// a completed search, or entry 57220 and the timestamp before one.
 					if (this.hasSearchCompleted)
 					{
-						fileName = this.baseFileName + StringTable.GetString(9819) + text3;
+						fileName = this.baseFileName + StringTable.GetString(9819) + stamp;
 					}
 					else
 					{
-						fileName = StringTable.GetString(57220) + text3;
+						fileName = StringTable.GetString(57220) + stamp;
 					}
 					SaveDialog.FileName = fileName;
 					if (SaveDialog.ShowDialog() != DialogResult.OK)
@@ -259,39 +259,39 @@ namespace QuadeRio
 							{
 								return;
 							}
-							string text4 = DateTime.Now.ToString(StringTable.GetString(9757));
+							string date = DateTime.Now.ToString(StringTable.GetString(9757));
 							string folder = archiveFolderDialog.SelectedPath;
 							if (this.hasSearchCompleted)
 							{
-								folder += StringTable.GetString(9754) + this.baseFileName + StringTable.GetString(9819) + text4;
+								folder += StringTable.GetString(9754) + this.baseFileName + StringTable.GetString(9819) + date;
 							}
 							else
 							{
-								folder += StringTable.GetString(42619) + text4;
+								folder += StringTable.GetString(42619) + date;
 							}
-							DirectoryInfo directoryInfo3 = Directory.CreateDirectory(folder);
+							Directory.CreateDirectory(folder);
 							this.pathTextBox.Text = folder;
 							this.defaultExportName = StringTable.GetString(57207);
 							return;
 						}
 						else
 						{
-							DateTime now2 = DateTime.Now;
+							DateTime now = DateTime.Now;
 							// Type 13 single-file saves format the timestamp with entry 48622
 							// rather than 9757 and set SaveDialog.Filter before showing it. Unlike
 							// the type 0 paths, FileName and Filter keep these values after the
 							// dialog closes.
-							string arg = now2.ToString(StringTable.GetString(48622));
-							string fileName2 = string.Empty;
+							string stamp = now.ToString(StringTable.GetString(48622));
+							string fileName = string.Empty;
 							if (this.hasSearchCompleted)
 							{
-								fileName2 = this.baseFileName + StringTable.GetString(9819) + arg;
+								fileName = this.baseFileName + StringTable.GetString(9819) + stamp;
 							}
 							else
 							{
-								fileName2 = StringTable.GetString(57220) + arg;
+								fileName = StringTable.GetString(57220) + stamp;
 							}
-							SaveDialog.FileName = fileName2;
+							SaveDialog.FileName = fileName;
 							SaveDialog.Filter = StringTable.GetString(66724);
 							if (SaveDialog.ShowDialog() == DialogResult.OK)
 							{
