@@ -219,26 +219,28 @@ namespace QuadeRio
 
 		private void ValidateGridRows(object sender, EventArgs e)
 		{
-			// flag stays true only if every row is unreadable or equals the GetString(10869) value
-			// after trimming. A single other row clears it, and then the run proceeds.
-			bool flag = true;
+			// allRowsUnassigned stays true only if every row is unreadable or equals the
+			// GetString(10869) value after trimming. A single other row clears it, and then the run
+			// proceeds.
+			bool allRowsUnassigned = true;
 			messageSubjects.Clear();
 			foreach (DataGridViewRow row in settingsGrid.Rows)
 			{
 				try
 				{
-					string item2 = row.Cells[1].Value.ToString();
+					string cellValue = row.Cells[1].Value.ToString();
 					try
 					{
-						// When the marker is found at index num, the first num + 1 characters are
-						// removed, so a marker at index 3 drops 4 characters. The two strings are
-						// then deleted. If trimming throws, the untrimmed value is kept.
-						int num = item2.IndexOf(StringTable.GetString(10861));
-						if (num != -1)
+						// When the marker is found at index markerIndex, the first markerIndex + 1
+						// characters are removed, so a marker at index 3 drops 4 characters. The
+						// two strings are then deleted. If trimming throws, the untrimmed value is
+						// kept.
+						int markerIndex = cellValue.IndexOf(StringTable.GetString(10861));
+						if (markerIndex != -1)
 						{
-							item2 = item2.Remove(0, num + 1);
-							item2 = item2.Replace(StringTable.GetString(47505), "");
-							item2 = item2.Replace(StringTable.GetString(10866), "");
+							cellValue = cellValue.Remove(0, markerIndex + 1);
+							cellValue = cellValue.Replace(StringTable.GetString(47505), "");
+							cellValue = cellValue.Replace(StringTable.GetString(10866), "");
 						}
 					}
 					catch
@@ -246,21 +248,21 @@ namespace QuadeRio
 					}
 					// messageSubjects collects every readable row's value, including values that
 					// match.
-					messageSubjects.Add(item2);
-					if (item2 == StringTable.GetString(10869))
+					messageSubjects.Add(cellValue);
+					if (cellValue == StringTable.GetString(10869))
 					{
 						continue;
 					}
 				}
 				catch
 				{
-					// A row whose cell value throws, for example a null value, skips flag = false
-					// and so counts like a matching row.
+					// A row whose cell value throws, for example a null value, skips
+					// allRowsUnassigned = false and so counts like a matching row.
 					continue;
 				}
-				flag = false;
+				allRowsUnassigned = false;
 			}
-			if (flag)
+			if (allRowsUnassigned)
 			{
 				_ = MessageBox.Show(StringTable.GetString(69970), dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return;
@@ -374,32 +376,31 @@ namespace QuadeRio
 					{
 						// The file is read before anything is cleared, so a read error leaves the
 						// previous list intact and shows the message below.
-						string[] filePath = File.ReadAllLines(licenseTextBox.Text);
+						string[] lines = File.ReadAllLines(licenseTextBox.Text);
 						updateListView.Items.Clear();
 						imageFileNames.Clear();
 						imageKeys.Clear();
-						string[] array = filePath;
-						foreach (string text in array)
+						foreach (string line in lines)
 						{
 							ListViewItem listViewItem = new ListViewItem();
 							// Only lines with exactly one comma are used. For "a,xyz" the item
 							// text is "a", and the subitem holds three repetitions of one string,
 							// showing the second part's length but not its content.
-							string[] array2 = text.Split(',');
-							if (array2.Length == 2)
+							string[] parts = line.Split(',');
+							if (parts.Length == 2)
 							{
 								// Both lists are appended before the Contains check. The item is a
 								// new instance, so Contains never finds it, and every accepted
 								// line adds a row that keeps indexes aligned with the lists.
-								imageKeys.Add(array2[0]);
-								imageFileNames.Add(array2[1]);
-								string text2 = string.Empty;
-								for (int num = 0; num < array2[1].Length; num++)
+								imageKeys.Add(parts[0]);
+								imageFileNames.Add(parts[1]);
+								string maskedValue = string.Empty;
+								for (int i = 0; i < parts[1].Length; i++)
 								{
-									text2 += StringTable.GetString(1129);
+									maskedValue += StringTable.GetString(1129);
 								}
-								listViewItem.Text = array2[0];
-								_ = listViewItem.SubItems.Add(text2);
+								listViewItem.Text = parts[0];
+								_ = listViewItem.SubItems.Add(maskedValue);
 								if (!updateListView.Items.Contains(listViewItem))
 								{
 									_ = updateListView.Items.Add(listViewItem);
@@ -421,7 +422,7 @@ namespace QuadeRio
 			// notice.
 			if (updateListView.Items.Count == 0)
 			{
-				DialogResult dialogResult2 = MessageBox.Show(StringTable.GetString(1132), StringTable.GetString(1318), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				_ = MessageBox.Show(StringTable.GetString(1132), StringTable.GetString(1318), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			}
 		}
 
@@ -474,9 +475,8 @@ namespace QuadeRio
 			}
 			if (messageIds.Count == 0)
 			{
-				string text = string.Empty;
-				text = StringTable.GetString(1533);
-				_ = MessageBox.Show(text, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				string message = StringTable.GetString(1533);
+				_ = MessageBox.Show(message, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				helpButton.Enabled = true;
 				return;
 			}
@@ -486,8 +486,8 @@ namespace QuadeRio
 				// back.
 				if (ccTextBox.Text == string.Empty || recipientTextBox.Text == string.Empty)
 				{
-					string text3 = StringTable.GetString(1456);
-					_ = MessageBox.Show(text3, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					string message = StringTable.GetString(1456);
+					_ = MessageBox.Show(message, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					helpButton.Enabled = true;
 					return;
 				}
@@ -551,8 +551,8 @@ namespace QuadeRio
 			// when advanced options are turned off.
 			if (endDateTextBox.Text == string.Empty || startDateTextBox.Text == string.Empty)
 			{
-				string text = StringTable.GetString(62576);
-				_ = MessageBox.Show(text, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				string message = StringTable.GetString(62576);
+				_ = MessageBox.Show(message, dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return;
 			}
 			MainTabs.SelectedIndex = 0;
