@@ -4,8 +4,8 @@
  * opened through Process.Start with strings from StringTable. ImportPairsFromFile fills
  * updateListView and the parallel lists imageKeys and imageFileNames in the same order, and
  * SubmitCheckedItems reads those lists by row index, so all three must always be cleared and
- * filled together. UpdateTabsForSelection and UpdateInputTabs insert or remove tabs, and the fixed
- * tab indexes chosen in ResetFormLayout and ValidateGridRows assume those tabs are in place.
+ * filled together. ToggleBatchModeTab and ToggleAdvancedOptionsTab insert or remove tabs, and the
+ * fixed tab indexes chosen in ResetFormLayout and ValidateGridRows assume those tabs are in place.
  */
 using System;
 using System.Diagnostics;
@@ -330,7 +330,7 @@ namespace QuadeRio
 			}
 		}
 
-		private void UpdateTabsForSelection(object sender, EventArgs e)
+		private void ToggleBatchModeTab(object sender, EventArgs e)
 		{
 			if (BatchModeCheckBox.Checked)
 			{
@@ -512,7 +512,7 @@ namespace QuadeRio
 			_ = Process.Start(new ProcessStartInfo(StringTable.GetString(70256)));
 		}
 
-		private void UpdateInputTabs(object sender, EventArgs e)
+		private void ToggleAdvancedOptionsTab(object sender, EventArgs e)
 		{
 			if (AdvancedOptionsCheckBox.Checked)
 			{
@@ -547,8 +547,8 @@ namespace QuadeRio
 		private void SaveTextInputs(object sender, EventArgs e)
 		{
 			// Both boxes are required. On success the first tab is shown, endDateTextBox is stored
-			// in proxyHost2 and startDateTextBox in proxyPort, which UpdateInputTabs clears again
-			// when advanced options are turned off.
+			// in proxyHost2 and startDateTextBox in proxyPort, which ToggleAdvancedOptionsTab clears
+			// again when advanced options are turned off.
 			if (endDateTextBox.Text == string.Empty || startDateTextBox.Text == string.Empty)
 			{
 				string message = StringTable.GetString(62576);

@@ -344,7 +344,7 @@ namespace QuadeRio
         /// <summary>
         /// Same flag order and same targets as OpenDefaultLink.
         /// </summary>
-        void OpenFlaggedLink(object sender, EventArgs e) {
+        void OpenBuyLink(object sender, EventArgs e) {
             if (hasSearchCompleted) {
                 Process.Start(thirdKeyPath);
             } else if (isLocalInstall) {

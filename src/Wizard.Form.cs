@@ -482,7 +482,7 @@ namespace QuadeRio
             NextButton.Click += UpdateWizardPage;
             exitToolButton.Click += OnExitRequested;
             supportToolButton.Click += OpenDefaultLink;
-            buyToolButton.Click += OpenFlaggedLink;
+            buyToolButton.Click += OpenBuyLink;
             updateToolButton.Click += OpenUpdateLink;
             registerToolButton.Click += LaunchInstaller;
             guideToolButton.Click += OpenUserGuide;
@@ -557,9 +557,9 @@ namespace QuadeRio
             filterCategoryLabel.Visible = false;
             advancedGroupBox = Put(sourceTabPage, new GroupBox(), 12, 354, 600, 76, "Options");
             BatchModeCheckBox = Put(advancedGroupBox, new CheckBox(), 10, 20, 580, 22, "Several accounts from a file (batch)");
-            BatchModeCheckBox.CheckedChanged += UpdateTabsForSelection;
+            BatchModeCheckBox.CheckedChanged += ToggleBatchModeTab;
             AdvancedOptionsCheckBox = Put(advancedGroupBox, new CheckBox(), 10, 46, 580, 22, "Connect through a SOCKS proxy");
-            AdvancedOptionsCheckBox.CheckedChanged += UpdateInputTabs;
+            AdvancedOptionsCheckBox.CheckedChanged += ToggleAdvancedOptionsTab;
             browseButton = Put(sourceTabPage, new Button(), 12, 440, 100, 28, "Sign in");
             browseButton.Click += ProcessCheckedItems;
             CancelButton = Put(sourceTabPage, new Button(), 120, 440, 100, 28, "Clear");
