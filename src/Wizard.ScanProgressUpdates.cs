@@ -137,8 +137,8 @@ namespace QuadeRio
                                                     // The count is always written as 0 here. Example:
                                                     // user name "x@y" and account "Sales" give "x@y  <:>
                                                     // Sales <:>   (0) Mails.".
-                                                    string myString = SelectedFromBoxEmailID + "  " + "<:>" + " " + SelectedFromBoxName + " " + "<:>" + "  " + " (" + 0 + ") Mails.";
-                                                    this.messageSubjects.Add(myString);
+                                                    string accountLabel = SelectedFromBoxEmailID + "  " + "<:>" + " " + SelectedFromBoxName + " " + "<:>" + "  " + " (" + 0 + ") Mails.";
+                                                    this.messageSubjects.Add(accountLabel);
                                                 }
                                                 catch { }
                                             }
@@ -157,29 +157,28 @@ namespace QuadeRio
                                             // Takes the contact's first address; a contact with no
                                             // addresses throws on the index and is skipped by the
                                             // catch.
-                                            string strMEMAILADDRESS = ((Aspose.Email.MailAddress)(this.archivedContacts[p].EmailAddresses[0])).Address;
+                                            string contactAddress = ((Aspose.Email.MailAddress)(this.archivedContacts[p].EmailAddresses[0])).Address;
                                             // An address that begins with "CN=" (any case) is
                                             // swapped for the contact's second address when there
                                             // is one; otherwise the CN= value is kept.
-                                            if (strMEMAILADDRESS.IndexOf(@"CN=", 0, System.StringComparison.OrdinalIgnoreCase) == 0)
+                                            if (contactAddress.IndexOf(@"CN=", 0, System.StringComparison.OrdinalIgnoreCase) == 0)
                                             {
                                                 if (this.archivedContacts[p].EmailAddresses.Count > 1)
                                                 {
-                                                    strMEMAILADDRESS = ((Aspose.Email.MailAddress)(this.archivedContacts[p].EmailAddresses[1])).Address;
+                                                    contactAddress = ((Aspose.Email.MailAddress)(this.archivedContacts[p].EmailAddresses[1])).Address;
                                                 }
                                             }
 
-                                            string strMEMAILADDRESSExtracted = strMEMAILADDRESS;
                                             ListViewItem item = new ListViewItem();
                                             // Only the text before the first comma is used, so
                                             // "x@y,more" becomes "x@y"; a value with no comma is
                                             // kept whole.
-                                            string[] words = strMEMAILADDRESSExtracted.Split(',');
+                                            string[] words = contactAddress.Split(',');
                                             // Here the display name comes before the address.
                                             // Example: "Sales" with "x@y" gives "Sales  <:> x@y
                                             // <:>   (0) Mails.".
-                                            string myString = this.archivedContacts[p].DisplayName + "  " + "<:>" + " " + words[0] + " " + "<:>" + "  " + " (" + 0 + ") Mails.";
-                                            this.messageSubjects.Add(myString);
+                                            string accountLabel = this.archivedContacts[p].DisplayName + "  " + "<:>" + " " + words[0] + " " + "<:>" + "  " + " (" + 0 + ") Mails.";
+                                            this.messageSubjects.Add(accountLabel);
                                         }
 
                                         catch
@@ -221,7 +220,7 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        int n = this.settingsGrid.Rows.Add();
+                                        this.settingsGrid.Rows.Add();
                                         this.settingsGrid.Rows[i].Cells[0].Value = this.folderNames2[i];
                                         this.settingsGrid.Rows[i].Cells[1].Value = StringTable.GetString(10869);
                                         this.settingsGrid.Rows[i].Cells[2].Value = "0";
@@ -236,7 +235,7 @@ namespace QuadeRio
                                 // is always true.
                                 if (this.ProviderType == 25 || this.ProviderType == 26 || this.ProviderType == 27)
                                 {
-                                    ToolStripMenuItem ControlComponentNameDynamic = null;
+                                    ToolStripMenuItem menuItem = null;
                                     for (int i = 0; i < this.messageSubjects.Count; i++)
                                     {
                                         try
@@ -244,8 +243,8 @@ namespace QuadeRio
                                             // Each candidate label becomes a context-menu item,
                                             // and every item uses the same click handler, which
                                             // receives the clicked item as sender.
-                                            ControlComponentNameDynamic = ((ToolStripMenuItem)(this.gridContextMenu.Items.Add(this.messageSubjects[i])));
-                                            ControlComponentNameDynamic.Click += new System.EventHandler(this.OnToolStripItemClicked);
+                                            menuItem = ((ToolStripMenuItem)(this.gridContextMenu.Items.Add(this.messageSubjects[i])));
+                                            menuItem.Click += new System.EventHandler(this.OnToolStripItemClicked);
                                         }
                                         catch
                                         {
@@ -260,20 +259,20 @@ namespace QuadeRio
                                     {
                                         try
                                         {
-                                            string toCompareUserName = this.folderNames2[i];
+                                            string folderName = this.folderNames2[i];
                                             for (int j = 0; j < this.messageSubjects.Count; j++) //Loop through the selected usernames(with email address)
                                             {
                                                 try
                                                 {
-                                                    string toComparewithUserName = this.messageSubjects[j];
+                                                    string candidateLabel = this.messageSubjects[j];
 
                                                     // A case-sensitive substring check is tried first,
                                                     // then a case-insensitive one; the first test that
                                                     // succeeds sets the cell.
-                                                    if (toComparewithUserName.Contains(toCompareUserName))
-                                                        this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
-                                                    else if (toComparewithUserName.IndexOf(toCompareUserName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
-                                                        this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
+                                                    if (candidateLabel.Contains(folderName))
+                                                        this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
+                                                    else if (candidateLabel.IndexOf(folderName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
+                                                        this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
                                                     else
                                                     {
 
@@ -281,15 +280,15 @@ namespace QuadeRio
                                                         // dot, only the text before the first dot is
                                                         // compared. For example "sales.pst" is tried as
                                                         // "sales" against the label.
-                                                        int dotIndex = toCompareUserName.IndexOf('.');
+                                                        int dotIndex = folderName.IndexOf('.');
                                                         if (dotIndex != -1)
                                                         {
-                                                            toCompareUserName = toCompareUserName.Substring(0, dotIndex); //Only anchor text
+                                                            folderName = folderName.Substring(0, dotIndex); //Only anchor text
 
-                                                            if (toComparewithUserName.Contains(toCompareUserName))
-                                                                this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
-                                                            else if (toComparewithUserName.IndexOf(toCompareUserName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
-                                                                this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
+                                                            if (candidateLabel.Contains(folderName))
+                                                                this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
+                                                            else if (candidateLabel.IndexOf(folderName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
+                                                                this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
                                                         }
                                                     }
                                                 }
@@ -343,7 +342,7 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        int n = this.settingsGrid.Rows.Add();
+                                        this.settingsGrid.Rows.Add();
                                         this.settingsGrid.Rows[i].Cells[0].Value = this.folderNames2[i];
                                         this.settingsGrid.Rows[i].Cells[1].Value = StringTable.GetString(10869);
                                         this.settingsGrid.Rows[i].Cells[2].Value = "0";
@@ -357,13 +356,13 @@ namespace QuadeRio
 
                                 // Each skipped item becomes a context-menu entry wired to the same
                                 // click handler as the account entries.
-                                ToolStripMenuItem ControlComponentNameDynamic = null;
+                                ToolStripMenuItem menuItem = null;
                                 for (int i = 0; i < this.skippedItems.Count; i++)
                                 {
                                     try
                                     {
-                                        ControlComponentNameDynamic = ((ToolStripMenuItem)(this.gridContextMenu.Items.Add(this.skippedItems[i])));
-                                        ControlComponentNameDynamic.Click += new System.EventHandler(this.OnToolStripItemClicked);
+                                        menuItem = ((ToolStripMenuItem)(this.gridContextMenu.Items.Add(this.skippedItems[i])));
+                                        menuItem.Click += new System.EventHandler(this.OnToolStripItemClicked);
                                     }
                                     catch
                                     {
@@ -378,37 +377,37 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        string toCompareUserName = this.folderNames2[i];
+                                        string folderName = this.folderNames2[i];
                                         for (int j = 0; j < this.skippedItems.Count; j++)
                                         {
                                             try
                                             {
                                                 // Each skippedItems string is used directly as the
                                                 // cell value, with no count suffix added.
-                                                string toComparewithUserName = this.skippedItems[j];
+                                                string candidateLabel = this.skippedItems[j];
 
                                                 // The exact check runs before the case-insensitive
                                                 // one; both write the same label, so the order only
                                                 // decides which test succeeds first.
-                                                if (toComparewithUserName.Contains(toCompareUserName))
-                                                    this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
-                                                else if (toComparewithUserName.IndexOf(toCompareUserName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
-                                                    this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
+                                                if (candidateLabel.Contains(folderName))
+                                                    this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
+                                                else if (candidateLabel.IndexOf(folderName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
+                                                    this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
                                                 else
                                                 {
 
                                                     // Only the text before the first dot is compared, in
                                                     // the same way as the account branch, for folder
                                                     // names such as "name.ext".
-                                                    int dotIndex = toCompareUserName.IndexOf('.');
+                                                    int dotIndex = folderName.IndexOf('.');
                                                     if (dotIndex != -1)
                                                     {
-                                                        toCompareUserName = toCompareUserName.Substring(0, dotIndex); //Only anchor text
+                                                        folderName = folderName.Substring(0, dotIndex); //Only anchor text
 
-                                                        if (toComparewithUserName.Contains(toCompareUserName))
-                                                            this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
-                                                        else if (toComparewithUserName.IndexOf(toCompareUserName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
-                                                            this.settingsGrid.Rows[i].Cells[1].Value = toComparewithUserName;
+                                                        if (candidateLabel.Contains(folderName))
+                                                            this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
+                                                        else if (candidateLabel.IndexOf(folderName, 0, System.StringComparison.OrdinalIgnoreCase) != -1)
+                                                            this.settingsGrid.Rows[i].Cells[1].Value = candidateLabel;
                                                     }
                                                 }
                                             }
@@ -852,9 +851,9 @@ namespace QuadeRio
             // instead of crashing it.
             try
             {
-                // suspended records that a running scan was found; in that case the quit question
-                // is skipped and the app keeps running.
-                bool suspended = false;
+                // scanRunning records that a running scan was found; in that case the quit
+                // question is skipped and the app keeps running.
+                bool scanRunning = false;
                 if (this.scanThread != null)
                 {
                     try
@@ -863,7 +862,7 @@ namespace QuadeRio
                         // user cannot quit while a scan is running.
                         if (this.scanThread.IsAlive)
                         {
-                            suspended = true;
+                            scanRunning = true;
                             MessageBox.Show(@"The app is currently processing your request, Please wait for it to finish before closing down the app.", dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         }
                     }
@@ -871,19 +870,19 @@ namespace QuadeRio
                     {
                         // If the warning throws, the code goes on as if nothing was running and
                         // asks the quit question.
-                        suspended = false;
+                        scanRunning = false;
 
                     }
                 }
 
                 // The quit question is asked only when no scan is running, or when the warning
                 // could not be shown.
-                if (!suspended)
+                if (!scanRunning)
                 {
-                    string str = "Are you sure you want to cancel the email duplicates utility?";
-                    string txt = dialogTitle;
+                    string question = "Are you sure you want to cancel the email duplicates utility?";
+                    string caption = dialogTitle;
                     MessageBoxButtons buttons = MessageBoxButtons.YesNo;
-                    DialogResult result = MessageBox.Show(str, txt, buttons, MessageBoxIcon.Question);
+                    DialogResult result = MessageBox.Show(question, caption, buttons, MessageBoxIcon.Question);
                     // Only a Yes answer deletes data and ends the app; No returns to the wizard
                     // unchanged.
                     if (result == DialogResult.Yes)
