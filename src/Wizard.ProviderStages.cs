@@ -110,7 +110,7 @@ namespace QuadeRio
             // TryParse writes 0 into serverPort2 when the port box is empty or not a whole number:
             // "abc" gives 0 and "993" gives 993. Stages 11, 83, 84 and 91 then overwrite
             // serverPort2 with a fixed port but leave portTextBox as it was.
-            bool r = int.TryParse(portTextBox.Text, out serverPort2);
+            int.TryParse(portTextBox.Text, out serverPort2);
 
             // authStage starts as the raw ProductList index. That index is -1 when nothing is
             // selected, which matches none of the numbered tests below, so only the defaults
