@@ -441,8 +441,8 @@ namespace QuadeRio
                     // empty, as cleared earlier.
                     if (!Directory.Exists(profilesDir))
                     {
-                        string text = StringTable.GetString(68882);
-                        MessageBox.Show(text, this.dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        string warning = StringTable.GetString(68882);
+                        MessageBox.Show(warning, this.dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
                     else
                     {
@@ -476,11 +476,11 @@ namespace QuadeRio
                             profileDir = profilesDir + StringTable.GetString(9754) + profileName;
                         else
                         {
-                            foreach (DirectoryInfo current in directoryInfo.EnumerateDirectories())
+                            foreach (DirectoryInfo subfolder in directoryInfo.EnumerateDirectories())
                             {
-                                if (current.Name.EndsWith(StringTable.GetString(69108)))
+                                if (subfolder.Name.EndsWith(StringTable.GetString(69108)))
                                 {
-                                    profileDir = current.FullName;
+                                    profileDir = subfolder.FullName;
                                     break;
                                 }
                             }
@@ -497,8 +497,8 @@ namespace QuadeRio
                         }
                         else
                         {
-                            string text = StringTable.GetString(69164);
-                            MessageBox.Show(text, this.dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                            string warning = StringTable.GetString(69164);
+                            MessageBox.Show(warning, this.dialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         }
                     }
                 }
