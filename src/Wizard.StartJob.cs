@@ -168,9 +168,9 @@ namespace QuadeRio
 						// ProviderType 15 branch below uses to name its file and folder.
 						string str_date = datetime.ToString(StringTable.GetString(9757));
 						lastStatusText = str_date;
-						string str_temp = StringTable.GetString(64735) + str_date;
+						string str_startLine = StringTable.GetString(64735) + str_date;
 						AppendToLogFile(StringTable.GetString(64776));
-						AppendToLogFile(str_temp);
+						AppendToLogFile(str_startLine);
 						AppendToLogFile(StringTable.GetString(64776));
 
 						// One log line id per ProviderType, indexed by its value: 0 logs string
@@ -357,11 +357,10 @@ namespace QuadeRio
 								// and points pathTextBox at that directory.
 								FormatComboBox.Enabled = false;
 								FormatLabel.Enabled = false;
-								string str_statusText = lastStatusText;
-								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + str_statusText;
+								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + lastStatusText;
 								FileStream tempFileStream = File.Create(pstFilePath);
 								tempFileStream.Close();
-								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + str_statusText + StringTable.GetString(41672);
+								pstFilePath = stagingPath + StringTable.GetString(9754) + StringTable.GetString(66524) + lastStatusText + StringTable.GetString(41672);
 								DirectoryInfo di = Directory.CreateDirectory(pstFilePath);
 								pathTextBox.Text = pstFilePath;
 								scanThread = new Thread(new ThreadStart(ExportFoldersToProfileMbox));
