@@ -40,11 +40,11 @@ namespace QuadeRio
                     // DOMAIN\user name is split into the domain and the user.
                     proxyHost = "https://" + tempFolder + "/ews/Exchange.asmx";
                     exchangeServer = string.Empty;
-                    int doubleSlash = userName3.IndexOf(@"\");
-                    if (doubleSlash != -1)
+                    int backslashIndex = userName3.IndexOf(@"\");
+                    if (backslashIndex != -1)
                     {
-                        exchangeServer = userName3.Substring(0, doubleSlash);
-                        userName3 = userName3.Substring(doubleSlash + 1);
+                        exchangeServer = userName3.Substring(0, backslashIndex);
+                        userName3 = userName3.Substring(backslashIndex + 1);
                     }
                     IEWSClient client = EWSClient.GetEWSClient(proxyHost, userName3, password2, exchangeServer);
                     // Signed in as an admin, the picker in UpdateStatus offers the server's mailboxes.
