@@ -66,9 +66,9 @@ namespace QuadeRio
 						chilkatImap.Port = this.serverPort;
 						if (chilkatImap.Connect(this.serverHost) && chilkatImap.Login(this.userName, this.password))
 						{
-							// str starts as the typed path and becomes the destination folder name
+							// folderName starts as the typed path and becomes the destination folder name
 							// passed to the scan.
-							string str = this.pathTextBox.Text.ToString();
+							string folderName = this.pathTextBox.Text;
 							// Folders are prepared only when neither batch nor preview mode is on.
 							// When preview is checked and visible, the folder at the plain typed
 							// path is deleted instead.
@@ -82,15 +82,15 @@ namespace QuadeRio
 									// into "a_b".
 									if (!this.deleteCheckBox.Checked)
 									{
-										string str1 = this.userName3;
+										string accountFolderName = this.userName3;
 										if (this.FolderCreated)
 										{
-											str1 = str1.Replace('.', '_');
-											str = string.Concat(str, StringTable.GetString(2218), str1);
+											accountFolderName = accountFolderName.Replace('.', '_');
+											folderName = string.Concat(folderName, StringTable.GetString(2218), accountFolderName);
 										}
 										else
 										{
-											str = string.Concat(str, StringTable.GetString(29675), this.userName3);
+											folderName = string.Concat(folderName, StringTable.GetString(29675), this.userName3);
 										}
 									}
 									// ProviderType 21, 30 and 28 never get a new folder. They
@@ -100,20 +100,20 @@ namespace QuadeRio
 									{
 										if (!this.deleteCheckBox.Checked)
 										{
-											str = this.pathTextBox.Text.ToString();
+											folderName = this.pathTextBox.Text;
 										}
 										else
 										{
 											try
 											{
-												chilkatImap.DeleteMailbox(str);
+												chilkatImap.DeleteMailbox(folderName);
 											}
 											catch
 											{
 											}
 											// An empty folder name is what the scan receives in
 											// delete mode.
-											str = string.Empty;
+											folderName = string.Empty;
 										}
 									}
 									else if (!this.deleteCheckBox.Checked)
@@ -121,18 +121,18 @@ namespace QuadeRio
 										// Chilkat creates the folder without checking whether it
 										// exists. Any exception in this preparation block is
 										// caught, so the scan still runs with the computed name.
-										chilkatImap.CreateMailbox(str);
+										chilkatImap.CreateMailbox(folderName);
 									}
 									else
 									{
 										try
 										{
-											chilkatImap.DeleteMailbox(str);
+											chilkatImap.DeleteMailbox(folderName);
 										}
 										catch
 										{
 										}
-										str = string.Empty;
+										folderName = string.Empty;
 									}
 								}
 								catch
@@ -145,7 +145,7 @@ namespace QuadeRio
 								// happens.
 								try
 								{
-									chilkatImap.DeleteMailbox(str);
+									chilkatImap.DeleteMailbox(folderName);
 								}
 								catch
 								{
@@ -153,7 +153,7 @@ namespace QuadeRio
 							}
 							// Mode 13 passes the Chilkat client in the eighth argument and leaves
 							// the Aspose and MailBee slots null.
-							this.ReadFolderStructure(13, null, null, str, "", "", null, chilkatImap, null);
+							this.ReadFolderStructure(13, null, null, folderName, "", "", null, chilkatImap, null);
 							try
 							{
 								// Disconnect errors are ignored so that the summary is still
@@ -171,7 +171,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						string str2 = this.pathTextBox.Text.ToString();
+						string folderName = this.pathTextBox.Text;
 						ImapClient imapClient = null;
 						// The MailBee object is always constructed, so it is non-null at the scan
 						// call even when Stage is 0.
@@ -189,54 +189,54 @@ namespace QuadeRio
 								{
 									if (!this.deleteCheckBox.Checked)
 									{
-										string str3 = this.userName3;
+										string accountFolderName = this.userName3;
 										if (this.FolderCreated)
 										{
-											str3 = str3.Replace('.', '_');
-											str2 = string.Concat(str2, StringTable.GetString(2218), str3);
+											accountFolderName = accountFolderName.Replace('.', '_');
+											folderName = string.Concat(folderName, StringTable.GetString(2218), accountFolderName);
 										}
 										else
 										{
-											str2 = string.Concat(str2, StringTable.GetString(29675), this.userName3);
+											folderName = string.Concat(folderName, StringTable.GetString(29675), this.userName3);
 										}
 									}
 									if (this.ProviderType == 21 || this.ProviderType == 30 || this.ProviderType == 28)
 									{
 										if (!this.deleteCheckBox.Checked)
 										{
-											str2 = this.pathTextBox.Text.ToString();
+											folderName = this.pathTextBox.Text;
 										}
 										else
 										{
 											try
 											{
-												imapClient.DeleteFolder(str2);
+												imapClient.DeleteFolder(folderName);
 											}
 											catch
 											{
 											}
-											str2 = string.Empty;
+											folderName = string.Empty;
 										}
 									}
 									else if (!this.deleteCheckBox.Checked)
 									{
 										// The folder is created only when ExistFolder reports it
 										// missing, so a rerun reuses an existing folder.
-										if (!imapClient.ExistFolder(str2))
+										if (!imapClient.ExistFolder(folderName))
 										{
-											imapClient.CreateFolder(str2);
+											imapClient.CreateFolder(folderName);
 										}
 									}
 									else
 									{
 										try
 										{
-											imapClient.DeleteFolder(str2);
+											imapClient.DeleteFolder(folderName);
 										}
 										catch
 										{
 										}
-										str2 = string.Empty;
+										folderName = string.Empty;
 									}
 								}
 								catch
@@ -247,7 +247,7 @@ namespace QuadeRio
 							{
 								try
 								{
-									imapClient.DeleteFolder(str2);
+									imapClient.DeleteFolder(folderName);
 								}
 								catch
 								{
@@ -267,33 +267,33 @@ namespace QuadeRio
 									{
 										if (!this.deleteCheckBox.Checked)
 										{
-											string str4 = this.userName3;
+											string accountFolderName = this.userName3;
 											if (this.FolderCreated)
 											{
-												str4 = str4.Replace('.', '_');
-												str2 = string.Concat(str2, StringTable.GetString(2218), str4);
+												accountFolderName = accountFolderName.Replace('.', '_');
+												folderName = string.Concat(folderName, StringTable.GetString(2218), accountFolderName);
 											}
 											else
 											{
-												str2 = string.Concat(str2, StringTable.GetString(29675), this.userName3);
+												folderName = string.Concat(folderName, StringTable.GetString(29675), this.userName3);
 											}
 										}
 										if (this.ProviderType == 21 || this.ProviderType == 30 || this.ProviderType == 28)
 										{
 											if (!this.deleteCheckBox.Checked)
 											{
-												str2 = this.pathTextBox.Text.ToString();
+												folderName = this.pathTextBox.Text;
 											}
 											else
 											{
 												try
 												{
-													imap.DeleteFolder(str2);
+													imap.DeleteFolder(folderName);
 												}
 												catch
 												{
 												}
-												str2 = string.Empty;
+												folderName = string.Empty;
 											}
 										}
 										else if (!this.deleteCheckBox.Checked)
@@ -301,29 +301,29 @@ namespace QuadeRio
 											// DownloadFolders uses the folder name as the match
 											// pattern, and a count of zero means the folder must
 											// be created.
-											MailBee.ImapMail.FolderCollection folders = imap.DownloadFolders(false, null, str2);
+											MailBee.ImapMail.FolderCollection folders = imap.DownloadFolders(false, null, folderName);
 											if (folders.Count == 0)
 											{
-												imap.CreateFolder(str2);
+												imap.CreateFolder(folderName);
 											}
 										}
 										else
 										{
 											try
 											{
-												imap.DeleteFolder(str2);
+												imap.DeleteFolder(folderName);
 											}
 											catch
 											{
 											}
-											str2 = string.Empty;
+											folderName = string.Empty;
 										}
 									}
 									else if (this.PreviewCheckBox.Checked && this.PreviewCheckBox.Visible)
 									{
 										try
 										{
-											imap.DeleteFolder(str2);
+											imap.DeleteFolder(folderName);
 										}
 										catch
 										{
@@ -337,7 +337,7 @@ namespace QuadeRio
 						}
 						// Both client references are passed. With Stage 0 the MailBee object is
 						// unconnected; otherwise imapClient is null.
-						this.ReadFolderStructure(13, null, null, str2, "", "", imapClient, null, imap);
+						this.ReadFolderStructure(13, null, null, folderName, "", "", imapClient, null, imap);
 						try
 						{
 							// Cleanup follows the same Stage test: the Aspose client is disposed,
@@ -362,33 +362,33 @@ namespace QuadeRio
 					this.ResetFormState();
 					return;
 				}
-				string str9;
+				string summary;
 				// useAlternateText picks the base summary text here and the second log line below.
 				if (this.useAlternateText)
 				{
-					str9 = StringTable.GetString(28919);
+					summary = StringTable.GetString(28919);
 				}
 				else
 				{
-					str9 = StringTable.GetString(28958);
+					summary = StringTable.GetString(28958);
 				}
 				// The summary shows the trimmed typed path, not the folder name extended with
 				// userName3.
-				string str10 = this.pathTextBox.Text.Trim();
+				string typedPath = this.pathTextBox.Text.Trim();
 				try
 				{
-					string str11 = string.Empty;
+					string logLine = string.Empty;
 					// Delete mode logs a fixed line. Otherwise the log line is a prefix followed
 					// by the trimmed path.
 					if (!this.deleteCheckBox.Checked)
 					{
-						str11 = string.Concat(StringTable.GetString(28740), this.pathTextBox.Text.Trim());
+						logLine = string.Concat(StringTable.GetString(28740), this.pathTextBox.Text.Trim());
 					}
 					else
 					{
-						str11 = StringTable.GetString(32479);
+						logLine = StringTable.GetString(32479);
 					}
-					this.AppendToLogFile(str11);
+					this.AppendToLogFile(logLine);
 					if (this.useAlternateText)
 					{
 						this.AppendToLogFile(StringTable.GetString(28779));
@@ -408,93 +408,93 @@ namespace QuadeRio
 				{
 					if (this.ProviderType == 18)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(32516));
+						summary = string.Concat(summary, StringTable.GetString(32516));
 					}
 					else if (this.ProviderType == 29)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(32678));
+						summary = string.Concat(summary, StringTable.GetString(32678));
 					}
 					else if (this.ProviderType == 20)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(32844));
+						summary = string.Concat(summary, StringTable.GetString(32844));
 					}
 					else if (this.ProviderType == 21)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(33006));
+						summary = string.Concat(summary, StringTable.GetString(33006));
 					}
 					else if (this.ProviderType == 30)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(33178));
+						summary = string.Concat(summary, StringTable.GetString(33178));
 					}
 					else if (this.ProviderType == 31)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(33348));
+						summary = string.Concat(summary, StringTable.GetString(33348));
 					}
 					else if (this.ProviderType == 32)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(33530));
+						summary = string.Concat(summary, StringTable.GetString(33530));
 					}
 					else if (this.ProviderType == 28)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(33696));
+						summary = string.Concat(summary, StringTable.GetString(33696));
 					}
 				}
 				else if (this.ProviderType == 18)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(33846), str10);
+					summary = string.Concat(summary, StringTable.GetString(33846), typedPath);
 				}
 				else if (this.ProviderType == 29)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(33978), str10);
+					summary = string.Concat(summary, StringTable.GetString(33978), typedPath);
 				}
 				else if (this.ProviderType == 20)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(34114), str10);
+					summary = string.Concat(summary, StringTable.GetString(34114), typedPath);
 				}
 				else if (this.ProviderType == 21)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(34246), str10);
+					summary = string.Concat(summary, StringTable.GetString(34246), typedPath);
 				}
 				else if (this.ProviderType == 30)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(34388), str10);
+					summary = string.Concat(summary, StringTable.GetString(34388), typedPath);
 				}
 				else if (this.ProviderType == 31)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(34528), str10);
+					summary = string.Concat(summary, StringTable.GetString(34528), typedPath);
 				}
 				else if (this.ProviderType == 32)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(34680), str10);
+					summary = string.Concat(summary, StringTable.GetString(34680), typedPath);
 				}
 				else if (this.ProviderType == 28)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(34816), str10);
+					summary = string.Concat(summary, StringTable.GetString(34816), typedPath);
 				}
 				// The form is reset before any message. On this path the report opens before the
 				// summary box, whereas the Exchange paths open it afterwards.
 				this.ResetFormState();
-				string str12 = this.outputFolder + StringTable.GetString(29552);
-				if (File.Exists(str12))
+				string reportPath = this.outputFolder + StringTable.GetString(29552);
+				if (File.Exists(reportPath))
 				{
 					// The report is opened through a program named in StringTable, and only if the
 					// file already exists.
-					Process.Start(StringTable.GetString(29581), str12);
+					Process.Start(StringTable.GetString(29581), reportPath);
 				}
-				Wizard.TopMostMessageBox.Show(str9, this.dialogTitle);
+				Wizard.TopMostMessageBox.Show(summary, this.dialogTitle);
 				// A second box follows only when showSecondMessage is set. hasSearchCompleted
 				// chooses between alternatePrefix plus a text and a fixed text.
 				if (this.showSecondMessage)
 				{
 					if (this.hasSearchCompleted)
 					{
-						str9 = this.alternatePrefix + StringTable.GetString(29094);
+						summary = this.alternatePrefix + StringTable.GetString(29094);
 					}
 					else
 					{
-						str9 = StringTable.GetString(29304);
+						summary = StringTable.GetString(29304);
 					}
-					Wizard.TopMostMessageBox.Show(str9, this.dialogTitle);
+					Wizard.TopMostMessageBox.Show(summary, this.dialogTitle);
 				}
 			}
 			catch (System.Exception exception1)
@@ -515,66 +515,66 @@ namespace QuadeRio
 				// they were.
 				if (!this.BatchModeCheckBox.Checked)
 				{
-					string str = string.Empty;
+					string folderName = string.Empty;
 					if (!this.deleteCheckBox.Checked)
 					{
 						// Unlike IMAP, userName3 is appended without replacing its dots.
-						str = string.Concat(this.pathTextBox.Text.ToString(), StringTable.GetString(29675), this.userName3);
+						folderName = string.Concat(this.pathTextBox.Text, StringTable.GetString(29675), this.userName3);
 					}
 					else
 					{
-						str = string.Empty;
+						folderName = string.Empty;
 					}
-					this.currentFolderPath = str;
+					this.currentFolderPath = folderName;
 					IEWSClient client = this.Client;
-					string empty = string.Empty;
+					string parentFolderUri = string.Empty;
 					// The parent is RootUri when the public-folder box is hidden, or visible and
 					// checked. It is a fixed StringTable value only when the box is visible and
 					// unchecked.
 					if (!this.publicFolderCheckBox.Visible)
 					{
-						empty = this.mailboxInfo.RootUri;
+						parentFolderUri = this.mailboxInfo.RootUri;
 					}
 					else if (this.publicFolderCheckBox.Checked)
 					{
-						empty = this.mailboxInfo.RootUri;
+						parentFolderUri = this.mailboxInfo.RootUri;
 					}
 					else
 					{
-						empty = StringTable.GetString(34935);
+						parentFolderUri = StringTable.GetString(34935);
 					}
 					if (!this.deleteCheckBox.Checked)
 					{
 						// CreateFolder is called without an existence check, and its result is
 						// kept in createdFolder.
-						this.createdFolder = client.CreateFolder(empty, str);
+						this.createdFolder = client.CreateFolder(parentFolderUri, folderName);
 					}
 				}
 				// Mode 11 passes no client or folder arguments. The fields set above are assigned
 				// before this call.
 				this.ReadFolderStructure(11, null, null, "", "", "", null, null, null);
-				string str9;
+				string summary;
 				if (this.useAlternateText)
 				{
-					str9 = StringTable.GetString(28919);
+					summary = StringTable.GetString(28919);
 				}
 				else
 				{
-					str9 = StringTable.GetString(28958);
+					summary = StringTable.GetString(28958);
 				}
 				try
 				{
-					string str11 = string.Empty;
+					string logLine = string.Empty;
 					if (this.deleteCheckBox.Checked)
 					{
 						// In delete mode the same fixed line as the IMAP path is logged.
-						str11 = StringTable.GetString(32479);
+						logLine = StringTable.GetString(32479);
 					}
 					else
 					{
-						str11 = string.Concat(StringTable.GetString(28740), this.pathTextBox.Text.Trim());
+						logLine = string.Concat(StringTable.GetString(28740), this.pathTextBox.Text.Trim());
 					}
-					this.AppendToLogFile(str11);
+					this.AppendToLogFile(logLine);
 					if (this.useAlternateText)
 					{
 						this.AppendToLogFile(StringTable.GetString(28779));
@@ -587,46 +587,46 @@ namespace QuadeRio
 				catch
 				{
 				}
-				string str10 = this.pathTextBox.Text.Trim();
+				string typedPath = this.pathTextBox.Text.Trim();
 				// The summary distinguishes only ProviderType 25 from every other type.
 				if (this.deleteCheckBox.Checked)
 				{
 					if (this.ProviderType == 25)
 					{
-						str9 = string.Concat(str9, StringTable.GetString(34976));
+						summary = string.Concat(summary, StringTable.GetString(34976));
 					}
 					else
 					{
-						str9 = string.Concat(str9, StringTable.GetString(35148));
+						summary = string.Concat(summary, StringTable.GetString(35148));
 					}
 				}
 				else if (this.ProviderType == 25)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(35322), str10);
+					summary = string.Concat(summary, StringTable.GetString(35322), typedPath);
 				}
 				else
 				{
-					str9 = string.Concat(str9, StringTable.GetString(35464), str10);
+					summary = string.Concat(summary, StringTable.GetString(35464), typedPath);
 				}
 				this.ResetFormState();
-				Wizard.TopMostMessageBox.Show(str9, this.dialogTitle);
+				Wizard.TopMostMessageBox.Show(summary, this.dialogTitle);
 				if (this.showSecondMessage)
 				{
 					if (this.hasSearchCompleted)
 					{
-						str9 = this.alternatePrefix + StringTable.GetString(29094);
+						summary = this.alternatePrefix + StringTable.GetString(29094);
 					}
 					else
 					{
-						str9 = StringTable.GetString(29304);
+						summary = StringTable.GetString(29304);
 					}
-					Wizard.TopMostMessageBox.Show(str9, this.dialogTitle);
+					Wizard.TopMostMessageBox.Show(summary, this.dialogTitle);
 				}
 				// The report opens after the message boxes have been shown.
-				string str12 = this.outputFolder + StringTable.GetString(29552);
-				if (File.Exists(str12))
+				string reportPath = this.outputFolder + StringTable.GetString(29552);
+				if (File.Exists(reportPath))
 				{
-					Process.Start(StringTable.GetString(29581), str12);
+					Process.Start(StringTable.GetString(29581), reportPath);
 				}
 			}
 			catch (System.Exception exception)
@@ -645,58 +645,58 @@ namespace QuadeRio
 			{
 				// This variant has no batch check, so folder creation runs every time unless
 				// delete is checked.
-				string str = string.Empty;
+				string folderName = string.Empty;
 				if (!this.deleteCheckBox.Checked)
 				{
-					str = string.Concat(this.pathTextBox.Text.ToString(), StringTable.GetString(29675), this.userName3);
+					folderName = string.Concat(this.pathTextBox.Text, StringTable.GetString(29675), this.userName3);
 				}
 				else
 				{
-					str = string.Empty;
+					folderName = string.Empty;
 				}
-				this.currentFolderPath = str;
+				this.currentFolderPath = folderName;
 				IEWSClient client = this.Client;
-				string empty = string.Empty;
+				string parentFolderUri = string.Empty;
 				if (!this.publicFolderCheckBox.Visible)
 				{
-					empty = this.mailboxInfo.RootUri;
+					parentFolderUri = this.mailboxInfo.RootUri;
 				}
 				else if (this.publicFolderCheckBox.Checked)
 				{
-					empty = this.mailboxInfo.RootUri;
+					parentFolderUri = this.mailboxInfo.RootUri;
 				}
 				else
 				{
-					empty = StringTable.GetString(34935);
+					parentFolderUri = StringTable.GetString(34935);
 				}
 				if (!this.deleteCheckBox.Checked)
 				{
-					this.createdFolder = client.CreateFolder(empty, str);
+					this.createdFolder = client.CreateFolder(parentFolderUri, folderName);
 				}
 				// The scan runs in mode 23 rather than the mode 11 used by the batch-aware
 				// Exchange path.
 				this.ReadFolderStructure(23, null, null, "", "", "", null, null, null);
-				string str9;
+				string summary;
 				if (this.useAlternateText)
 				{
-					str9 = StringTable.GetString(28919);
+					summary = StringTable.GetString(28919);
 				}
 				else
 				{
-					str9 = StringTable.GetString(28958);
+					summary = StringTable.GetString(28958);
 				}
 				try
 				{
-					string str11 = string.Empty;
+					string logLine = string.Empty;
 					if (this.deleteCheckBox.Checked)
 					{
-						str11 = StringTable.GetString(32479);
+						logLine = StringTable.GetString(32479);
 					}
 					else
 					{
-						str11 = string.Concat(StringTable.GetString(28740), this.pathTextBox.Text.Trim());
+						logLine = string.Concat(StringTable.GetString(28740), this.pathTextBox.Text.Trim());
 					}
-					this.AppendToLogFile(str11);
+					this.AppendToLogFile(logLine);
 					if (this.useAlternateText)
 					{
 						this.AppendToLogFile(StringTable.GetString(28779));
@@ -709,34 +709,34 @@ namespace QuadeRio
 				catch
 				{
 				}
-				string str10 = this.pathTextBox.Text.Trim();
+				string typedPath = this.pathTextBox.Text.Trim();
 				// The summary text does not depend on ProviderType here.
 				if (this.deleteCheckBox.Checked)
 				{
-					str9 = string.Concat(str9, StringTable.GetString(35608));
+					summary = string.Concat(summary, StringTable.GetString(35608));
 				}
 				else
 				{
-					str9 = string.Concat(str9, StringTable.GetString(35774), str10);
+					summary = string.Concat(summary, StringTable.GetString(35774), typedPath);
 				}
 				this.ResetFormState();
-				Wizard.TopMostMessageBox.Show(str9, this.dialogTitle);
+				Wizard.TopMostMessageBox.Show(summary, this.dialogTitle);
 				if (this.showSecondMessage)
 				{
 					if (this.hasSearchCompleted)
 					{
-						str9 = this.alternatePrefix + StringTable.GetString(29094);
+						summary = this.alternatePrefix + StringTable.GetString(29094);
 					}
 					else
 					{
-						str9 = StringTable.GetString(29304);
+						summary = StringTable.GetString(29304);
 					}
-					Wizard.TopMostMessageBox.Show(str9, this.dialogTitle);
+					Wizard.TopMostMessageBox.Show(summary, this.dialogTitle);
 				}
-				string str12 = this.outputFolder + StringTable.GetString(29552);
-				if (File.Exists(str12))
+				string reportPath = this.outputFolder + StringTable.GetString(29552);
+				if (File.Exists(reportPath))
 				{
-					Process.Start(StringTable.GetString(29581), str12);
+					Process.Start(StringTable.GetString(29581), reportPath);
 				}
 			}
 			catch (System.Exception exception)
