@@ -1,7 +1,7 @@
 /*
  * Checks the e-mail and password fields, picks an IMAP host and port from ProviderType, signs in
  * and makes sure the folder named in pathTextBox exists on the server. It returns true when that
- * works. A failure in the first attempt sets flag, which starts a second connection, to a
+ * works. A failure in the first attempt sets failed, which starts a second connection, to a
  * replacement host for some providers. Provider 31 can also get a third connection. Each attempt
  * creates its own Imap object and reuses the shared serverHost, serverPort, userName and password
  * fields. When the plain name can't be created, each attempt falls back to the same name with a
@@ -17,55 +17,55 @@ namespace QuadeRio
 	{
 		/// <summary>
 		/// Returns false when a required field is empty, which also calls ResetFormState, or when
-		/// every attempt still has flag set at the end.
+		/// every attempt still has failed set at the end.
 		/// </summary>
 		private bool CreateMailFolder()
 		{
-			int num;
+			int atIndex;
 			MailBee.ImapMail.Imap imap = null;
-			// flag is the failure marker shared by all attempts. True means the folder could not
+			// failed is the failure marker shared by all attempts. True means the folder could not
 			// be confirmed or created, so the next fallback should run.
-			var flag = false;
+			var failed = false;
 			if (emailTextBox.Text.Trim() == string.Empty ||
 				passwordTextBox.Text.Trim() == string.Empty)
 			{
-				var empty = string.Empty;
+				var warning = string.Empty;
 				// The warning text depends on ProviderType. For an unlisted type the message stays
 				// empty, but the dialog still shows and the method still returns false.
 				if (ProviderType == 18)
 				{
-					empty = StringTable.Get(53830);
+					warning = StringTable.Get(53830);
 				}
 				else if (ProviderType == 29)
 				{
-					empty = StringTable.Get(53925);
+					warning = StringTable.Get(53925);
 				}
 				else if (ProviderType == 20)
 				{
-					empty = StringTable.Get(54024);
+					warning = StringTable.Get(54024);
 				}
 				else if (ProviderType == 21)
 				{
-					empty = StringTable.Get(54119);
+					warning = StringTable.Get(54119);
 				}
 				else if (ProviderType == 30)
 				{
-					empty = StringTable.Get(54224);
+					warning = StringTable.Get(54224);
 				}
 				else if (ProviderType == 31)
 				{
-					empty = StringTable.Get(54327);
+					warning = StringTable.Get(54327);
 				}
 				else if (ProviderType == 32)
 				{
-					empty = StringTable.Get(54442);
+					warning = StringTable.Get(54442);
 				}
 				else if (ProviderType == 28)
 				{
-					empty = StringTable.Get(54541);
+					warning = StringTable.Get(54541);
 				}
 				var buttons = MessageBoxButtons.OK;
-				var dr = MessageBox.Show(empty, dialogTitle, buttons,
+				var dr = MessageBox.Show(warning, dialogTitle, buttons,
 					MessageBoxIcon.Exclamation);
 				ResetFormState();
 				return false;
@@ -85,47 +85,47 @@ namespace QuadeRio
 			try
 			{
 				UpdateProgressStatus(-1);
-				var text2 = string.Empty;
-				// text2 is a suffix added to the login name when the typed address lacks it.
+				var loginSuffix = string.Empty;
+				// loginSuffix is a suffix added to the login name when the typed address lacks it.
 				// Providers 30, 31, 32 and 28 use an empty suffix. Every preset provider uses port
 				// 993.
 				if (ProviderType == 18 || ProviderType == 29)
 				{
-					text2 = StringTable.Get(56546);
+					loginSuffix = StringTable.Get(56546);
 					serverHost = StringTable.Get(54636);
 					serverPort = 993;
 				}
 				else if (ProviderType == 20)
 				{
-					text2 = StringTable.Get(56567);
+					loginSuffix = StringTable.Get(56567);
 					serverHost = StringTable.Get(54665);
 					serverPort = 993;
 				}
 				else if (ProviderType == 21)
 				{
-					text2 = StringTable.Get(56588);
+					loginSuffix = StringTable.Get(56588);
 					serverHost = StringTable.Get(54718);
 					serverPort = 993;
 				}
 				else if (ProviderType == 30)
 				{
-					text2 = "";
+					loginSuffix = "";
 					serverHost = StringTable.Get(54763);
 					serverPort = 993;
 				}
 				else if (ProviderType == 31)
 				{
-					text2 = "";
+					loginSuffix = "";
 					serverHost = StringTable.Get(54820);
 					serverPort = 993;
 				}
 				else if (ProviderType == 32)
 				{
-					text2 = "";
-					num = emailTextBox.Text.IndexOf('@');
-					if (num != -1)
+					loginSuffix = "";
+					atIndex = emailTextBox.Text.IndexOf('@');
+					if (atIndex != -1)
 					{
-						serverHost = emailTextBox.Text.Substring(num + 1);
+						serverHost = emailTextBox.Text.Substring(atIndex + 1);
 					}
 					serverPort = 993;
 				}
@@ -134,22 +134,22 @@ namespace QuadeRio
 					if (serverTextBox.Text.Trim() == string.Empty ||
 						portTextBox.Text.Trim() == string.Empty)
 					{
-						var empty2 = string.Empty;
+						var missingFieldWarning = string.Empty;
 						if (serverTextBox.Text.Trim() == string.Empty)
 						{
-							empty2 = StringTable.Get(54883);
+							missingFieldWarning = StringTable.Get(54883);
 						}
 						else
 						{
-							empty2 = StringTable.Get(54940);
+							missingFieldWarning = StringTable.Get(54940);
 						}
 						var buttons2 = MessageBoxButtons.OK;
-						MessageBox.Show(empty2, dialogTitle, buttons2,
+						MessageBox.Show(missingFieldWarning, dialogTitle, buttons2,
 							MessageBoxIcon.Exclamation);
                         ResetFormState();
 						return false;
 					}
-					text2 = "";
+					loginSuffix = "";
 					serverHost = serverTextBox.Text;
 					// A port field reading 993 gives 993, while non-numeric text makes TryParse
 					// store 0.
@@ -157,36 +157,36 @@ namespace QuadeRio
 				}
 				userName = emailTextBox.Text;
 				password = passwordTextBox.Text;
-				var text3 = userName; //email
+				var loginName = userName; //email
 				imap = new MailBee.ImapMail.Imap();
 				if (imap.Connect(serverHost, serverPort))
 				{
 					var login = false;
 					// An address that already contains the suffix is used as typed. Otherwise the
-					// suffix is appended and text3 keeps that longer form. An empty suffix always
+					// suffix is appended and loginName keeps that longer form. An empty suffix always
 					// matches, because Contains("") is true.
-					if (userName.ToLower().Trim().Contains(text2))
+					if (userName.ToLower().Trim().Contains(loginSuffix))
 					{
-						login = imap.Login(text3, password);
+						login = imap.Login(loginName, password);
 					}
 					else
 					{
-						login = imap.Login(text3 + text2, password);
-						text3 += text2;
+						login = imap.Login(loginName + loginSuffix, password);
+						loginName += loginSuffix;
 					}
 					if (login)
 					{
 						// download list folders thuc của server
-						var c = string.Empty;
+						var delimiter = string.Empty;
 						try
 						{
 							// The delimiter is taken from the last folder listed. Listing errors
-							// are swallowed and leave c empty.
+							// are swallowed and leave delimiter empty.
 							var serverFolders = imap.DownloadFolders(false, null, StringTable.Get(53549));
 							foreach (MailBee.ImapMail.Folder serverFolder
 							         in serverFolders)
 							{
-								c = serverFolder.Delimiter;
+								delimiter = serverFolder.Delimiter;
 							}
 						}
 						catch
@@ -202,20 +202,20 @@ namespace QuadeRio
 							{
 								// When the delimiter equals this StringTable value, the plain name
 								// is not tried and the prefixed name is created straight away.
-								if (c == StringTable.Get(2218))
+								if (delimiter == StringTable.Get(2218))
 								{
-									flag = true;
+									failed = true;
 								}
 								else if (!imap.CreateFolder(text)) // tao nguyen text
 								{
-									flag = true;
+									failed = true;
 								}
-								if (flag)
+								if (failed)
 								{
 									text = StringTable.Get(41032) + text;
 									if (imap.CreateFolder(text))
 									{
-										flag = false;
+										failed = false;
 										SetFolderText(text);
 										FolderCreated = true;
 									}
@@ -235,7 +235,7 @@ namespace QuadeRio
 										folders = imap.DownloadFolders(false, null, text); // load lai de check
 										if (folders.Count > 0)
 										{
-											flag = false;
+											failed = false;
 											SetFolderText(text);
 											// A child name is created as a probe. If it then
 											// appears in the listing it is deleted again.
@@ -261,39 +261,39 @@ namespace QuadeRio
 						}
 						// Only a successful run stores the suffixed login name back into userName,
 						// which the later attempts reuse.
-						if (!flag)
+						if (!failed)
 						{
-							userName = text3;
+							userName = loginName;
 						}
 					}
 					else
 					{
-						flag = true;
+						failed = true;
 					}
 					var flag3 = imap.Disconnect();
 				}
 				else
 				{
-					flag = true;
+					failed = true;
 				}
 			}
 			catch (Exception ex)
 			{
-				flag = true;
+				failed = true;
 				// When the exception message contains this text, the prefixed name is created on
-				// the same connection. Otherwise flag stays true and the fallbacks run.
+				// the same connection. Otherwise failed stays true and the fallbacks run.
 				if (ex.Message.IndexOf(StringTable.Get(41045), 0) != -1) {
 					text = StringTable.Get(41032) + text;
 					if (imap.CreateFolder(text))
 					{
-						flag = false;
+						failed = false;
 						SetFolderText(text);
 						FolderCreated = true;
 					}
 				}
 				try { imap?.Disconnect(); } catch { }
 			}
-			if (flag)
+			if (failed)
 			{
 				// Providers 30 and 31 switch to a replacement host. All others retry with the same
 				// serverHost and serverPort.
@@ -307,7 +307,7 @@ namespace QuadeRio
 					serverHost = StringTable.Get(55005);
 					serverPort = 993;
 				}
-				flag = false;
+				failed = false;
 				try
 				{
 					UpdateStatus(0);
@@ -318,11 +318,11 @@ namespace QuadeRio
 					imap = new MailBee.ImapMail.Imap();
 					if (imap.Connect(serverHost, serverPort))
 					{
-						var flag4 = false;
+						var loggedIn = false;
 						// No suffix is appended here, so the address is used as typed unless the
 						// first attempt stored the suffixed form.
-						flag4 = imap.Login(loginName, password);
-						if (flag4)
+						loggedIn = imap.Login(loginName, password);
+						if (loggedIn)
 						{
 							var flag5 = imap.SelectFolder(StringTable.Get(53549));
 							if (ProviderType != 21)
@@ -332,14 +332,14 @@ namespace QuadeRio
 								{
 									if (!imap.CreateFolder(text))
 									{
-										flag = true;
+										failed = true;
 									}
-									if (flag)
+									if (failed)
 									{
 										text = StringTable.Get(41032) + text;
 										if (imap.CreateFolder(text))
 										{
-											flag = false;
+											failed = false;
 											SetFolderText(text);
 											FolderCreated = true;
 										}
@@ -349,31 +349,31 @@ namespace QuadeRio
 						}
 						else
 						{
-							flag = true;
+							failed = true;
 						}
 						var flag6 = imap.Disconnect();
 					}
 					else
 					{
-						flag = true;
+						failed = true;
 					}
 				}
 				catch
 				{
-					flag = true;
+					failed = true;
 					try { imap?.Disconnect(); } catch { }
 				}
 			}
 			// Provider 31 gets a third attempt on another host. The path is read again, as in the
 			// second attempt, so a prefix added there is dropped.
-			if (flag && ProviderType == 31)
+			if (failed && ProviderType == 31)
 			{
 				if (ProviderType == 31)
 				{
 					serverHost = StringTable.Get(55068);
 					serverPort = 993;
 				}
-				flag = false;
+				failed = false;
 				try
 				{
 					UpdateStatus(0);
@@ -382,9 +382,9 @@ namespace QuadeRio
 					imap = new MailBee.ImapMail.Imap();
 					if (imap.Connect(serverHost, serverPort))
 					{
-						var flag4 = false;
-						flag4 = imap.Login(loginName, password);
-						if (flag4)
+						var loggedIn = false;
+						loggedIn = imap.Login(loginName, password);
+						if (loggedIn)
 						{
 							var flag5 = imap.SelectFolder(StringTable.Get(53549));
 							if (ProviderType != 21)
@@ -394,14 +394,14 @@ namespace QuadeRio
 								{
 									if (!imap.CreateFolder(text))
 									{
-										flag = true;
+										failed = true;
 									}
-									if (flag)
+									if (failed)
 									{
 										text = StringTable.Get(41032) + text;
 										if (imap.CreateFolder(text))
 										{
-											flag = false;
+											failed = false;
 											SetFolderText(text);
 											FolderCreated = true;
 										}
@@ -411,22 +411,22 @@ namespace QuadeRio
 						}
 						else
 						{
-							flag = true;
+							failed = true;
 						}
 						var flag6 = imap.Disconnect();
 					}
 					else
 					{
-						flag = true;
+						failed = true;
 					}
 				}
 				catch
 				{
-					flag = true;
+					failed = true;
 					try { imap?.Disconnect(); } catch { }
 				}
 			}
-			if (flag)
+			if (failed)
 			{
 				return false;
 			}
