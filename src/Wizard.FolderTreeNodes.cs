@@ -5,7 +5,7 @@
  * MailBee.NET, optionally over a SOCKS5 proxy, and add a machine node, an account node and the
  * folders under it. Every folder path goes through AddFolderPathToTree, which splits it on a
  * delimiter and reuses or creates one node per segment. Nodes are created on the tree's thread by
- * invoking Add1, which hands the new node back through the shared field lastAddedNode, so callers
+ * invoking AddTreeNode, which hands the new node back through the shared field lastAddedNode, so callers
  * read that field right after each Invoke. The folder loops stop early when cancelRequested, the
  * flag set by the cancel prompt, is true.
  */
@@ -140,9 +140,9 @@ namespace QuadeRio
                         if (scanThread.IsAlive)
                         {
                             IsSomeThreadRunning = true;
-                            string message1 = "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!";
-                            System.Windows.Forms.MessageBoxButtons buttons1 = System.Windows.Forms.MessageBoxButtons.OK;
-                            DialogResult result1 = MessageBox.Show(message1, dialogTitle, buttons1, MessageBoxIcon.Warning);
+                            string waitMessage = "Please wait dynamic tree is getting ready. Please don't touch software until Dynamic Source Folder List will not show.!";
+                            System.Windows.Forms.MessageBoxButtons waitButtons = System.Windows.Forms.MessageBoxButtons.OK;
+                            MessageBox.Show(waitMessage, dialogTitle, waitButtons, MessageBoxIcon.Warning);
                             // Cancelling keeps the window open until the scan thread has finished.
                             e.Cancel = true;
                         }
@@ -185,7 +185,7 @@ namespace QuadeRio
         /// tree's thread; it replaces the node's label, typically with a new "[count]" suffix, and
         /// stores the folder path in Tag.
         /// </summary>
-        public void RenameTreeNode1(TreeNode treeNodes, string strNodeText, string strFullPath)
+        public void RelabelTreeNode(TreeNode treeNodes, string strNodeText, string strFullPath)
         {
             try
             {
@@ -203,18 +203,18 @@ namespace QuadeRio
         /// the tree is empty the node becomes the root and is selected, and treeNodes is not used,
         /// which is why the fill methods can pass null for the machine node.
         /// </summary>
-        public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+        public void AddTreeNode(TreeNode treeNodes, string strSource, int imageIndex, int selectedImageIndex)
         {
             filterLabel.Text = strSource + " Reading.";
             if (folderTree.Nodes.Count == 0)
             {
-                lastAddedNode = folderTree.Nodes.Add(strSource, strSource, iImage, yImage);
+                lastAddedNode = folderTree.Nodes.Add(strSource, strSource, imageIndex, selectedImageIndex);
                 folderTree.SelectedNode = folderTree.Nodes[0];
                 folderTree.Focus();
             }
             else
             {
-                lastAddedNode = treeNodes.Nodes.Add(strSource, strSource, iImage, yImage);
+                lastAddedNode = treeNodes.Nodes.Add(strSource, strSource, imageIndex, selectedImageIndex);
                 // For these authStage values groupExpandCheck picks the expansion, otherwise
                 // BatchModeCheckBox does: checked expands only the root's children, unchecked
                 // expands the whole tree.
@@ -247,18 +247,18 @@ namespace QuadeRio
         /// Places one folder path in the tree, one segment per call. The first segment is matched
         /// by name against the children of treeNodes, ignoring case and any trailing "[count]". A
         /// matching node is reused, and renamed if its label differs; otherwise a node is added
-        /// through Add1. The rest of the path is handled by a recursive call under that node, with
+        /// through AddTreeNode. The rest of the path is handled by a recursive call under that node, with
         /// iteration counting the depth. Only the node for the last segment gets strPath as its
         /// Tag. Exceptions are swallowed, so a path may be left partly added. A reused node is
-        /// published in lastAddedNode too, as Add1 does for a new one.
+        /// published in lastAddedNode too, as AddTreeNode does for a new one.
         /// </summary>
         private void AddFolderPathToTree(string FullFolderName, ref TreeNode treeNodes, ref int iteration, string strPath, string Delimeter)
         {
             try
             {
                 string currentfoldername = string.Empty;
-                bool flag = true;
-                while (flag)
+                bool moreSegments = true;
+                while (moreSegments)
                 {
                     int index = -1;
                     // A non-empty Delimeter is used as given; null or empty falls back to a
@@ -289,12 +289,12 @@ namespace QuadeRio
                     // whole remainder is the last segment and the loop ends after it.
                     if (index != -1)
                     {
-                        flag = true;
+                        moreSegments = true;
                         currentfoldername = FullFolderName.Substring(0, index);
                     }
                     else
                     {
-                        flag = false;
+                        moreSegments = false;
                         currentfoldername = FullFolderName;
                     }
                     // Reaching this segment stops the whole path: neither it nor anything after it
@@ -306,24 +306,24 @@ namespace QuadeRio
                     // substring matches the lower-cased, trimmed segment. Order matters, e.g. a
                     // segment containing both "sentbox" and "inbox" gets 4, not 5, and
                     // "personalmailday" excludes a segment from the first two rules.
-                    int INDEX1 = 6;
+                    int imageIndex = 6;
                     if ((strSource.ToLower().Trim().Contains("ligthhouse") || strSource.ToLower().Trim().Contains("lighthouse") || strSource.ToLower().Trim().Contains("seagate") || strSource.ToLower().Trim().Contains("discovery ")) && !strSource.ToLower().Trim().Contains("personalmailday"))
-                        INDEX1 = 3;
+                        imageIndex = 3;
                     else if (strSource.ToLower().Trim().Contains("onlydrafts") && !strSource.ToLower().Trim().Contains("personalmailday"))
-                        INDEX1 = 2;
+                        imageIndex = 2;
                     else if (strSource.ToLower().Trim().Contains("sentbox") || strSource.ToLower().Trim().Contains("personalmailday"))
-                        INDEX1 = 4;
+                        imageIndex = 4;
                     else if (strSource.ToLower().Trim().Contains("inbox"))
-                        INDEX1 = 5;
+                        imageIndex = 5;
                     else if (strSource.ToLower().Trim().Contains("junk"))
-                        INDEX1 = 8;
+                        imageIndex = 8;
                     else if (strSource.ToLower().Trim().Contains("conflicts") || strSource.ToLower().Trim().Contains("serverfailures"))
-                        INDEX1 = 17;
+                        imageIndex = 17;
                     else if (strSource.ToLower().Trim().Contains("deleted items"))
-                        INDEX1 = 13;
+                        imageIndex = 13;
                     else if (strSource.ToLower().Trim().Contains("journal"))
-                        INDEX1 = 18;
-                    TreeNode NodeA1 = null;
+                        imageIndex = 18;
+                    TreeNode segmentNode = null;
                     bool IsRootNode = false;
                     // At depth 0, a segment containing this prefix built from accountAddress
                     // (compared case-insensitively) gets no node of its own; it maps onto
@@ -332,19 +332,19 @@ namespace QuadeRio
                     if (iteration == 0)
                         if (strSource.ToLower().Trim().Contains(cu_backup_root_path.ToLower()))
                         {
-                            NodeA1 = treeNodes;
+                            segmentNode = treeNodes;
                             IsRootNode = true;
                         }
 
                     if (!IsRootNode)
                     {
                         bool IsNodeFound = false;
-                        int inodecnt = -1;
-                        // inodecnt is declared outside the loop so that, after a break, it still
+                        int childIndex = -1;
+                        // childIndex is declared outside the loop so that, after a break, it still
                         // points at the matched child.
-                        for (inodecnt = 0; inodecnt < treeNodes.Nodes.Count; inodecnt++)
+                        for (childIndex = 0; childIndex < treeNodes.Nodes.Count; childIndex++)
                         {
-                            string textnode = treeNodes.Nodes[inodecnt].Text;
+                            string textnode = treeNodes.Nodes[childIndex].Text;
                             try
                             {
                                 // Strips the count suffix, e.g. "Inbox[12]" becomes "Inbox"; with
@@ -371,7 +371,7 @@ namespace QuadeRio
                                 if (string.Compare(textnode, strSource, true) != 0)
                                     try
                                     {
-                                        folderTree.Invoke(new RenameTreeNode(this.RenameTreeNode1), new object[] { treeNodes.Nodes[inodecnt], strSource, strPath });
+                                        folderTree.Invoke(new RenameTreeNode(this.RelabelTreeNode), new object[] { treeNodes.Nodes[childIndex], strSource, strPath });
                                     }
                                     catch (Exception)
                                     {
@@ -382,20 +382,20 @@ namespace QuadeRio
                         }
                         if (!IsNodeFound)
                         {
-                            // Invoke blocks until Add1 has created the node, so lastAddedNode
+                            // Invoke blocks until AddTreeNode has created the node, so lastAddedNode
                             // holds it on the next line as long as no other thread adds a node in
                             // between.
-                            object oi = folderTree.Invoke(new Add(this.Add1), treeNodes, strSource, INDEX1, INDEX1);
-                            NodeA1 = lastAddedNode;
-                            if (!flag)
-                                NodeA1.Tag = strPath;
+                            object oi = folderTree.Invoke(new Add(this.AddTreeNode), treeNodes, strSource, imageIndex, imageIndex);
+                            segmentNode = lastAddedNode;
+                            if (!moreSegments)
+                                segmentNode.Tag = strPath;
                         }
                         else
-                            lastAddedNode = NodeA1 = treeNodes.Nodes[inodecnt];
+                            lastAddedNode = segmentNode = treeNodes.Nodes[childIndex];
                     }
                     // Drops the segment and one delimiter character, e.g. "Inbox/Work[12]" becomes
                     // "Work[12]" and is handled one level down with iteration 1.
-                    if (flag)
+                    if (moreSegments)
                     {
                         FullFolderName = FullFolderName.Remove(0, index + 1);
                         // A trailing delimiter leaves nothing to add, so the loop simply ends.
@@ -404,11 +404,11 @@ namespace QuadeRio
                             iteration = iteration + 1;
                             // The loop never processes a second segment itself; deeper levels come
                             // only from this recursive call followed by return.
-                            AddFolderPathToTree(FullFolderName, ref NodeA1, ref iteration, strPath, Delimeter);
+                            AddFolderPathToTree(FullFolderName, ref segmentNode, ref iteration, strPath, Delimeter);
                             return;
                         }
                         else
-                            flag = false;
+                            moreSegments = false;
                     }
                 }
             }
@@ -423,7 +423,7 @@ namespace QuadeRio
         /// ImapClient and adds each path split on the client's delimiter. Errors on one folder are
         /// swallowed so the remaining folders are still loaded.
         /// </summary>
-        private void LoadFolderTree(string accountEmailAddress, TreeNode accountParent, ImapClient ewsClient, IEWSClient exchnageClient, ExchangeFolderInfoCollection RfolderSubInfos)
+        private void LoadFolderTree(string parentFolderName, TreeNode accountParent, ImapClient imapClient, IEWSClient exchnageClient, ExchangeFolderInfoCollection RfolderSubInfos)
         {
             try
             {
@@ -443,7 +443,7 @@ namespace QuadeRio
                             ExchangeFolderInfoCollection childfolderinfocolleciton = exchnageClient.ListSubFolders(subfolder);
                             // lastAddedNode, set by the AddFolderPathToTree call above, becomes
                             // the parent, so subfolders nest under the node created or reused last.
-                            LoadFolderTree("", lastAddedNode, ewsClient, exchnageClient, childfolderinfocolleciton);
+                            LoadFolderTree("", lastAddedNode, imapClient, exchnageClient, childfolderinfocolleciton);
                         }
                         catch (Exception)
                         {
@@ -462,7 +462,7 @@ namespace QuadeRio
                             string folderName = subfolder.DisplayName + "[" + subfolder.TotalCount + "]";
                             AddFolderPathToTree(folderName, ref accountParent, ref iteration, subfolder.Uri, "");
                             ExchangeFolderInfoCollection childfolderinfocolleciton = exchnageClient.ListSubFolders(subfolder);
-                            LoadFolderTree("", lastAddedNode, ewsClient, exchnageClient, childfolderinfocolleciton);
+                            LoadFolderTree("", lastAddedNode, imapClient, exchnageClient, childfolderinfocolleciton);
                         }
                         catch (Exception)
                         {
@@ -472,9 +472,9 @@ namespace QuadeRio
                 else
                 {
                     ImapFolderInfo folderinfo = null;
-                    // Lists folders for accountEmailAddress with the second argument true; in this
+                    // Lists folders for parentFolderName with the second argument true; in this
                     // branch the RfolderSubInfos argument is not used.
-                    ImapFolderInfoCollection foldercollection = ewsClient.ListFolders(accountEmailAddress, true);
+                    ImapFolderInfoCollection foldercollection = imapClient.ListFolders(parentFolderName, true);
                     foreach (ImapFolderInfo folder in foldercollection)
                     {
                         try
@@ -487,7 +487,7 @@ namespace QuadeRio
                             {
                                 // If the folder's details cannot be fetched, folderinfo stays null
                                 // and the folder is shown with a count of 0.
-                                folderinfo = ewsClient.GetFolderInfo(folder.Name);
+                                folderinfo = imapClient.GetFolderInfo(folder.Name);
                             }
                             catch
                             {
@@ -501,10 +501,10 @@ namespace QuadeRio
                             // The displayed path loses this text, while strPath keeps the
                             // unmodified name and count for the leaf node's Tag.
                             folderName = folderName.Replace("IITRootFolder", "");
-                            AddFolderPathToTree(folderName, ref accountParent, ref iteration, strPath, ewsClient.Delimiter);
-                            // Each listed folder's name is passed back in as accountEmailAddress,
+                            AddFolderPathToTree(folderName, ref accountParent, ref iteration, strPath, imapClient.Delimiter);
+                            // Each listed folder's name is passed back in as parentFolderName,
                             // with the same accountParent, to list the folders under it.
-                            LoadFolderTree(folder.Name, accountParent, ewsClient, exchnageClient, null);
+                            LoadFolderTree(folder.Name, accountParent, imapClient, exchnageClient, null);
                         }
                         catch
                         {
@@ -529,36 +529,36 @@ namespace QuadeRio
             {
                 try
                 {
-                    MailBee.Pop3Mail.Pop3 ewsClient = new MailBee.Pop3Mail.Pop3();
+                    MailBee.Pop3Mail.Pop3 pop3 = new MailBee.Pop3Mail.Pop3();
                     if (AdvancedOptionsCheckBox.Checked)
                     {
-                        ewsClient.Proxy.Name = proxyHost2;
+                        pop3.Proxy.Name = proxyHost2;
                         // A proxyPort that is not a number throws here; the outer catch then ends
                         // the method with nothing added.
-                        ewsClient.Proxy.Port = Convert.ToInt32(proxyPort);
-                        ewsClient.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
+                        pop3.Proxy.Port = Convert.ToInt32(proxyPort);
+                        pop3.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
                     }
-                    if (ewsClient.Connect(lastServer, serverPort2))
-                        if (ewsClient.Login(userName3, password2))
+                    if (pop3.Connect(lastServer, serverPort2))
+                        if (pop3.Login(userName3, password2))
                         {
                             try
                             {
-                                TreeNode NodeA1 = null;
+                                TreeNode parentNode = null;
 
-                                // Add1 keys nodes by their text, so the machine name can be looked
+                                // AddTreeNode keys nodes by their text, so the machine name can be looked
                                 // up to reuse one root node for every account.
                                 if (!folderTree.Nodes.ContainsKey(System.Environment.MachineName))
                                 {
-                                    object oi = folderTree.Invoke(new Add(this.Add1), null, System.Environment.MachineName, 24, 24);
-                                    NodeA1 = lastAddedNode;
+                                    object oi = folderTree.Invoke(new Add(this.AddTreeNode), null, System.Environment.MachineName, 24, 24);
+                                    parentNode = lastAddedNode;
                                 }
                                 else
-                                    NodeA1 = folderTree.Nodes[System.Environment.MachineName];
-                                object o1 = folderTree.Invoke(new Add(this.Add1), NodeA1, accountAddress, 0, 0);
-                                NodeA1 = lastAddedNode;
-                                NodeA1.Tag = accountAddress;
-                                NodeA1 = lastAddedNode;
-                                NodeA1.Tag = accountAddress;
+                                    parentNode = folderTree.Nodes[System.Environment.MachineName];
+                                object o1 = folderTree.Invoke(new Add(this.AddTreeNode), parentNode, accountAddress, 0, 0);
+                                parentNode = lastAddedNode;
+                                parentNode.Tag = accountAddress;
+                                parentNode = lastAddedNode;
+                                parentNode.Tag = accountAddress;
                                 try
                                 {
                                     int iteration = 0;
@@ -567,7 +567,7 @@ namespace QuadeRio
                                     {
                                         // If the message count cannot be read the folder shows a
                                         // count of 0.
-                                        MessageCount = ewsClient.InboxMessageCount;
+                                        MessageCount = pop3.InboxMessageCount;
                                     }
                                     catch
                                     {
@@ -575,12 +575,12 @@ namespace QuadeRio
                                     string folderName = "Inbox" + "[" + MessageCount + "]";
                                     string strPath = folderName;
                                     folderName = folderName.Replace("IITRootFolder", "");
-                                    AddFolderPathToTree(folderName, ref NodeA1, ref iteration, strPath, "");
+                                    AddFolderPathToTree(folderName, ref parentNode, ref iteration, strPath, "");
                                 }
                                 catch
                                 {
                                 }
-                                bool disconnect = ewsClient.Disconnect();
+                                bool disconnect = pop3.Disconnect();
                                 // The form is reset only when batch mode is off.
                                 if (!BatchModeCheckBox.Checked)
                                     ResetFormState();
@@ -590,7 +590,7 @@ namespace QuadeRio
                             }
                         }
                         else
-                            ewsClient.Disconnect();
+                            pop3.Disconnect();
                 }
                 catch
                 {
@@ -609,34 +609,34 @@ namespace QuadeRio
             {
                 try
                 {
-                    MailBee.ImapMail.Imap ewsClient = new MailBee.ImapMail.Imap();
+                    MailBee.ImapMail.Imap imap = new MailBee.ImapMail.Imap();
                     if (AdvancedOptionsCheckBox.Checked)
                     {
-                        ewsClient.Proxy.Name = proxyHost2;
-                        ewsClient.Proxy.Port = Convert.ToInt32(proxyPort);
-                        ewsClient.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
+                        imap.Proxy.Name = proxyHost2;
+                        imap.Proxy.Port = Convert.ToInt32(proxyPort);
+                        imap.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
                     }
-                    if (ewsClient.Connect(lastServer, serverPort2))
-                        if (ewsClient.Login(userName3, password2))
+                    if (imap.Connect(lastServer, serverPort2))
+                        if (imap.Login(userName3, password2))
                         {
                             try
                             {
-                                TreeNode NodeA1 = null;
+                                TreeNode parentNode = null;
 
                                 if (!folderTree.Nodes.ContainsKey(System.Environment.MachineName))
                                 {
-                                    object oi = folderTree.Invoke(new Add(this.Add1), null, System.Environment.MachineName, 24, 24);
-                                    NodeA1 = lastAddedNode;
+                                    object oi = folderTree.Invoke(new Add(this.AddTreeNode), null, System.Environment.MachineName, 24, 24);
+                                    parentNode = lastAddedNode;
                                 }
                                 else
-                                    NodeA1 = folderTree.Nodes[System.Environment.MachineName];
-                                object o1 = folderTree.Invoke(new Add(this.Add1), NodeA1, accountAddress, 0, 0);
-                                NodeA1 = lastAddedNode;
-                                NodeA1.Tag = accountAddress;
-                                NodeA1 = lastAddedNode;
-                                NodeA1.Tag = accountAddress;
+                                    parentNode = folderTree.Nodes[System.Environment.MachineName];
+                                object o1 = folderTree.Invoke(new Add(this.AddTreeNode), parentNode, accountAddress, 0, 0);
+                                parentNode = lastAddedNode;
+                                parentNode.Tag = accountAddress;
+                                parentNode = lastAddedNode;
+                                parentNode.Tag = accountAddress;
                                 MailBee.ImapMail.FolderCollection RfolderSubInfos;
-                                RfolderSubInfos = ewsClient.DownloadFolders();
+                                RfolderSubInfos = imap.DownloadFolders();
                                 foreach (MailBee.ImapMail.Folder folder in RfolderSubInfos)
                                 {
                                     try
@@ -649,8 +649,8 @@ namespace QuadeRio
                                         {
                                             // When the folder cannot be selected, or selecting
                                             // throws, the count stays 0.
-                                            if (ewsClient.SelectFolder(folder.Name))
-                                                MessageCount = ewsClient.MessageCount;
+                                            if (imap.SelectFolder(folder.Name))
+                                                MessageCount = imap.MessageCount;
 
                                         }
                                         catch (Exception)
@@ -659,7 +659,7 @@ namespace QuadeRio
                                         string folderName = folder.Name + "[" + MessageCount + "]";
                                         string strPath = folderName;
                                         folderName = folderName.Replace("IITRootFolder", "");
-                                        AddFolderPathToTree(folderName, ref NodeA1, ref iteration, strPath, folder.Delimiter);
+                                        AddFolderPathToTree(folderName, ref parentNode, ref iteration, strPath, folder.Delimiter);
                                     }
                                     catch
                                     {
@@ -669,7 +669,7 @@ namespace QuadeRio
                                 {
                                     // Disconnect errors are ignored so that the form reset below
                                     // still runs.
-                                    bool disconnect = ewsClient.Disconnect();
+                                    bool disconnect = imap.Disconnect();
                                 }
                                 catch
                                 {
@@ -682,7 +682,7 @@ namespace QuadeRio
                             }
                         }
                         else
-                            ewsClient.Disconnect();
+                            imap.Disconnect();
                 }
                 catch
                 {

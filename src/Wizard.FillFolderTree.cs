@@ -55,10 +55,10 @@ namespace QuadeRio
                         // One client serves every user in the loop. Impersonation below switches
                         // it per address, and it is disposed only after the loop ends.
                         IEWSClient client = EWSClient.GetEWSClient(proxyHost, userName3, password2, exchangeServer);
-                        // Control.Invoke runs Add1 on the thread that owns folderTree and waits
+                        // Control.Invoke runs AddTreeNode on the thread that owns folderTree and waits
                         // for it to return, so lastAddedNode on the next line is read after the
                         // add has run. A null parent makes this a top-level node.
-                        this.folderTree.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+                        this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
                         TreeNode TNRoot = lastAddedNode;
 
                         // Each pass has its own try, so one user whose mailbox cannot be read
@@ -69,7 +69,7 @@ namespace QuadeRio
                             try
                             {
 
-                                this.folderTree.Invoke(new Add(Add1), new object[] { TNRoot, folderNames2[iterator], 25, 25 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TNRoot, folderNames2[iterator], 25, 25 });
                                 // TN is the parent for this user's personal folders until the
                                 // Archive section reassigns it.
                                 TreeNode TN = lastAddedNode;
@@ -126,22 +126,22 @@ namespace QuadeRio
                                             // run.
                                             if (cancelRequested)
                                                 break;
-                                            int nLength = 0;
+                                            int depth = 0;
                                             // Label example: DisplayName Inbox with TotalCount 42
                                             // gives "Inbox (42)". The folder Uri is passed as the
                                             // path, with an empty separator.
-                                            String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                            String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
                                             // TN goes by ref, so AddFolderPathToTree may change
                                             // which node TN refers to, both for the next subfolder
-                                            // and for the Archive node added later. nLength starts
+                                            // and for the Archive node added later. depth starts
                                             // at zero for each folder.
-                                            AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
+                                            AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
                                             // The children are listed here and passed to
                                             // LoadFolderTree with lastAddedNode as the parent and
                                             // this EWS client. The IMAP slot is null. If listing
                                             // throws, this subfolder simply gets no descendants.
-                                            ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                            ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                         }
                                         catch
                                         {
@@ -166,7 +166,7 @@ namespace QuadeRio
                                     // The Archive node hangs under whatever TN holds after the
                                     // personal-folder loop. It then becomes TN, so the
                                     // deleted-items subfolders are placed under it.
-                                    this.folderTree.Invoke(new Add(Add1), new object[] { TN, "\\Archive", 6, 6 });
+                                    this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, "\\Archive", 6, 6 });
                                     TN = lastAddedNode;
                                     TN.Tag = "\\Archive";
                                     foreach (ExchangeFolderInfo subfolder in folders)
@@ -175,14 +175,14 @@ namespace QuadeRio
                                         {
                                             if (cancelRequested)
                                                 break;
-                                            int nLength = 0;
+                                            int depth = 0;
                                             // Labels and descendants are built exactly as for the
                                             // personal folders, for example "Old (3)" for a
                                             // subfolder Old holding three items.
-                                            String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                            AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                            ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                            String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                            AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                            ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                         }
                                         catch
                                         {
@@ -197,7 +197,7 @@ namespace QuadeRio
                             catch (Exception exc)
                             {
                                 // Only failures outside the inner try blocks reach this catch,
-                                // such as Add1 or GetMailboxInfo throwing. The message adds the
+                                // such as AddTreeNode or GetMailboxInfo throwing. The message adds the
                                 // address and exc.Message, and the loop continues with the next
                                 // address.
                                 MessageBoxButtons btn = MessageBoxButtons.OK;
@@ -222,7 +222,7 @@ namespace QuadeRio
                         {
                             // Without group mode, a single top-level "Mailboxes" node is the
                             // parent for the whole mailbox.
-                            this.folderTree.Invoke(new Add(Add1), new object[] { null, "Mailboxes", 0, 0 });
+                            this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, "Mailboxes", 0, 0 });
                             TreeNode TN = lastAddedNode;
                             TN.Tag = "Mailboxes";
                             #region OtherItemTypes
@@ -258,11 +258,11 @@ namespace QuadeRio
                                     {
                                         if (cancelRequested)
                                             break;
-                                        int nLength = 0;
-                                        String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                        AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                        ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                        int depth = 0;
+                                        String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                        AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                        ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                     }
                                     catch
                                     {
@@ -281,7 +281,7 @@ namespace QuadeRio
                             {
                                 ExchangeFolderInfo folder = client.GetFolderInfo(Directory);
                                 ExchangeFolderInfoCollection folders = client.ListSubFolders(folder);
-                                this.folderTree.Invoke(new Add(Add1), new object[] { TN, "\\Archive", 6, 6 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, "\\Archive", 6, 6 });
                                 TN = lastAddedNode;
                                 TN.Tag = "\\Archive";
 
@@ -291,11 +291,11 @@ namespace QuadeRio
                                     {
                                         if (cancelRequested)
                                             break;
-                                        int nLength = 0;
-                                        String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                        AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                        ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                        int depth = 0;
+                                        String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                        AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                        ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                     }
                                     catch
                                     {
@@ -348,7 +348,7 @@ namespace QuadeRio
                         // In group mode this client is built only from ewsUrl and credential, and
                         // is shared by every address in the loop below.
                         IEWSClient client = EWSClient.GetEWSClient(ewsUrl, credential);
-                        this.folderTree.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+                        this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
                         TreeNode TNRoot = lastAddedNode;
 
 
@@ -360,7 +360,7 @@ namespace QuadeRio
                             try
                             {
 
-                                this.folderTree.Invoke(new Add(Add1), new object[] { TNRoot, folderNames2[iterator], 25, 25 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TNRoot, folderNames2[iterator], 25, 25 });
                                 TreeNode TN = lastAddedNode;
                                 TN.Tag = folderNames2[iterator];
 
@@ -408,11 +408,11 @@ namespace QuadeRio
                                             // Archive section and the next address still run.
                                             if (cancelRequested)
                                                 break;
-                                            int nLength = 0;
-                                            String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                            AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                            ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                            int depth = 0;
+                                            String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                            AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                            ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                         }
                                         catch
                                         {
@@ -432,7 +432,7 @@ namespace QuadeRio
                                     // The Archive node goes under the TN left by the
                                     // personal-folder loop and then becomes the parent for the
                                     // deleted-items subfolders.
-                                    this.folderTree.Invoke(new Add(Add1), new object[] { TN, "\\Archive", 6, 6 });
+                                    this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, "\\Archive", 6, 6 });
                                     TN = lastAddedNode;
                                     TN.Tag = "\\Archive";
                                     foreach (ExchangeFolderInfo subfolder in folders)
@@ -441,11 +441,11 @@ namespace QuadeRio
                                         {
                                             if (cancelRequested)
                                                 break;
-                                            int nLength = 0;
-                                            String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                            AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                            ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                            int depth = 0;
+                                            String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                            AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                            ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                            LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                         }
                                         catch
                                         {
@@ -492,13 +492,13 @@ namespace QuadeRio
                             // it "Exchange Online". The tag repeats the label.
                             if (authStage == 74)
                             {
-                                this.folderTree.Invoke(new Add(Add1), new object[] { null, "Exchange on-premise", 0, 0 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, "Exchange on-premise", 0, 0 });
                                 TN = lastAddedNode;
                                 TN.Tag = "Exchange on-premise";
                             }
                             else
                             {
-                                this.folderTree.Invoke(new Add(Add1), new object[] { null, "Exchange Online", 0, 0 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, "Exchange Online", 0, 0 });
                                 TN = lastAddedNode;
                                 TN.Tag = "Exchange Online";
                             }
@@ -535,11 +535,11 @@ namespace QuadeRio
                                         // group below is still read.
                                         if (cancelRequested)
                                             break;
-                                        int nLength = 0;
-                                        String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                        AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                        ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                        int depth = 0;
+                                        String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                        AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                        ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                     }
                                     catch
                                     {
@@ -558,7 +558,7 @@ namespace QuadeRio
                                 // "\Deleted Items" can be opened and listed.
                                 ExchangeFolderInfo folder = client.GetFolderInfo(Directory);
                                 ExchangeFolderInfoCollection folders = client.ListSubFolders(folder);
-                                this.folderTree.Invoke(new Add(Add1), new object[] { TN, "\\Archive", 6, 6 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, "\\Archive", 6, 6 });
                                 TN = lastAddedNode;
                                 TN.Tag = "\\Archive";
 
@@ -568,11 +568,11 @@ namespace QuadeRio
                                     {
                                         if (cancelRequested)
                                             break;
-                                        int nLength = 0;
-                                        String str = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
-                                        AddFolderPathToTree(str, ref TN, ref nLength, subfolder.Uri, "");
-                                        ExchangeFolderInfoCollection folders1 = client.ListSubFolders(subfolder);
-                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, folders1);
+                                        int depth = 0;
+                                        String label = subfolder.DisplayName + " (" + subfolder.TotalCount + ")";
+                                        AddFolderPathToTree(label, ref TN, ref depth, subfolder.Uri, "");
+                                        ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subfolder);
+                                        LoadFolderTree(string.Empty, lastAddedNode, null, client, childFolders);
                                     }
                                     catch
                                     {
@@ -655,12 +655,12 @@ namespace QuadeRio
                         }
                         else
                         {
-                            this.folderTree.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+                            this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
                             TN = lastAddedNode;
                         }
                         // The account node is tagged with accountAddress and becomes the parent
                         // for every mailbox of this account.
-                        this.folderTree.Invoke(new Add(Add1), new object[] { TN, accountAddress, 0, 0 });
+                        this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, accountAddress, 0, 0 });
                         TN = lastAddedNode;
                         TN.Tag = accountAddress;
                         // An empty reference with the * pattern asks the IMAP server for every
@@ -689,13 +689,13 @@ namespace QuadeRio
                                 // for example, "INBOX/Work (12)".
                                 if (imapClient.SelectMailbox(strMailbox))
                                 {
-                                    int nLength = imapClient.NumMessages;
-                                    String str = strMailbox + StringTable.GetString(10861) + nLength + ")";
-                                    int nTotalMessages = 0;
+                                    int messageCount = imapClient.NumMessages;
+                                    String label = strMailbox + StringTable.GetString(10861) + messageCount + ")";
+                                    int depth = 0;
                                     // The same label is passed as both text and path, along with
-                                    // the server separator string; nTotalMessages starts at zero
+                                    // the server separator string; depth starts at zero
                                     // for each mailbox.
-                                    AddFolderPathToTree(str, ref TN, ref nTotalMessages, str, imapClient.SeparatorChar);
+                                    AddFolderPathToTree(label, ref TN, ref depth, label, imapClient.SeparatorChar);
                                 }
                             }
                             catch
@@ -758,27 +758,27 @@ namespace QuadeRio
                             }
                             else
                             {
-                                this.folderTree.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+                                this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
                                 TN = lastAddedNode;
                             }
-                            this.folderTree.Invoke(new Add(Add1), new object[] { TN, accountAddress, 0, 0 });
+                            this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, accountAddress, 0, 0 });
                             TN = lastAddedNode;
                             TN.Tag = accountAddress;
 
                             string strMailbox = "STATUS " + accountAddress + " (MESSAGES UNSEEN)";
-                            String str;
+                            String label;
                             // POP3 offers one mailbox, so only an INBOX node is added. For
                             // example, MessageCount 5 gives both the label and the path "INBOX
                             // (5)". If GetMailboxInfo fails, the account node stays empty and no
                             // message is shown.
                             try
                             {
-                                int nTotalMessages = 0;
+                                int depth = 0;
                                 Pop3MailboxInfo pop3MB = pop3Client.GetMailboxInfo();
-                                str = "INBOX" + " (" + pop3MB.MessageCount + ")";
-                                string strPath = str;
-                                str = str.Replace("INBOX (STATUS)", "");
-                                AddFolderPathToTree(str, ref TN, ref nTotalMessages, strPath, "");
+                                label = "INBOX" + " (" + pop3MB.MessageCount + ")";
+                                string strPath = label;
+                                label = label.Replace("INBOX (STATUS)", "");
+                                AddFolderPathToTree(label, ref TN, ref depth, strPath, "");
                             }
                             catch { }
                             // In batch mode the form state is kept after the account is read.
@@ -841,10 +841,10 @@ namespace QuadeRio
                         }
                         else
                         {
-                            this.folderTree.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+                            this.folderTree.Invoke(new Add(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
                             TN = lastAddedNode;
                         }
-                        this.folderTree.Invoke(new Add(Add1), new object[] { TN, accountAddress, 0, 0 });
+                        this.folderTree.Invoke(new Add(AddTreeNode), new object[] { TN, accountAddress, 0, 0 });
                         TN = lastAddedNode;
                         TN.Tag = accountAddress;
                         // The first pass lists folders for a name built from accountAddress, in
@@ -852,41 +852,41 @@ namespace QuadeRio
                         // no name.
                         string strSpecialFolderDummy = "STATUS " + accountAddress + " (MESSAGES UNSEEN)";
                         ImapFolderInfoCollection folderInfos = imapClient.ListFolders(strSpecialFolderDummy, true);
-                        foreach (ImapFolderInfo folderInfo1 in folderInfos)
+                        foreach (ImapFolderInfo listedFolder in folderInfos)
                         {
                             try
                             {
                                 if (cancelRequested)
                                     break;
-                                int messagesCount = 0;
+                                int depth = 0;
                                 folderInfo = null;
                                 try
                                 {
                                     // When GetFolderInfo fails, the label falls back to the listed
                                     // name with a count of 0, for example "Drafts (0)"; otherwise
                                     // it uses TotalMessageCount, for example "INBOX (17)".
-                                    folderInfo = imapClient.GetFolderInfo(folderInfo1.Name);
+                                    folderInfo = imapClient.GetFolderInfo(listedFolder.Name);
                                 }
                                 catch
                                 { }
-                                string strString1 = string.Empty;
+                                string label = string.Empty;
                                 if (folderInfo == null)
                                 {
-                                    strString1 = folderInfo1.Name + StringTable.GetString(10861) + 0 + ")";
+                                    label = listedFolder.Name + StringTable.GetString(10861) + 0 + ")";
                                 }
                                 else
-                                    strString1 = folderInfo.Name + StringTable.GetString(10861) + folderInfo.TotalMessageCount + ")";
+                                    label = folderInfo.Name + StringTable.GetString(10861) + folderInfo.TotalMessageCount + ")";
                                 // strPath keeps the label as it was before Replace, so the path
                                 // passed on still holds any "INBOX (STATUS)" text that the shown
                                 // label loses.
-                                string strPath = strString1;
-                                strString1 = strString1.Replace("INBOX (STATUS)", "");
+                                string strPath = label;
+                                label = label.Replace("INBOX (STATUS)", "");
                                 // AddFolderPathToTree receives the server's Delimiter.
                                 // LoadFolderTree then receives the raw folder name, the current TN
                                 // and this IMAP client, with nulls where the EWS calls pass a
                                 // client and a folder collection.
-                                AddFolderPathToTree(strString1, ref TN, ref messagesCount, strPath, imapClient.Delimiter);
-                                LoadFolderTree(folderInfo1.Name, TN, imapClient, null, null);
+                                AddFolderPathToTree(label, ref TN, ref depth, strPath, imapClient.Delimiter);
+                                LoadFolderTree(listedFolder.Name, TN, imapClient, null, null);
                             }
                             catch
                             { }
@@ -896,31 +896,31 @@ namespace QuadeRio
                         // Each folder from this listing goes through the same steps as in the
                         // first pass: fetch info, build the label with its count, add it to the
                         // tree and load its children.
-                        foreach (ImapFolderInfo folderInfo1 in folderInfos)
+                        foreach (ImapFolderInfo listedFolder in folderInfos)
                         {
                             try
                             {
                                 if (cancelRequested)
                                     break;
-                                int messagesCount = 0;
+                                int depth = 0;
                                 folderInfo = null;
                                 try
                                 {
-                                    folderInfo = imapClient.GetFolderInfo(folderInfo1.Name);
+                                    folderInfo = imapClient.GetFolderInfo(listedFolder.Name);
                                 }
                                 catch
                                 { }
-                                string strString1 = string.Empty;
+                                string label = string.Empty;
                                 if (folderInfo == null)
                                 {
-                                    strString1 = folderInfo1.Name + StringTable.GetString(10861) + 0 + ")";
+                                    label = listedFolder.Name + StringTable.GetString(10861) + 0 + ")";
                                 }
                                 else
-                                    strString1 = folderInfo.Name + StringTable.GetString(10861) + folderInfo.TotalMessageCount + ")";
-                                string strPath = strString1;
-                                strString1 = strString1.Replace("INBOX (STATUS)", "");
-                                AddFolderPathToTree(strString1, ref TN, ref messagesCount, strPath, imapClient.Delimiter);
-                                LoadFolderTree(folderInfo1.Name, TN, imapClient, null, null);
+                                    label = folderInfo.Name + StringTable.GetString(10861) + folderInfo.TotalMessageCount + ")";
+                                string strPath = label;
+                                label = label.Replace("INBOX (STATUS)", "");
+                                AddFolderPathToTree(label, ref TN, ref depth, strPath, imapClient.Delimiter);
+                                LoadFolderTree(listedFolder.Name, TN, imapClient, null, null);
                             }
                             catch
                             { }
