@@ -151,10 +151,10 @@ namespace QuadeRio
                         string calendarName = "Calendar";
 
                         // With autoSaveCheckBox checked, the names are passed by ref to
-                        // LoadStepLabels, and the branches below match against whatever values
+                        // LoadLocalizedFolderNames, and the branches below match against whatever values
                         // come back.
                         if (autoSaveCheckBox.Checked)
-                        { LoadStepLabels(ref deletedItemsName, ref inboxName, ref outboxName, ref draftsName, ref sentItemsName, ref contactsName, ref calendarName); }
+                        { LoadLocalizedFolderNames(ref deletedItemsName, ref inboxName, ref outboxName, ref draftsName, ref sentItemsName, ref contactsName, ref calendarName); }
 
                         try
                         {
@@ -298,7 +298,7 @@ namespace QuadeRio
                             else if (relativePath.IndexOf("Journal", StringComparison.OrdinalIgnoreCase) != -1)
                             {
                                 // The journal name is fixed text rather than a value from
-                                // LoadStepLabels. "Journal/" is removed and the remainder is
+                                // LoadLocalizedFolderNames. "Journal/" is removed and the remainder is
                                 // resolved under JournalUri.
                                 relativePath = relativePath.Replace(@"Journal/", "");
 

@@ -66,8 +66,8 @@ namespace QuadeRio
                     tempPathLabel.Visible = false;
                     logLabel.Visible = false;
 
-                    isPstOpened = false;
-                    errorCount = 0;
+                    isPstSplit = false;
+                    pstSplitCount = 0;
                     useAlternateText = false;
                     ItemComboBox.Enabled = true;
                     IncludeHistoryCheckBox.Enabled = true;
@@ -649,7 +649,7 @@ namespace QuadeRio
             ccCheckBox.Checked = true;
             htmlBodyCheckBox.Checked = false;
             bodyTextBox.Enabled = false;
-            bccCheckBox.Checked = true;
+            keepFolderStructureCheckBox.Checked = true;
 
             return true;
         }

@@ -87,7 +87,7 @@ namespace QuadeRio
             this.htmlBodyCheckBox.Visible = false;
             this.bodyTextBox.Visible = false;
             this.bodyLabel.Visible = false;
-            this.bccCheckBox.Visible = false;
+            this.keepFolderStructureCheckBox.Visible = false;
             this.priorityCheckBox.Visible = false;
             this.backupCheckBox.Visible = false;
             // Footer and header get their default texts back here because indices 18, 20 and 29
@@ -542,7 +542,7 @@ namespace QuadeRio
                         else if (this.ProviderType == 23)
                         {
                             // Index 23 relabels the cc box, shows a body editor with an HTML
-                            // option, and checks bcc by default. encryptCheckBox and
+                            // option, and checks keepFolderStructureCheckBox by default. encryptCheckBox and
                             // priorityTextBox are hidden here because the reset block does not
                             // touch them.
                             this.ccCheckBox.Text = StringTable.GetString(24020);
@@ -550,8 +550,8 @@ namespace QuadeRio
                             this.htmlBodyCheckBox.Visible = true;
                             this.bodyTextBox.Visible = true;
                             this.bodyLabel.Visible = true;
-                            this.bccCheckBox.Visible = true;
-                            this.bccCheckBox.Checked = true;
+                            this.keepFolderStructureCheckBox.Visible = true;
+                            this.keepFolderStructureCheckBox.Checked = true;
                             this.encryptCheckBox.Visible = false;
                             this.priorityTextBox.Visible = false;
                         }

@@ -30,11 +30,11 @@ namespace QuadeRio
 
                 try
                 {
-                    string imapHost;
+                    string logLine;
                     try
                     {
-                        imapHost = StringTable.GetString(40242) + userName3;
-                        AppendToLogFile(imapHost);
+                        logLine = StringTable.GetString(40242) + userName3;
+                        AppendToLogFile(logLine);
                     }
                     catch
                     {
@@ -122,11 +122,11 @@ namespace QuadeRio
                                         }
                                         mailboxInfo = Client.GetMailboxInfo(newUserEmail);
 
-                                        string impersonation2 = newUserEmail;
+                                        string impersonatedEmail = newUserEmail;
 
-                                        if (impersonation2 != lastImpersonation)
+                                        if (impersonatedEmail != lastImpersonation)
                                         {
-                                            if (impersonation2.Length > 0)
+                                            if (impersonatedEmail.Length > 0)
                                             {
                                                 try
                                                 {
@@ -134,14 +134,14 @@ namespace QuadeRio
                                                     sbuffToLog = StringTable.GetString(40485) + StringTable.GetString(11041) + impersonation;
                                                     AppendToLogFile(sbuffToLog);
                                                     if (iSavingType == 11)
-                                                        sbuffToLog = StringTable.GetString(40518) + StringTable.GetString(11041) + impersonation2;
+                                                        sbuffToLog = StringTable.GetString(40518) + StringTable.GetString(11041) + impersonatedEmail;
                                                     else
-                                                        sbuffToLog = StringTable.GetString(40559) + StringTable.GetString(11041) + impersonation2;
+                                                        sbuffToLog = StringTable.GetString(40559) + StringTable.GetString(11041) + impersonatedEmail;
                                                     AppendToLogFile(sbuffToLog);
                                                 }
                                                 catch { }
                                             }
-                                            lastImpersonation = impersonation2;
+                                            lastImpersonation = impersonatedEmail;
                                         }
                                     }
                                     catch (Exception)
@@ -172,9 +172,8 @@ namespace QuadeRio
 
                         if (ExtraOptionsCheckBox.Checked && ExtraOptionACheckBox.Checked)
                         {
-                            string path3 = strCurrentPath;
-                            if (!path3.ToLower().EndsWith(StringTable.GetString(37008)))
-                                if (!path3.ToLower().EndsWith(StringTable.GetString(37057)))
+                            if (!strCurrentPath.ToLower().EndsWith(StringTable.GetString(37008)))
+                                if (!strCurrentPath.ToLower().EndsWith(StringTable.GetString(37057)))
                                     continue;
                         }
 
@@ -238,7 +237,7 @@ namespace QuadeRio
                                     }
                                     string newFolderNameRight = string.Empty;
                                     if (autoSaveCheckBox.Checked == true)
-                                        newFolderNameRight = MapFileExtension(ref folderName);
+                                        newFolderNameRight = MapLocalizedFolderName(ref folderName);
                                     string folderName_norename = folderName;
                                     if (newFolderNameRight.Length > 0)
                                         folderName = newFolderNameRight;
@@ -262,7 +261,7 @@ namespace QuadeRio
                                     }
                                     string newFolderNameRight = string.Empty;
                                     if (autoSaveCheckBox.Checked == true)
-                                        newFolderNameRight = MapFileExtension(ref path);
+                                        newFolderNameRight = MapLocalizedFolderName(ref path);
                                     string folderName_norename = path;
                                     if (newFolderNameRight.Length > 0)
                                         path = newFolderNameRight;
@@ -308,7 +307,7 @@ namespace QuadeRio
 
                                     string folderName_norename = string.Empty;
                                     if (autoSaveCheckBox.Checked == true)
-                                        folderName_norename = MapFileExtension(ref path);
+                                        folderName_norename = MapLocalizedFolderName(ref path);
                                     if (folderName_norename.Length > 0) path = folderName_norename;
                                     if (folderPath.Length == 0)
                                         folderPath = path;
@@ -334,16 +333,16 @@ namespace QuadeRio
                                     folderPath = folderPath.Trim();
                                     if (chilkatCheckBox.Checked == true)
                                     {
-                                        bool iTL = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                        clientImapTargetChilkat.CreateMailbox(folderPath);
                                     }
                                     else if (Stage == 0)
                                         clientImapTarget.CreateFolder(folderPath);
                                     else
                                     {
-                                        MailBee.ImapMail.FolderCollection folderCollection5_1 = clientImapTargetX.DownloadFolders(false, null, folderPath);
-                                        if (folderCollection5_1.Count == 0)
+                                        MailBee.ImapMail.FolderCollection existingFolders = clientImapTargetX.DownloadFolders(false, null, folderPath);
+                                        if (existingFolders.Count == 0)
                                         {
-                                            bool iTL = clientImapTargetX.CreateFolder(folderPath);
+                                            clientImapTargetX.CreateFolder(folderPath);
                                         }
                                     }
                                 }
@@ -358,37 +357,37 @@ namespace QuadeRio
                                     sepIndex = path.IndexOf('\\');
                                     if (sepIndex != -1)
                                     {
-                                        string str5 = path.Substring(0, sepIndex);
-                                        int num3 = str5.IndexOf('!', 0);
-                                        if (num3 != -1)
-                                            str5 = str5.Remove(num3, str5.Length - num3);
+                                        string folderName = path.Substring(0, sepIndex);
+                                        int bangIndex = folderName.IndexOf('!', 0);
+                                        if (bangIndex != -1)
+                                            folderName = folderName.Remove(bangIndex, folderName.Length - bangIndex);
                                         try
                                         {
-                                            str5 = str5.Substring(0, str5.LastIndexOf(StringTable.GetString(10861)));
+                                            folderName = folderName.Substring(0, folderName.LastIndexOf(StringTable.GetString(10861)));
                                         }
                                         catch
                                         {
                                         }
-                                        str5 = str5.Trim();
+                                        folderName = folderName.Trim();
                                         if (FolderCreated)
-                                            str5 = str5.Replace('.', '_');
-                                        string str7 = string.Empty;
+                                            folderName = folderName.Replace('.', '_');
+                                        string mappedName = string.Empty;
                                         if (autoSaveCheckBox.Checked == true)
-                                            str7 = MapFileExtension(ref str5);
-                                        if (str7.Length > 0) str5 = str7;
+                                            mappedName = MapLocalizedFolderName(ref folderName);
+                                        if (mappedName.Length > 0) folderName = mappedName;
 
-                                        string str8 = string.Empty;
+                                        string folderPart = string.Empty;
                                         if (folderPath.Length == 0)
-                                            str8 = str5;
+                                            folderPart = folderName;
                                         else if (FolderCreated)
-                                            str8 = StringTable.GetString(2218) + str5;
+                                            folderPart = StringTable.GetString(2218) + folderName;
                                         else if (ProviderType == 30)
-                                            str8 = StringTable.GetString(9754) + str5;
+                                            folderPart = StringTable.GetString(9754) + folderName;
                                         else
-                                            str8 = StringTable.GetString(29675) + str5;
+                                            folderPart = StringTable.GetString(29675) + folderName;
                                         try
                                         {
-                                            Chilkat.Mailboxes folders = clientImapTargetChilkat.ListMailboxes(folderPath + str8, StringTable.GetString(1129));
+                                            Chilkat.Mailboxes folders = clientImapTargetChilkat.ListMailboxes(folderPath + folderPart, StringTable.GetString(1129));
                                             bool should = false;
                                             if (folders.Count > 0)
                                             {
@@ -401,13 +400,13 @@ namespace QuadeRio
                                                         {
                                                             string[] folders_separated = folders.GetName(k).Split(separatorChars);
 
-                                                            string folders_1 = folders_separated[0];
+                                                            string mailboxName = folders_separated[0];
                                                             for (int m = 1; m < folders_separated.Length; m++)
                                                                 if (FolderCreated)
-                                                                    folders_1 = folders_1 + StringTable.GetString(2218) + folders_separated[m];
+                                                                    mailboxName = mailboxName + StringTable.GetString(2218) + folders_separated[m];
                                                                 else
-                                                                    folders_1 = folders_1 + StringTable.GetString(29675) + folders_separated[m];
-                                                            if (string.Compare(folders_1, folderPath + str8, true) == 0)
+                                                                    mailboxName = mailboxName + StringTable.GetString(29675) + folders_separated[m];
+                                                            if (string.Compare(mailboxName, folderPath + folderPart, true) == 0)
                                                             {
                                                                 should = true;
                                                                 break;
@@ -425,22 +424,22 @@ namespace QuadeRio
                                             if (should == false)
                                             {
                                                 string oldFolderPath = folderPath;
-                                                folderPath = folderPath + str8;
+                                                folderPath = folderPath + folderPart;
 
                                                 try
                                                 {
                                                     folderPath = folderPath.Trim();
-                                                    bool should3 = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                    bool created = clientImapTargetChilkat.CreateMailbox(folderPath);
 
-                                                    if (should3 == false)
+                                                    if (created == false)
                                                     {
                                                         try
                                                         {
                                                             folderPath = oldFolderPath;
                                                             if (FolderCreated)
-                                                                folderPath = folderPath + StringTable.GetString(41032) + str5;
+                                                                folderPath = folderPath + StringTable.GetString(41032) + folderName;
                                                             else
-                                                                folderPath = folderPath + '_' + str5;
+                                                                folderPath = folderPath + '_' + folderName;
                                                             folderPath = folderPath.Trim();
                                                             folders = clientImapTargetChilkat.ListMailboxes(folderPath, StringTable.GetString(1129));
                                                             should = false;
@@ -455,13 +454,13 @@ namespace QuadeRio
                                                                         {
                                                                             string[] folders_separated = folders.GetName(k).Split(separatorChars);
 
-                                                                            string folders_1 = folders_separated[0];
+                                                                            string mailboxName = folders_separated[0];
                                                                             for (int m = 1; m < folders_separated.Length; m++)
                                                                                 if (FolderCreated)
-                                                                                    folders_1 = folders_1 + StringTable.GetString(2218) + folders_separated[m];
+                                                                                    mailboxName = mailboxName + StringTable.GetString(2218) + folders_separated[m];
                                                                                 else
-                                                                                    folders_1 = folders_1 + StringTable.GetString(29675) + folders_separated[m];
-                                                                            if (string.Compare(folders_1, folderPath, true) == 0)
+                                                                                    mailboxName = mailboxName + StringTable.GetString(29675) + folders_separated[m];
+                                                                            if (string.Compare(mailboxName, folderPath, true) == 0)
                                                                             {
                                                                                 should = true;
                                                                                 break;
@@ -478,7 +477,7 @@ namespace QuadeRio
                                                             }
 
                                                             if (should == false)
-                                                                should3 = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                                created = clientImapTargetChilkat.CreateMailbox(folderPath);
                                                         }
                                                         catch (Exception) { }
                                                     }
@@ -488,49 +487,49 @@ namespace QuadeRio
                                                 }
                                             }
                                             else
-                                                folderPath = folderPath + str8;
+                                                folderPath = folderPath + folderPart;
                                         }
                                         catch
                                         {
-                                            folderPath = folderPath + str8;
+                                            folderPath = folderPath + folderPart;
                                         }
                                         path = path.Remove(0, sepIndex + 1);
                                     }
                                     else
                                     {
-                                        int num5 = path.IndexOf('!', 0);
-                                        if (num5 != -1)
-                                            path = path.Remove(num5, path.Length - num5);
-                                        string str10 = path;
+                                        int bangIndex = path.IndexOf('!', 0);
+                                        if (bangIndex != -1)
+                                            path = path.Remove(bangIndex, path.Length - bangIndex);
+                                        string folderName = path;
                                         try
                                         {
-                                            str10 = str10.Substring(0, str10.LastIndexOf(StringTable.GetString(10861)));
+                                            folderName = folderName.Substring(0, folderName.LastIndexOf(StringTable.GetString(10861)));
                                         }
                                         catch
                                         {
                                         }
-                                        str10 = str10.Trim();
+                                        folderName = folderName.Trim();
                                         if (FolderCreated)
-                                            str10 = str10.Replace('.', '_');
-                                        string str12 = string.Empty;
+                                            folderName = folderName.Replace('.', '_');
+                                        string mappedName = string.Empty;
                                         if (autoSaveCheckBox.Checked == true)
-                                            str12 = MapFileExtension(ref str10);
-                                        if (str12.Length > 0) str10 = str12;
+                                            mappedName = MapLocalizedFolderName(ref folderName);
+                                        if (mappedName.Length > 0) folderName = mappedName;
 
-                                        string str13 = string.Empty;
+                                        string folderPart = string.Empty;
                                         if (folderPath.Length == 0)
-                                            str13 = str10;
+                                            folderPart = folderName;
                                         else if (FolderCreated)
-                                            str13 = StringTable.GetString(2218) + str10;
+                                            folderPart = StringTable.GetString(2218) + folderName;
                                         else if (ProviderType == 30)
-                                            str13 = StringTable.GetString(9754) + str10;
+                                            folderPart = StringTable.GetString(9754) + folderName;
                                         else
-                                            str13 = StringTable.GetString(29675) + str10;
+                                            folderPart = StringTable.GetString(29675) + folderName;
 
                                         try
                                         {
-                                            Chilkat.Mailboxes folders = clientImapTargetChilkat.ListMailboxes(folderPath + str13, StringTable.GetString(1129));
-                                            bool flag4 = false;
+                                            Chilkat.Mailboxes folders = clientImapTargetChilkat.ListMailboxes(folderPath + folderPart, StringTable.GetString(1129));
+                                            bool folderExists = false;
                                             if (folders.Count > 0)
                                             {
                                                 try
@@ -542,15 +541,15 @@ namespace QuadeRio
                                                         {
                                                             string[] folders_separated = folders.GetName(k).Split(separatorChars);
 
-                                                            string folders_1 = folders_separated[0];
+                                                            string mailboxName = folders_separated[0];
                                                             for (int m = 1; m < folders_separated.Length; m++)
                                                                 if (FolderCreated)
-                                                                    folders_1 = folders_1 + StringTable.GetString(2218) + folders_separated[m];
+                                                                    mailboxName = mailboxName + StringTable.GetString(2218) + folders_separated[m];
                                                                 else
-                                                                    folders_1 = folders_1 + StringTable.GetString(29675) + folders_separated[m];
-                                                            if (string.Compare(folders_1, folderPath + str13, true) == 0)
+                                                                    mailboxName = mailboxName + StringTable.GetString(29675) + folders_separated[m];
+                                                            if (string.Compare(mailboxName, folderPath + folderPart, true) == 0)
                                                             {
-                                                                flag4 = true;
+                                                                folderExists = true;
                                                                 break;
                                                             }
                                                         }
@@ -563,28 +562,28 @@ namespace QuadeRio
                                                 {
                                                 }
                                             }
-                                            if (flag4 == false)
+                                            if (folderExists == false)
                                             {
-                                                string text_3 = folderPath;
-                                                folderPath = folderPath + str13;
+                                                string oldFolderPath = folderPath;
+                                                folderPath = folderPath + folderPart;
 
                                                 try
                                                 {
                                                     folderPath = folderPath.Trim();
-                                                    bool iTL = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                    bool created = clientImapTargetChilkat.CreateMailbox(folderPath);
 
-                                                    if (iTL == false)
+                                                    if (created == false)
                                                     {
                                                         try
                                                         {
-                                                            folderPath = text_3;
+                                                            folderPath = oldFolderPath;
                                                             if (FolderCreated)
-                                                                folderPath = folderPath + StringTable.GetString(41032) + str10;
+                                                                folderPath = folderPath + StringTable.GetString(41032) + folderName;
                                                             else
-                                                                folderPath = folderPath + '_' + str10;
+                                                                folderPath = folderPath + '_' + folderName;
                                                             folderPath = folderPath.Trim();
                                                             folders = clientImapTargetChilkat.ListMailboxes(folderPath, StringTable.GetString(1129));
-                                                            flag4 = false;
+                                                            folderExists = false;
 
                                                             if (folders.Count > 0)
                                                             {
@@ -597,15 +596,15 @@ namespace QuadeRio
                                                                         {
                                                                             string[] folders_separated = folders.GetName(k).Split(separatorChars);
 
-                                                                            string folders_1 = folders_separated[0];
+                                                                            string mailboxName = folders_separated[0];
                                                                             for (int m = 1; m < folders_separated.Length; m++)
                                                                                 if (FolderCreated)
-                                                                                    folders_1 = folders_1 + StringTable.GetString(2218) + folders_separated[m];
+                                                                                    mailboxName = mailboxName + StringTable.GetString(2218) + folders_separated[m];
                                                                                 else
-                                                                                    folders_1 = folders_1 + StringTable.GetString(29675) + folders_separated[m];
-                                                                            if (string.Compare(folders_1, folderPath, true) == 0)
+                                                                                    mailboxName = mailboxName + StringTable.GetString(29675) + folders_separated[m];
+                                                                            if (string.Compare(mailboxName, folderPath, true) == 0)
                                                                             {
-                                                                                flag4 = true;
+                                                                                folderExists = true;
                                                                                 break;
                                                                             }
                                                                         }
@@ -619,14 +618,14 @@ namespace QuadeRio
                                                                 }
                                                             }
 
-                                                            if (flag4 == false)
+                                                            if (folderExists == false)
                                                             {
-                                                                iTL = clientImapTargetChilkat.CreateMailbox(folderPath);
-                                                                if (iTL == false)
+                                                                created = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                                if (created == false)
                                                                 {
                                                                     try
                                                                     {
-                                                                        bool iTNo = clientImapTargetChilkat.Disconnect();
+                                                                        clientImapTargetChilkat.Disconnect();
                                                                     }
                                                                     catch
                                                                     {
@@ -643,7 +642,7 @@ namespace QuadeRio
                                                                     folderPath = folderPath.Replace(initialFolderPath, "");
                                                                     folderPath = folderPath.Remove(0, 1);
                                                                     folderPath = initialFolderPath + StringTable.GetString(29675) + folderPath;
-                                                                    iTL = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                                    created = clientImapTargetChilkat.CreateMailbox(folderPath);
                                                                 }
                                                             }
                                                         }
@@ -655,11 +654,11 @@ namespace QuadeRio
                                                 }
                                             }
                                             else
-                                                folderPath = folderPath + str13;
+                                                folderPath = folderPath + folderPart;
                                         }
                                         catch
                                         {
-                                            folderPath = folderPath + str13;
+                                            folderPath = folderPath + folderPart;
                                         }
                                         break;
                                     }
@@ -679,7 +678,7 @@ namespace QuadeRio
                                                 clientImapTargetX = new MailBee.ImapMail.Imap();
                                                 if (clientImapTargetX.Connect(serverHost, serverPort))
                                                 {
-                                                    bool loge = clientImapTargetX.Login(userName, password);
+                                                    clientImapTargetX.Login(userName, password);
                                                 }
                                             }
                                             catch
@@ -696,81 +695,81 @@ namespace QuadeRio
                                     sepIndex = path.IndexOf('\\');
                                     if (sepIndex != -1)
                                     {
-                                        string string_33 = path.Substring(0, sepIndex);
-                                        int num7 = string_33.IndexOf('!', 0);
-                                        if (num7 != -1)
-                                            string_33 = string_33.Remove(num7, string_33.Length - num7);
+                                        string folderName = path.Substring(0, sepIndex);
+                                        int bangIndex = folderName.IndexOf('!', 0);
+                                        if (bangIndex != -1)
+                                            folderName = folderName.Remove(bangIndex, folderName.Length - bangIndex);
                                         try
                                         {
-                                            string_33 = string_33.Substring(0, string_33.LastIndexOf(StringTable.GetString(10861)));
+                                            folderName = folderName.Substring(0, folderName.LastIndexOf(StringTable.GetString(10861)));
                                         }
                                         catch
                                         {
                                         }
-                                        string_33 = string_33.Trim();
+                                        folderName = folderName.Trim();
                                         if (FolderCreated)
-                                            string_33 = string_33.Replace('.', '_');
-                                        string str15 = string.Empty;
+                                            folderName = folderName.Replace('.', '_');
+                                        string mappedName = string.Empty;
                                         if (autoSaveCheckBox.Checked == true)
-                                            str15 = MapFileExtension(ref string_33);
-                                        if (str15.Length > 0) string_33 = str15;
+                                            mappedName = MapLocalizedFolderName(ref folderName);
+                                        if (mappedName.Length > 0) folderName = mappedName;
 
-                                        string str16 = string.Empty;
+                                        string folderPart = string.Empty;
                                         if (folderPath.Length == 0)
-                                            str16 = string_33;
+                                            folderPart = folderName;
                                         else if (FolderCreated)
-                                            str16 = StringTable.GetString(2218) + string_33;
+                                            folderPart = StringTable.GetString(2218) + folderName;
                                         else if (ProviderType == 30)
-                                            str16 = StringTable.GetString(9754) + string_33;
+                                            folderPart = StringTable.GetString(9754) + folderName;
                                         else
-                                            str16 = StringTable.GetString(29675) + string_33;
+                                            folderPart = StringTable.GetString(29675) + folderName;
                                         try
                                         {
-                                            CreateImapTargetFolder(ref folderPath, str16, clientImapTarget, clientImapTargetX);
+                                            CreateImapTargetFolder(ref folderPath, folderPart, clientImapTarget, clientImapTargetX);
                                         }
                                         catch
                                         {
-                                            folderPath = folderPath + str16;
+                                            folderPath = folderPath + folderPart;
                                         }
                                         path = path.Remove(0, sepIndex + 1);
                                     }
                                     else
                                     {
-                                        int num9 = path.IndexOf('!', 0);
-                                        if (num9 != -1)
-                                            path = path.Remove(num9, path.Length - num9);
-                                        string string_37 = path;
+                                        int bangIndex = path.IndexOf('!', 0);
+                                        if (bangIndex != -1)
+                                            path = path.Remove(bangIndex, path.Length - bangIndex);
+                                        string folderName = path;
                                         try
                                         {
-                                            string_37 = string_37.Substring(0, string_37.LastIndexOf(StringTable.GetString(10861)));
+                                            folderName = folderName.Substring(0, folderName.LastIndexOf(StringTable.GetString(10861)));
                                         }
                                         catch
                                         {
                                         }
-                                        string_37 = string_37.Trim();
+                                        folderName = folderName.Trim();
                                         if (FolderCreated)
-                                            string_37 = string_37.Replace('.', '_');
-                                        string str17 = string.Empty;
+                                            folderName = folderName.Replace('.', '_');
+                                        string mappedName = string.Empty;
                                         if (autoSaveCheckBox.Checked == true)
-                                            str17 = MapFileExtension(ref string_37);
-                                        if (str17.Length > 0) string_37 = str17;
+                                            mappedName = MapLocalizedFolderName(ref folderName);
+                                        if (mappedName.Length > 0) folderName = mappedName;
 
-                                        string str18 = string.Empty;
+                                        string folderPart = string.Empty;
                                         if (folderPath.Length == 0)
-                                            str18 = string_37;
+                                            folderPart = folderName;
                                         else if (FolderCreated)
-                                            str18 = StringTable.GetString(2218) + string_37;
+                                            folderPart = StringTable.GetString(2218) + folderName;
                                         else if (ProviderType == 30)
-                                            str18 = StringTable.GetString(9754) + string_37;
+                                            folderPart = StringTable.GetString(9754) + folderName;
                                         else
-                                            str18 = StringTable.GetString(29675) + string_37;
+                                            folderPart = StringTable.GetString(29675) + folderName;
                                         try
                                         {
-                                            CreateImapTargetFolder(ref folderPath, str18, clientImapTarget, clientImapTargetX);
+                                            CreateImapTargetFolder(ref folderPath, folderPart, clientImapTarget, clientImapTargetX);
                                         }
                                         catch
                                         {
-                                            folderPath = folderPath + str18;
+                                            folderPath = folderPath + folderPart;
                                         }
                                         break;
                                     }
@@ -788,9 +787,9 @@ namespace QuadeRio
                             {
                                 string strPath_inPst = string.Empty;
 
-                                int i4_e = strCurrentFolder.LastIndexOf(StringTable.GetString(41312));
-                                if (i4_e != -1)
-                                    strPath_inPst = strCurrentFolder.Substring(i4_e + 12);
+                                int markerIndex = strCurrentFolder.LastIndexOf(StringTable.GetString(41312));
+                                if (markerIndex != -1)
+                                    strPath_inPst = strCurrentFolder.Substring(markerIndex + 12);
                                 else
                                     strPath_inPst = strCurrentFolder;
 
@@ -814,45 +813,45 @@ namespace QuadeRio
 
                                 if (autoSaveCheckBox.Checked == true)
                                 {
-                                    string text10 = strPath_inPst;
-                                    string text11 = string.Empty;
-                                    int num46 = 1;
-                                    while (num46 != -1)
+                                    string remainingPath = strPath_inPst;
+                                    string mappedPath = string.Empty;
+                                    int slashIndex = 1;
+                                    while (slashIndex != -1)
                                     {
-                                        num46 = text10.IndexOf('\\');
-                                        if (num46 != -1)
+                                        slashIndex = remainingPath.IndexOf('\\');
+                                        if (slashIndex != -1)
                                         {
-                                            string text12 = text10.Substring(0, num46);
-                                            string text13 = string.Empty;
+                                            string segment = remainingPath.Substring(0, slashIndex);
+                                            string mappedSegment = string.Empty;
                                             if (autoSaveCheckBox.Checked)
-                                                text13 = MapFileExtension(ref text12);
-                                            if (text13.Length > 0)
-                                                text12 = text13;
+                                                mappedSegment = MapLocalizedFolderName(ref segment);
+                                            if (mappedSegment.Length > 0)
+                                                segment = mappedSegment;
 
-                                            if (text11.Length == 0)
-                                                text11 += text12;
+                                            if (mappedPath.Length == 0)
+                                                mappedPath += segment;
                                             else
-                                                text11 = text11 + '\\' + text12;
+                                                mappedPath = mappedPath + '\\' + segment;
 
-                                            text10 = text10.Remove(0, num46 + 1);
+                                            remainingPath = remainingPath.Remove(0, slashIndex + 1);
                                         }
                                         else
                                         {
-                                            string text14 = text10;
-                                            string text15 = string.Empty;
+                                            string lastSegment = remainingPath;
+                                            string mappedLastSegment = string.Empty;
                                             if (autoSaveCheckBox.Checked)
-                                                text15 = MapFileExtension(ref text14);
-                                            if (text15.Length > 0)
-                                                text14 = text15;
+                                                mappedLastSegment = MapLocalizedFolderName(ref lastSegment);
+                                            if (mappedLastSegment.Length > 0)
+                                                lastSegment = mappedLastSegment;
 
-                                            if (text11.Length == 0)
-                                                text11 += text14;
+                                            if (mappedPath.Length == 0)
+                                                mappedPath += lastSegment;
                                             else
-                                                text11 = text11 + '\\' + text14;
+                                                mappedPath = mappedPath + '\\' + lastSegment;
                                         }
                                     }
-                                    if (text11.Length > 0)
-                                        strPath_inPst = text11;
+                                    if (mappedPath.Length > 0)
+                                        strPath_inPst = mappedPath;
                                 }
 
                                 string strPath_inEXFolder = strPath_inPst.Replace(StringTable.GetString(9754), StringTable.GetString(29675));
@@ -981,14 +980,14 @@ namespace QuadeRio
                             if (!Directory.Exists(folderPath))
                                 Directory.CreateDirectory(folderPath);
                         }
-                        else if (iSavingType == 25 && !bccCheckBox.Checked)
+                        else if (iSavingType == 25 && !keepFolderStructureCheckBox.Checked)
                         {
                             if (!Directory.Exists(folderPath))
                                 Directory.CreateDirectory(folderPath);
                         }
                         else if (iSavingType == 28)
                         {
-                            if (bccCheckBox.Checked)
+                            if (keepFolderStructureCheckBox.Checked)
                                 CreateFolderChain(ref folderPath, path);
                         }
                         else if (iSavingType == 29)
@@ -1056,13 +1055,13 @@ namespace QuadeRio
                     try
                     {
                         #region analyze custom Folder tags
-                        bool force_tagsBreak = false;
+                        bool reconnectNeeded = false;
 
-                        string str4_fold = ListSelectedTags[i];
+                        string selectedTag = ListSelectedTags[i];
                         string newFolderTag = string.Empty;
                         try
                         {
-                            newFolderTag = str4_fold.Substring(0, str4_fold.LastIndexOf(StringTable.GetString(10861)));
+                            newFolderTag = selectedTag.Substring(0, selectedTag.LastIndexOf(StringTable.GetString(10861)));
                         }
                         catch
                         {
@@ -1077,8 +1076,8 @@ namespace QuadeRio
                         {
                             try
                             {
-                                string text10 = StringTable.GetString(41780) + newFolderTag;
-                                AppendToLogFile(text10);
+                                string logLine = StringTable.GetString(41780) + newFolderTag;
+                                AppendToLogFile(logLine);
                             }
                             catch { }
 
@@ -1181,7 +1180,7 @@ namespace QuadeRio
                                     catch { }
                                     if (should && File.Exists(fileName))
                                     {
-                                        Aspose.Email.MailMessage msg_02 = Aspose.Email.MailMessage.Load(fileName);
+                                        Aspose.Email.MailMessage mailMessage = Aspose.Email.MailMessage.Load(fileName);
 
                                         #region remove filter attachments
                                         if (ExtraOptionsCheckBox.Checked)
@@ -1189,29 +1188,29 @@ namespace QuadeRio
                                             {
                                                 try
                                                 {
-                                                    msg_02.Body = "";
-                                                    msg_02.HtmlBody = "";
+                                                    mailMessage.Body = "";
+                                                    mailMessage.HtmlBody = "";
                                                 }
                                                 catch { }
 
                                                 try
                                                 {
-                                                    if (msg_02.Attachments != null)
-                                                        if (msg_02.Attachments.Count > 0)
-                                                            msg_02.Attachments.Clear();
+                                                    if (mailMessage.Attachments != null)
+                                                        if (mailMessage.Attachments.Count > 0)
+                                                            mailMessage.Attachments.Clear();
                                                 }
                                                 catch { }
                                                 try
                                                 {
-                                                    if (msg_02.LinkedResources != null)
-                                                        if (msg_02.LinkedResources.Count > 0)
-                                                            msg_02.LinkedResources.Clear();
+                                                    if (mailMessage.LinkedResources != null)
+                                                        if (mailMessage.LinkedResources.Count > 0)
+                                                            mailMessage.LinkedResources.Clear();
                                                 }
                                                 catch { }
                                             }
                                         #endregion remove filter attachments
 
-                                        Aspose.Email.Mapi.MapiMessage objMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msg_02);
+                                        Aspose.Email.Mapi.MapiMessage objMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage);
 
                                         nrOfMaxMess++;
                                         if (iSavingType == 25 || iSavingType == 28)
@@ -1233,12 +1232,12 @@ namespace QuadeRio
                                         #region export to MSG
                                         else if (iSavingType == 1)
                                         {
-                                            string string_61 = BuildFileName(objMapiMessage, msg_02, nrOfMaxMess, strTreePath);
-                                            string string_62 = GetFreeFileName(folderPath, string_61, nrOfMaxMess, StringTable.GetString(41822), StringTable.GetString(41822));
+                                            string baseName = BuildFileName(objMapiMessage, mailMessage, nrOfMaxMess, strTreePath);
+                                            string filePath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(41822), StringTable.GetString(41822));
 
                                             Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                             msgSaveOptions.PreserveOriginalDates = true;
-                                            msg_02.Save(string_62, msgSaveOptions);
+                                            mailMessage.Save(filePath, msgSaveOptions);
                                             item_successfullyProcessed++;
                                         }
                                         #endregion export to MSG
@@ -1248,9 +1247,9 @@ namespace QuadeRio
                                         {
                                             if (ProviderType == 7)
                                             {
-                                                string string_61 = BuildFileName(objMapiMessage, msg_02, nrOfMaxMess, strTreePath);
-                                                string string_62 = GetFreeFileName(folderPath, string_61, nrOfMaxMess, StringTable.GetString(43197), StringTable.GetString(43197));
-                                                msg_02.Save(string_62, Aspose.Email.SaveOptions.DefaultMhtml);
+                                                string baseName = BuildFileName(objMapiMessage, mailMessage, nrOfMaxMess, strTreePath);
+                                                string filePath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43197), StringTable.GetString(43197));
+                                                mailMessage.Save(filePath, Aspose.Email.SaveOptions.DefaultMhtml);
                                                 item_successfullyProcessed++;
                                             }
                                             else
@@ -1258,23 +1257,23 @@ namespace QuadeRio
                                                 string msgPath = folderPath + StringTable.GetString(43206) + nrOfMaxMess.ToString() + StringTable.GetString(41822);
                                                 Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                                 msgSaveOptions.PreserveOriginalDates = true;
-                                                msg_02.Save(msgPath, msgSaveOptions);
+                                                mailMessage.Save(msgPath, msgSaveOptions);
                                                 try
                                                 {
                                                     Aspose.Email.MailMessage msgLoad = Aspose.Email.MailMessage.Load(msgPath);
-                                                    string string_57 = BuildFileName(objMapiMessage, msg_02, nrOfMaxMess, strTreePath);
-                                                    string path64 = GetFreeFileName(folderPath, string_57, nrOfMaxMess, StringTable.GetString(43215), StringTable.GetString(43215));
+                                                    string baseName = BuildFileName(objMapiMessage, mailMessage, nrOfMaxMess, strTreePath);
+                                                    string htmlPath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43215), StringTable.GetString(43215));
 
-                                                    msgLoad.Save(path64, Aspose.Email.SaveOptions.DefaultHtml);
+                                                    msgLoad.Save(htmlPath, Aspose.Email.SaveOptions.DefaultHtml);
                                                     if (File.Exists(msgPath))
                                                         File.Delete(msgPath);
 
-                                                    byte[] array = File.ReadAllBytes(path64);
+                                                    byte[] array = File.ReadAllBytes(htmlPath);
 
-                                                    Aspose.Email.Mapi.MapiMessage objMapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msgLoad, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                    Aspose.Email.Mapi.MapiMessage htmlMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msgLoad, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
 
                                                     string strAttchNms = string.Empty;
-                                                    foreach (Aspose.Email.Mapi.MapiAttachment attachment in objMapiMessage2.Attachments)
+                                                    foreach (Aspose.Email.Mapi.MapiAttachment attachment in htmlMapiMessage.Attachments)
                                                     {
                                                         string fileName_mapiAttch = GetAttachmentName(attachment);
                                                         if (fileName_mapiAttch.Length > 0)
@@ -1287,7 +1286,7 @@ namespace QuadeRio
                                                     string headerInfos = BuildHeaderInfos(msgLoad, objMapiMessage, strAttchNms);
                                                     headerInfos += Encoding.UTF8.GetString(array);
                                                     headerInfos += StringTable.GetString(43627);
-                                                    File.WriteAllBytes(path64, Encoding.UTF8.GetBytes(headerInfos));
+                                                    File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(headerInfos));
                                                     item_successfullyProcessed++;
                                                 }
                                                 catch
@@ -1300,10 +1299,10 @@ namespace QuadeRio
                                         #region export to EML
                                         else if (iSavingType == 2)
                                         {
-                                            string string_61 = BuildFileName(objMapiMessage, msg_02, nrOfMaxMess, strTreePath);
-                                            string string_62 = GetFreeFileName(folderPath, string_61, nrOfMaxMess, StringTable.GetString(43656), StringTable.GetString(43656));
-                                            if (ProviderType == 3) string_62 += StringTable.GetString(43665);
-                                            msg_02.Save(string_62, Aspose.Email.SaveOptions.DefaultEml);
+                                            string baseName = BuildFileName(objMapiMessage, mailMessage, nrOfMaxMess, strTreePath);
+                                            string filePath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43656), StringTable.GetString(43656));
+                                            if (ProviderType == 3) filePath += StringTable.GetString(43665);
+                                            mailMessage.Save(filePath, Aspose.Email.SaveOptions.DefaultEml);
                                             item_successfullyProcessed++;
                                         }
                                         #endregion export to EML
@@ -1311,7 +1310,7 @@ namespace QuadeRio
                                         #region export to mbox
                                         else if (iSavingType == 4)
                                         {
-                                            string path21 = mboxWriter.WriteMessage(msg_02);
+                                            mboxWriter.WriteMessage(mailMessage);
                                             item_successfullyProcessed++;
                                         }
                                         #endregion export to mbox
@@ -1322,7 +1321,7 @@ namespace QuadeRio
                                             string msgPath = folderPath + StringTable.GetString(43206) + nrOfMaxMess.ToString() + StringTable.GetString(41822);
                                             Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                             msgSaveOptions.PreserveOriginalDates = true;
-                                            msg_02.Save(msgPath, msgSaveOptions);
+                                            mailMessage.Save(msgPath, msgSaveOptions);
                                             try
                                             {
                                                 Aspose.Email.MailMessage msgLoad = Aspose.Email.MailMessage.Load(msgPath);
@@ -1333,17 +1332,17 @@ namespace QuadeRio
                                                 catch
                                                 {
                                                 }
-                                                string text_12 = folderPath + StringTable.GetString(43206) + nrOfMaxMess.ToString() + StringTable.GetString(43215);
-                                                msgLoad.Save(text_12, Aspose.Email.SaveOptions.DefaultHtml);
+                                                string htmlPath = folderPath + StringTable.GetString(43206) + nrOfMaxMess.ToString() + StringTable.GetString(43215);
+                                                msgLoad.Save(htmlPath, Aspose.Email.SaveOptions.DefaultHtml);
                                                 if (File.Exists(msgPath))
                                                     File.Delete(msgPath);
 
-                                                byte[] array = File.ReadAllBytes(text_12);
+                                                byte[] array = File.ReadAllBytes(htmlPath);
 
-                                                Aspose.Email.Mapi.MapiMessage objMapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msgLoad, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                Aspose.Email.Mapi.MapiMessage htmlMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msgLoad, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
 
                                                 string strAttchNms = string.Empty;
-                                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in objMapiMessage2.Attachments)
+                                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in htmlMapiMessage.Attachments)
                                                 {
                                                     string fileName_mapiAttch = GetAttachmentName(attachment);
                                                     if (fileName_mapiAttch.Length > 0)
@@ -1356,41 +1355,41 @@ namespace QuadeRio
                                                 string headerInfos = BuildHeaderInfos(msgLoad, objMapiMessage, strAttchNms);
                                                 headerInfos += Encoding.UTF8.GetString(array);
                                                 headerInfos += StringTable.GetString(43627);
-                                                File.WriteAllBytes(text_12, Encoding.UTF8.GetBytes(headerInfos));
+                                                File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(headerInfos));
 
-                                                string string_63 = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
-                                                string string_64 = folderPath + StringTable.GetString(9754) + string_63 + StringTable.GetString(43668);
-                                                if (File.Exists(string_64))
-                                                    string_64 = folderPath + StringTable.GetString(9754) + string_63 + StringTable.GetString(9819) + nrOfMaxMess.ToString() + StringTable.GetString(43668);
-                                                if (CanCreateFile(string_64))
-                                                    File.Delete(string_64);
+                                                string baseName = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
+                                                string targetPath = folderPath + StringTable.GetString(9754) + baseName + StringTable.GetString(43668);
+                                                if (File.Exists(targetPath))
+                                                    targetPath = folderPath + StringTable.GetString(9754) + baseName + StringTable.GetString(9819) + nrOfMaxMess.ToString() + StringTable.GetString(43668);
+                                                if (CanCreateFile(targetPath))
+                                                    File.Delete(targetPath);
                                                 else if (folderPath.Length >= 260)
-                                                    string_64 = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(43668);
+                                                    targetPath = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(43668);
                                                 else
                                                 {
                                                     bool useShortName = true;
-                                                    if (string_64.Length >= 260)
+                                                    if (targetPath.Length >= 260)
                                                     {
-                                                        string_64 = string_64.Substring(0, 250);
-                                                        string_64 += StringTable.GetString(43668);
-                                                        if (CanCreateFile(string_64))
+                                                        targetPath = targetPath.Substring(0, 250);
+                                                        targetPath += StringTable.GetString(43668);
+                                                        if (CanCreateFile(targetPath))
                                                         {
                                                             useShortName = false;
-                                                            File.Delete(string_64);
+                                                            File.Delete(targetPath);
                                                         }
                                                     }
                                                     if (useShortName)
-                                                        string_64 = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(43668);
+                                                        targetPath = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(43668);
                                                 }
 
-                                                string pdfPath = string_64;
-                                                if (objMapiMessage2.Attachments.Count > 0)
+                                                string pdfPath = targetPath;
+                                                if (htmlMapiMessage.Attachments.Count > 0)
                                                     pdfPath = folderPath + StringTable.GetString(9754) + StringTable.GetString(43677) + StringTable.GetString(43668);
 
                                                 NReco.PdfGenerator.HtmlToPdfConverter pdfConverter = new NReco.PdfGenerator.HtmlToPdfConverter();
                                                 try
                                                 {
-                                                    pdfConverter.GeneratePdfFromFile(text_12, null, pdfPath);
+                                                    pdfConverter.GeneratePdfFromFile(htmlPath, null, pdfPath);
                                                 }
                                                 catch
                                                 {
@@ -1401,8 +1400,8 @@ namespace QuadeRio
                                                     string tempPdf = dataFolderPath;
                                                     tempPdf = tempPdf + StringTable.GetString(43677) + StringTable.GetString(43668);
                                                     tempHtml = tempHtml + StringTable.GetString(43677) + StringTable.GetString(43215);
-                                                    if (File.Exists(text_12))
-                                                        File.Copy(text_12, tempHtml, true);
+                                                    if (File.Exists(htmlPath))
+                                                        File.Copy(htmlPath, tempHtml, true);
                                                     pdfConverter.GeneratePdfFromFile(tempHtml, null, tempPdf);
                                                     if (File.Exists(tempPdf))
                                                         File.Copy(tempPdf, pdfPath, true);
@@ -1415,7 +1414,7 @@ namespace QuadeRio
                                                 FileStream stampedStream = new FileStream(stampedPath, FileMode.Create);
                                                 iTextSharp.text.pdf.PdfStamper pdfStamper = new iTextSharp.text.pdf.PdfStamper(pdfReader, stampedStream);
                                                 iTextSharp.text.pdf.PdfWriter pdfWriter = pdfStamper.Writer;
-                                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in objMapiMessage2.Attachments)
+                                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in htmlMapiMessage.Attachments)
                                                 {
                                                     string attachName = GetLeafName(GetAttachmentName(attachment));
                                                     try
@@ -1452,18 +1451,18 @@ namespace QuadeRio
                                                 }
                                                 pdfStamper.Close();
                                                 pdfReader.Close();
-                                                if (File.Exists(stampedPath) && objMapiMessage2.Attachments.Count > 0)
+                                                if (File.Exists(stampedPath) && htmlMapiMessage.Attachments.Count > 0)
                                                 {
                                                     if (File.Exists(pdfPath))
                                                         File.Delete(pdfPath);
-                                                    File.Copy(stampedPath, string_64);
+                                                    File.Copy(stampedPath, targetPath);
                                                     File.Delete(stampedPath);
                                                 }
                                                 else if (File.Exists(stampedPath))
                                                     File.Delete(stampedPath);
 
-                                                if (File.Exists(text_12))
-                                                    File.Delete(text_12);
+                                                if (File.Exists(htmlPath))
+                                                    File.Delete(htmlPath);
                                                 item_successfullyProcessed++;
                                             }
                                             catch
@@ -1481,7 +1480,7 @@ namespace QuadeRio
 
                                             try
                                             {
-                                                msg_02.BodyEncoding = System.Text.Encoding.UTF8;
+                                                mailMessage.BodyEncoding = System.Text.Encoding.UTF8;
                                             }
                                             catch
                                             {
@@ -1489,20 +1488,20 @@ namespace QuadeRio
 
                                             Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                             msgSaveOptions.PreserveOriginalDates = true;
-                                            msg_02.Save(msgPath, msgSaveOptions);
+                                            mailMessage.Save(msgPath, msgSaveOptions);
                                             try
                                             {
-                                                Aspose.Email.MailMessage msgLoad = LoadAsHtmlWithHeader(msgPath, folderPath, nrOfMaxMess, objMapiMessage, out string text_12);
+                                                Aspose.Email.MailMessage msgLoad = LoadAsHtmlWithHeader(msgPath, folderPath, nrOfMaxMess, objMapiMessage, out string htmlPath);
 
-                                                string string_63 = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
-                                                string string_64 = GetFreeFileName(folderPath, string_63, nrOfMaxMess, StringTable.GetString(43720), StringTable.GetString(43668));
+                                                string baseName = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
+                                                string targetPath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43720), StringTable.GetString(43668));
 
                                                 Aspose.Email.Printing.MailPrinter mailPrinter = new Aspose.Email.Printing.MailPrinter();
                                                 mailPrinter.FormattingFlags = new Aspose.Email.Printing.MessageFormattingFlags();
-                                                mailPrinter.Print(msgLoad, string_64, Aspose.Email.Printing.PrintFormat.Pdf);
+                                                mailPrinter.Print(msgLoad, targetPath, Aspose.Email.Printing.PrintFormat.Pdf);
 
-                                                if (File.Exists(text_12))
-                                                    File.Delete(text_12);
+                                                if (File.Exists(htmlPath))
+                                                    File.Delete(htmlPath);
                                                 item_successfullyProcessed++;
                                             }
                                             catch
@@ -1520,7 +1519,7 @@ namespace QuadeRio
 
                                             try
                                             {
-                                                msg_02.BodyEncoding = System.Text.Encoding.UTF8;
+                                                mailMessage.BodyEncoding = System.Text.Encoding.UTF8;
                                             }
                                             catch
                                             {
@@ -1528,18 +1527,18 @@ namespace QuadeRio
 
                                             Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                             msgSaveOptions.PreserveOriginalDates = true;
-                                            msg_02.Save(msgPath, msgSaveOptions);
+                                            mailMessage.Save(msgPath, msgSaveOptions);
                                             try
                                             {
-                                                Aspose.Email.MailMessage msgLoad = LoadAsHtmlWithHeader(msgPath, folderPath, nrOfMaxMess, objMapiMessage, out string text_12);
+                                                Aspose.Email.MailMessage msgLoad = LoadAsHtmlWithHeader(msgPath, folderPath, nrOfMaxMess, objMapiMessage, out string htmlPath);
 
-                                                string string_63 = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
-                                                string string_64 = GetFreeFileName(folderPath, string_63, nrOfMaxMess, StringTable.GetString(43729), StringTable.GetString(43729));
+                                                string baseName = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
+                                                string targetPath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43729), StringTable.GetString(43729));
 
-                                                Aspose.Words.Document objDocument11 = new Aspose.Words.Document(text_12);
-                                                objDocument11.Save(string_64, Aspose.Words.SaveFormat.Rtf);
-                                                if (File.Exists(text_12))
-                                                    File.Delete(text_12);
+                                                Aspose.Words.Document document = new Aspose.Words.Document(htmlPath);
+                                                document.Save(targetPath, Aspose.Words.SaveFormat.Rtf);
+                                                if (File.Exists(htmlPath))
+                                                    File.Delete(htmlPath);
                                                 item_successfullyProcessed++;
                                             }
                                             catch
@@ -1557,25 +1556,25 @@ namespace QuadeRio
 
                                             try
                                             {
-                                                msg_02.BodyEncoding = System.Text.Encoding.UTF8;
+                                                mailMessage.BodyEncoding = System.Text.Encoding.UTF8;
                                             }
                                             catch { }
 
                                             Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                             msgSaveOptions.PreserveOriginalDates = true;
-                                            msg_02.Save(msgPath, msgSaveOptions);
+                                            mailMessage.Save(msgPath, msgSaveOptions);
                                             try
                                             {
-                                                Aspose.Email.MailMessage msgLoad = LoadAsHtmlWithHeader(msgPath, folderPath, nrOfMaxMess, objMapiMessage, out string text_12);
+                                                Aspose.Email.MailMessage msgLoad = LoadAsHtmlWithHeader(msgPath, folderPath, nrOfMaxMess, objMapiMessage, out string htmlPath);
 
-                                                string string_63 = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
-                                                string string_64 = GetFreeFileName(folderPath, string_63, nrOfMaxMess, StringTable.GetString(43738), StringTable.GetString(43729));
+                                                string baseName = BuildFileName(objMapiMessage, msgLoad, nrOfMaxMess, strTreePath);
+                                                string targetPath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43738), StringTable.GetString(43729));
 
-                                                Aspose.Words.Document objDocument11 = null;
-                                                objDocument11 = new Aspose.Words.Document(text_12);
-                                                objDocument11.Save(string_64, Aspose.Words.SaveFormat.Doc);
-                                                if (File.Exists(text_12))
-                                                    File.Delete(text_12);
+                                                Aspose.Words.Document document = null;
+                                                document = new Aspose.Words.Document(htmlPath);
+                                                document.Save(targetPath, Aspose.Words.SaveFormat.Doc);
+                                                if (File.Exists(htmlPath))
+                                                    File.Delete(htmlPath);
                                                 item_successfullyProcessed++;
                                             }
                                             catch
@@ -1587,17 +1586,17 @@ namespace QuadeRio
                                         #region export to separate EML
                                         else if (iSavingType == 9)
                                         {
-                                            string string_61 = BuildFileName(objMapiMessage, msg_02, nrOfMaxMess, strTreePath);
-                                            string string_62 = GetFreeFileName(folderPath, string_61, nrOfMaxMess, StringTable.GetString(43656), StringTable.GetString(43656));
-                                            objMapiMessage.Save(string_62, Aspose.Email.SaveOptions.DefaultEml);
+                                            string baseName = BuildFileName(objMapiMessage, mailMessage, nrOfMaxMess, strTreePath);
+                                            string filePath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43656), StringTable.GetString(43656));
+                                            objMapiMessage.Save(filePath, Aspose.Email.SaveOptions.DefaultEml);
                                             item_successfullyProcessed++;
                                             try
                                             {
-                                                DateTime datetime_1 = msg_02.Date;
-                                                if (datetime_1.Date.ToString() != StringTable.GetString(43226))
-                                                    File.SetLastWriteTime(string_62, datetime_1);
+                                                DateTime messageDate = mailMessage.Date;
+                                                if (messageDate.Date.ToString() != StringTable.GetString(43226))
+                                                    File.SetLastWriteTime(filePath, messageDate);
                                                 else
-                                                    File.SetLastWriteTime(string_62, objMapiMessage.DeliveryTime.Date);
+                                                    File.SetLastWriteTime(filePath, objMapiMessage.DeliveryTime.Date);
                                             }
                                             catch
                                             {
@@ -1608,107 +1607,106 @@ namespace QuadeRio
                                         #region export to NSF
                                         else if (iSavingType == 10)
                                         {
-                                            string string_66 = dataFolderPath;
-                                            string msgPath = string_66 + StringTable.GetString(43206) + nrOfMaxMess.ToString() + StringTable.GetString(41822);
+                                            string msgPath = dataFolderPath + StringTable.GetString(43206) + nrOfMaxMess.ToString() + StringTable.GetString(41822);
 
                                             Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                             msgSaveOptions.PreserveOriginalDates = true;
-                                            msg_02.Save(msgPath, msgSaveOptions);
+                                            mailMessage.Save(msgPath, msgSaveOptions);
                                             try
                                             {
                                                 Aspose.Email.MailMessage msgLoad = Aspose.Email.MailMessage.Load(msgPath);
-                                                string text_12 = string_66 + StringTable.GetString(46622) + nrOfMaxMess.ToString() + StringTable.GetString(43215);
-                                                msgLoad.Save(text_12, Aspose.Email.SaveOptions.DefaultHtml);
-                                                if (File.Exists(text_12))
+                                                string htmlPath = dataFolderPath + StringTable.GetString(46622) + nrOfMaxMess.ToString() + StringTable.GetString(43215);
+                                                msgLoad.Save(htmlPath, Aspose.Email.SaveOptions.DefaultHtml);
+                                                if (File.Exists(htmlPath))
                                                 {
                                                     try
                                                     {
-                                                        string string_67 = null;
-                                                        Aspose.Email.LinkedResourceCollection linkResources = msg_02.LinkedResources;
+                                                        string pathToDelete = null;
+                                                        Aspose.Email.LinkedResourceCollection linkResources = mailMessage.LinkedResources;
                                                         ArrayList arrayList = new ArrayList();
-                                                        string text12 = Path.GetTempPath() + StringTable.GetString(46629);
+                                                        string notesTempFolder = Path.GetTempPath() + StringTable.GetString(46629);
 
-                                                        if (!Directory.Exists(text12))
-                                                            Directory.CreateDirectory(text12);
+                                                        if (!Directory.Exists(notesTempFolder))
+                                                            Directory.CreateDirectory(notesTempFolder);
 
                                                         foreach (Aspose.Email.LinkedResource objLinkedResource in linkResources)
                                                         {
                                                             try
                                                             {
-                                                                string text13 = text12 + GetLeafName(objLinkedResource.ContentType.Name);
-                                                                objLinkedResource.Save(text13);
-                                                                arrayList.Add(text12 + GetLeafName(objLinkedResource.ContentType.Name));
+                                                                string resourcePath = notesTempFolder + GetLeafName(objLinkedResource.ContentType.Name);
+                                                                objLinkedResource.Save(resourcePath);
+                                                                arrayList.Add(notesTempFolder + GetLeafName(objLinkedResource.ContentType.Name));
                                                             }
                                                             catch
                                                             {
                                                             }
                                                         }
-                                                        Domino.NotesDocument notesDocument14 = newDatabase.CreateDocument();
+                                                        Domino.NotesDocument notesDocument = newDatabase.CreateDocument();
                                                         Domino.NotesStream notesStream = notesSession.CreateStream();
                                                         if (objMapiMessage.BodyHtml.Length == 0)
                                                         {
-                                                            byte[] bytes = File.ReadAllBytes(text_12);
-                                                            string string_68 = Encoding.UTF8.GetString(bytes);
-                                                            notesStream.WriteText(string_68, Domino.EOL_TYPE.EOL_NONE);
+                                                            byte[] bytes = File.ReadAllBytes(htmlPath);
+                                                            string htmlText = Encoding.UTF8.GetString(bytes);
+                                                            notesStream.WriteText(htmlText, Domino.EOL_TYPE.EOL_NONE);
                                                         }
                                                         else
                                                         {
                                                             notesStream.WriteText(objMapiMessage.BodyHtml, Domino.EOL_TYPE.EOL_NONE);
                                                         }
-                                                        Domino.NotesMIMEEntity notesMIMEEntity = notesDocument14.CreateMIMEEntity(StringTable.GetString(24827));
+                                                        Domino.NotesMIMEEntity notesMIMEEntity = notesDocument.CreateMIMEEntity(StringTable.GetString(24827));
                                                         notesMIMEEntity.SetContentFromText(notesStream, StringTable.GetString(46638), Domino.MIME_ENCODING.ENC_IDENTITY_8BIT);
 
-                                                        notesDocument14.ReplaceItemValue(StringTable.GetString(41914), StringTable.GetString(46685));
-                                                        try { notesDocument14.ReplaceItemValue(StringTable.GetString(24763), objMapiMessage.Subject); } catch { }
+                                                        notesDocument.ReplaceItemValue(StringTable.GetString(41914), StringTable.GetString(46685));
+                                                        try { notesDocument.ReplaceItemValue(StringTable.GetString(24763), objMapiMessage.Subject); } catch { }
 
-                                                        try { notesDocument14.ReplaceItemValue(StringTable.GetString(46694), objMapiMessage.DisplayTo); } catch { }
-                                                        try { notesDocument14.ReplaceItemValue(StringTable.GetString(46707), objMapiMessage.DisplayCc); } catch { }
-                                                        try { notesDocument14.ReplaceItemValue(StringTable.GetString(46720), objMapiMessage.DisplayBcc); } catch { }
-                                                        try { notesDocument14.ReplaceItemValue(StringTable.GetString(25039), msgLoad.From.ToString()); } catch { }
+                                                        try { notesDocument.ReplaceItemValue(StringTable.GetString(46694), objMapiMessage.DisplayTo); } catch { }
+                                                        try { notesDocument.ReplaceItemValue(StringTable.GetString(46707), objMapiMessage.DisplayCc); } catch { }
+                                                        try { notesDocument.ReplaceItemValue(StringTable.GetString(46720), objMapiMessage.DisplayBcc); } catch { }
+                                                        try { notesDocument.ReplaceItemValue(StringTable.GetString(25039), msgLoad.From.ToString()); } catch { }
                                                         try
                                                         {
-                                                            if (msg_02.Date.ToString() != StringTable.GetString(43226))
-                                                                notesDocument14.ReplaceItemValue(StringTable.GetString(46743), msg_02.Date);
+                                                            if (mailMessage.Date.ToString() != StringTable.GetString(43226))
+                                                                notesDocument.ReplaceItemValue(StringTable.GetString(46743), mailMessage.Date);
                                                             else
-                                                                notesDocument14.ReplaceItemValue(StringTable.GetString(46743), objMapiMessage.DeliveryTime.Date);
+                                                                notesDocument.ReplaceItemValue(StringTable.GetString(46743), objMapiMessage.DeliveryTime.Date);
                                                         }
                                                         catch
                                                         {
                                                         }
 
-                                                        Domino.NotesRichTextItem notesRichTextItem10 = notesDocument14.CreateRichTextItem(StringTable.GetString(46764));
-                                                        foreach (string path2_02 in arrayList)
+                                                        Domino.NotesRichTextItem richTextItem = notesDocument.CreateRichTextItem(StringTable.GetString(46764));
+                                                        foreach (string tempFile in arrayList)
                                                         {
                                                             try
                                                             {
-                                                                notesRichTextItem10.EmbedObject(Domino.EMBED_TYPE.EMBED_ATTACHMENT, "", path2_02, StringTable.GetString(46764));
-                                                                File.Delete(string_67);
+                                                                richTextItem.EmbedObject(Domino.EMBED_TYPE.EMBED_ATTACHMENT, "", tempFile, StringTable.GetString(46764));
+                                                                File.Delete(pathToDelete);
                                                             }
                                                             catch
                                                             {
                                                             }
                                                         }
                                                         arrayList.Clear();
-                                                        foreach (Aspose.Email.Attachment attachment in msg_02.Attachments)
+                                                        foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                                         {
                                                             try
                                                             {
-                                                                string path4 = text12 + GetLeafName(attachment.Name);
-                                                                attachment.Save(path4);
-                                                                arrayList.Add(path4);
-                                                                notesRichTextItem10.EmbedObject(Domino.EMBED_TYPE.EMBED_ATTACHMENT, "", path4, StringTable.GetString(46764));
+                                                                string attachmentPath = notesTempFolder + GetLeafName(attachment.Name);
+                                                                attachment.Save(attachmentPath);
+                                                                arrayList.Add(attachmentPath);
+                                                                richTextItem.EmbedObject(Domino.EMBED_TYPE.EMBED_ATTACHMENT, "", attachmentPath, StringTable.GetString(46764));
                                                             }
                                                             catch
                                                             {
                                                             }
                                                         }
-                                                        bool bool245 = notesDocument14.Save(true, true, false);
-                                                        notesDocument14.PutInFolder(strCurrentFolder, true);
-                                                        foreach (string path4 in arrayList)
+                                                        notesDocument.Save(true, true, false);
+                                                        notesDocument.PutInFolder(strCurrentFolder, true);
+                                                        foreach (string attachmentPath in arrayList)
                                                         {
                                                             try
                                                             {
-                                                                File.Delete(path4);
+                                                                File.Delete(attachmentPath);
                                                             }
                                                             catch
                                                             {
@@ -1716,8 +1714,8 @@ namespace QuadeRio
                                                         }
                                                         try
                                                         {
-                                                            string string_69 = Path.GetTempPath() + StringTable.GetString(46785);
-                                                            Directory.Delete(string_69, true);
+                                                            string tempFolderToDelete = Path.GetTempPath() + StringTable.GetString(46785);
+                                                            Directory.Delete(tempFolderToDelete, true);
                                                         }
                                                         catch
                                                         {
@@ -1726,7 +1724,7 @@ namespace QuadeRio
                                                     catch
                                                     {
                                                     }
-                                                    File.Delete(text_12);
+                                                    File.Delete(htmlPath);
                                                     File.Delete(msgPath);
                                                     item_successfullyProcessed++;
                                                 }
@@ -1761,7 +1759,7 @@ namespace QuadeRio
                                                     tempID = Client.AppendMessage(folderInfoX.Uri, msg);
                                                 }
                                                 else
-                                                    tempID = Client.AppendMessage(folderInfoX.Uri, msg_02);
+                                                    tempID = Client.AppendMessage(folderInfoX.Uri, mailMessage);
 
                                                 item_successfullyProcessed++;
                                                 // read flag to set all read
@@ -1782,7 +1780,7 @@ namespace QuadeRio
                                         #region custom
                                         else if (iSavingType == 12)
                                         {
-                                            string path30 = mboxWriter.WriteMessage(msg_02);
+                                            mboxWriter.WriteMessage(mailMessage);
                                             item_successfullyProcessed++;
                                         }
                                         #endregion custom
@@ -1792,19 +1790,19 @@ namespace QuadeRio
                                         {
                                             if (chilkatCheckBox.Checked)
                                             {
-                                                bool should2 = false;
+                                                bool canUpload = false;
                                                 string fileName2 = string.Empty;
                                                 try
                                                 {
                                                     fileName2 = dataFolderPath + StringTable.GetString(46622) + nrOfMaxMess.ToString() + StringTable.GetString(43656);
-                                                    msg_02.Save(fileName2, Aspose.Email.SaveOptions.DefaultEml);
+                                                    mailMessage.Save(fileName2, Aspose.Email.SaveOptions.DefaultEml);
                                                     if (ProviderType == 18 || ProviderType == 29)
                                                     {
                                                         FileInfo fileInfo = new FileInfo(fileName2);
                                                         if (fileInfo.Length < 25 * 1024 * 1024)
-                                                            should2 = true;
+                                                            canUpload = true;
                                                     }
-                                                    else should2 = true;
+                                                    else canUpload = true;
                                                 }
                                                 catch { }
 
@@ -1814,11 +1812,11 @@ namespace QuadeRio
                                                     bool success = true;
                                                     try
                                                     {
-                                                        if (should2)
+                                                        if (canUpload)
                                                         {
-                                                            Chilkat.Email chilkat_email2 = new Chilkat.Email();
-                                                            if (chilkat_email2.LoadEml(fileName2))
-                                                                success = clientImapTargetChilkat.AppendMail(folderPath, chilkat_email2);
+                                                            Chilkat.Email uploadEmail = new Chilkat.Email();
+                                                            if (uploadEmail.LoadEml(fileName2))
+                                                                success = clientImapTargetChilkat.AppendMail(folderPath, uploadEmail);
                                                             else success = false;
                                                         }
                                                         if (success)
@@ -1857,19 +1855,19 @@ namespace QuadeRio
                                             }
                                             else if (Stage == 0)
                                             {
-                                                bool should2 = false;
+                                                bool canUpload = false;
                                                 try
                                                 {
                                                     if (ProviderType == 18 || ProviderType == 29)
                                                     {
                                                         string fileName2 = dataFolderPath + StringTable.GetString(46622) + nrOfMaxMess.ToString() + StringTable.GetString(43656);
-                                                        msg_02.Save(fileName2, Aspose.Email.SaveOptions.DefaultEml);
+                                                        mailMessage.Save(fileName2, Aspose.Email.SaveOptions.DefaultEml);
                                                         FileInfo fileInfo = new FileInfo(fileName2);
                                                         if (fileInfo.Length < 25 * 1024 * 1024)
-                                                            should2 = true;
+                                                            canUpload = true;
                                                         File.Delete(fileName2);
                                                     }
-                                                    else should2 = true;
+                                                    else canUpload = true;
                                                 }
                                                 catch { }
 
@@ -1877,9 +1875,9 @@ namespace QuadeRio
                                                 {
                                                     try
                                                     {
-                                                        if (should2)
+                                                        if (canUpload)
                                                         {
-                                                            string info = clientImapTarget.AppendMessage(folderPath, msg_02);
+                                                            string info = clientImapTarget.AppendMessage(folderPath, mailMessage);
                                                             item_successfullyProcessed++;
                                                         }
                                                         break;
@@ -1909,19 +1907,19 @@ namespace QuadeRio
                                             }
                                             else
                                             {
-                                                bool should3 = false;
+                                                bool canUpload = false;
                                                 try
                                                 {
                                                     if (ProviderType == 18 || ProviderType == 29)
                                                     {
                                                         string fileName2 = dataFolderPath + StringTable.GetString(46622) + nrOfMaxMess.ToString() + StringTable.GetString(43656);
-                                                        msg_02.Save(fileName2, Aspose.Email.SaveOptions.DefaultEml);
+                                                        mailMessage.Save(fileName2, Aspose.Email.SaveOptions.DefaultEml);
                                                         FileInfo fileInfo = new FileInfo(fileName2);
                                                         if (fileInfo.Length < 25 * 1024 * 1024)
-                                                            should3 = true;
+                                                            canUpload = true;
                                                         File.Delete(fileName2);
                                                     }
-                                                    else should3 = true;
+                                                    else canUpload = true;
                                                 }
                                                 catch
                                                 {
@@ -1933,7 +1931,7 @@ namespace QuadeRio
                                                     bool success = true;
                                                     try
                                                     {
-                                                        if (should3)
+                                                        if (canUpload)
                                                         {
                                                             MailBee.Mime.MailMessage objMailMessage = new MailBee.Mime.MailMessage();
                                                             if (objMailMessage.LoadMessage(fileName))
@@ -2019,15 +2017,15 @@ namespace QuadeRio
                                         {
                                             try
                                             {
-                                                string string_72 = folderPath + StringTable.GetString(9754) + StringTable.GetString(47081) + StringTable.GetString(42240);
-                                                if (!File.Exists(string_72))
+                                                string outputFile = folderPath + StringTable.GetString(9754) + StringTable.GetString(47081) + StringTable.GetString(42240);
+                                                if (!File.Exists(outputFile))
                                                 {
                                                     string tempString = StringTable.GetString(47098);
-                                                    File.WriteAllText(string_72, tempString, System.Text.Encoding.UTF8);
+                                                    File.WriteAllText(outputFile, tempString, System.Text.Encoding.UTF8);
                                                 }
-                                                string msgBodyHtml = BuildMessageRecord(objMapiMessage, msg_02, folderPath);
-                                                File.AppendAllText(string_72, StringTable.GetString(40802));
-                                                File.AppendAllText(string_72, msgBodyHtml);
+                                                string record = BuildMessageRecord(objMapiMessage, mailMessage, folderPath);
+                                                File.AppendAllText(outputFile, StringTable.GetString(40802));
+                                                File.AppendAllText(outputFile, record);
                                                 item_successfullyProcessed++;
                                             }
                                             catch
@@ -2041,15 +2039,15 @@ namespace QuadeRio
                                         {
                                             try
                                             {
-                                                string string_72 = folderPath + StringTable.GetString(9754) + StringTable.GetString(47081) + StringTable.GetString(42240);
-                                                if (!File.Exists(string_72))
+                                                string outputFile = folderPath + StringTable.GetString(9754) + StringTable.GetString(47081) + StringTable.GetString(42240);
+                                                if (!File.Exists(outputFile))
                                                 {
                                                     string tempString = StringTable.GetString(744);
-                                                    File.WriteAllText(string_72, tempString, System.Text.Encoding.UTF8);
-                                                    File.AppendAllText(string_72, StringTable.GetString(40802));
+                                                    File.WriteAllText(outputFile, tempString, System.Text.Encoding.UTF8);
+                                                    File.AppendAllText(outputFile, StringTable.GetString(40802));
                                                 }
-                                                string msgBodyHtml = CollectNewAddresses(objMapiMessage, msg_02, folderPath);
-                                                File.AppendAllText(string_72, msgBodyHtml);
+                                                string newAddresses = CollectNewAddresses(objMapiMessage, mailMessage, folderPath);
+                                                File.AppendAllText(outputFile, newAddresses);
                                                 item_successfullyProcessed++;
                                             }
                                             catch
@@ -2071,7 +2069,7 @@ namespace QuadeRio
                                                         mimeType_OK = true;
                                                     if (ccCheckBox.Checked && htmlBodyCheckBox.Checked)
                                                     {
-                                                        string string_74 = GetAttachmentName(objMapiAttachment);
+                                                        string attachmentName = GetAttachmentName(objMapiAttachment);
                                                         string extFromFileName = objMapiAttachment.Extension;
                                                         try
                                                         {
@@ -2080,9 +2078,9 @@ namespace QuadeRio
                                                         catch
                                                         {
                                                             extFromFileName = string.Empty;
-                                                            int num11 = string_74.LastIndexOf('.');
-                                                            if (num11 != -1)
-                                                                extFromFileName = string_74.Substring(num11);
+                                                            int dotIndex = attachmentName.LastIndexOf('.');
+                                                            if (dotIndex != -1)
+                                                                extFromFileName = attachmentName.Substring(dotIndex);
                                                         }
                                                         if (mimeType_OK)
                                                             extFromFileName = StringTable.GetString(41822);
@@ -2100,23 +2098,22 @@ namespace QuadeRio
                                                         if (mimeType_OK)
                                                             attachFileName = attachFileName + StringTable.GetString(41822);
 
-                                                        string filePath85 = folderPath;
-                                                        if (!Directory.Exists(filePath85)) Directory.CreateDirectory(filePath85);
+                                                        if (!Directory.Exists(folderPath)) Directory.CreateDirectory(folderPath);
                                                         try
                                                         {
-                                                            string path7 = filePath85 + StringTable.GetString(9754) + attachFileName;
-                                                            if (File.Exists(path7))
-                                                                for (int i2 = 1; i2 < 2000; i2++)
+                                                            string attachPath = folderPath + StringTable.GetString(9754) + attachFileName;
+                                                            if (File.Exists(attachPath))
+                                                                for (int copyNumber = 1; copyNumber < 2000; copyNumber++)
                                                                 {
-                                                                    path7 = filePath85 + StringTable.GetString(9754) + i2.ToString() + StringTable.GetString(25759) + attachFileName;
+                                                                    attachPath = folderPath + StringTable.GetString(9754) + copyNumber.ToString() + StringTable.GetString(25759) + attachFileName;
 
-                                                                    if (!File.Exists(path7))
+                                                                    if (!File.Exists(attachPath))
                                                                     { break; }
                                                                 }
 
-                                                            if (!File.Exists(path7))
+                                                            if (!File.Exists(attachPath))
                                                             {
-                                                                objMapiAttachment.Save(path7);
+                                                                objMapiAttachment.Save(attachPath);
                                                                 nrOfMessInms++;
                                                                 if (showSecondMessage & nrOfMessInms >= 20) { break; }
                                                             }
@@ -2137,8 +2134,8 @@ namespace QuadeRio
                                         #region custom export in win folder - for email attach
                                         else if (iSavingType == 26)
                                         {
-                                            string path10 = folderPath + StringTable.GetString(9754) + StringTable.GetString(47285) + item_successfullyProcessed.ToString() + StringTable.GetString(47310);
-                                            ExportMessageToFile(msg_02, objMapiMessage, path10, folderPath);
+                                            string targetFile = folderPath + StringTable.GetString(9754) + StringTable.GetString(47285) + item_successfullyProcessed.ToString() + StringTable.GetString(47310);
+                                            ExportMessageToFile(mailMessage, objMapiMessage, targetFile, folderPath);
                                             item_successfullyProcessed++;
                                         }
                                         #endregion custom export in win folder - for email attach
@@ -2146,20 +2143,20 @@ namespace QuadeRio
                                         #region custom export in win - sepfolders
                                         else if (iSavingType == 27)
                                         {
-                                            string string_61 = BuildFileName(objMapiMessage, msg_02, nrOfMaxMess, strTreePath);
-                                            string string_62 = GetFreeFileName(folderPath, string_61, nrOfMaxMess, StringTable.GetString(43656), StringTable.GetString(43656));
-                                            msg_02.Save(string_62, Aspose.Email.SaveOptions.DefaultEml);
-                                            if (File.Exists(string_62))
+                                            string baseName = BuildFileName(objMapiMessage, mailMessage, nrOfMaxMess, strTreePath);
+                                            string filePath = GetFreeFileName(folderPath, baseName, nrOfMaxMess, StringTable.GetString(43656), StringTable.GetString(43656));
+                                            mailMessage.Save(filePath, Aspose.Email.SaveOptions.DefaultEml);
+                                            if (File.Exists(filePath))
                                             {
-                                                long fileLength = new FileInfo(string_62).Length;
-                                                File.Delete(string_62);
+                                                long fileLength = new FileInfo(filePath).Length;
+                                                File.Delete(filePath);
 
-                                                string_62 = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(2218) + string_61 + StringTable.GetString(47319) + fileLength.ToString() + StringTable.GetString(47326);
-                                                if (CanCreateFile(string_62))
-                                                    File.Delete(string_62);
+                                                filePath = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(2218) + baseName + StringTable.GetString(47319) + fileLength.ToString() + StringTable.GetString(47326);
+                                                if (CanCreateFile(filePath))
+                                                    File.Delete(filePath);
                                                 else
-                                                    string_62 = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(47319) + fileLength.ToString() + StringTable.GetString(47326);
-                                                msg_02.Save(string_62, Aspose.Email.SaveOptions.DefaultEml);
+                                                    filePath = folderPath + StringTable.GetString(9754) + nrOfMaxMess.ToString() + StringTable.GetString(47319) + fileLength.ToString() + StringTable.GetString(47326);
+                                                mailMessage.Save(filePath, Aspose.Email.SaveOptions.DefaultEml);
                                             }
                                             item_successfullyProcessed++;
                                         }
@@ -2170,7 +2167,7 @@ namespace QuadeRio
                                         {
                                             // collectedAddresses keeps the fingerprint of every message of this scan;
                                             // one seen before makes this message a repeat.
-                                            string fingerprint = BuildMessageText(objMapiMessage, msg_02);
+                                            string fingerprint = BuildMessageFingerprint(objMapiMessage, mailMessage);
                                             if (collectedAddresses.Contains(fingerprint))
                                             {
                                                 item_successfullyProcessed++;
@@ -2191,61 +2188,61 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        string text3 = StringTable.GetString(47335) + item_processed.ToString();
-                                        AppendToLogFile(text3);
+                                        string logLine = StringTable.GetString(47335) + item_processed.ToString();
+                                        AppendToLogFile(logLine);
                                         if (item_Info.Length > 0)
                                         {
-                                            string text0 = StringTable.GetString(47392) + item_ID + StringTable.GetString(47505) + item_Info + StringTable.GetString(10866);
-                                            AppendToLogFile(text0);
+                                            string itemLine = StringTable.GetString(47392) + item_ID + StringTable.GetString(47505) + item_Info + StringTable.GetString(10866);
+                                            AppendToLogFile(itemLine);
                                         }
                                     }
                                     catch { }
-                                    force_tagsBreak = true;
+                                    reconnectNeeded = true;
                                     continue;
                                 }
                             }
-                            if (force_tagsBreak == true)
+                            if (reconnectNeeded == true)
                             {
                                 System.Threading.Thread.Sleep(5000);
                                 try
                                 {
-                                    bool iTN = chilkatImap.Disconnect();
+                                    chilkatImap.Disconnect();
                                 }
                                 catch { }
                                 try
                                 {
                                     while (true)
                                     {
-                                        bool loggedChilkat3 = true;
-                                        bool canConnect3 = chilkatImap.Connect(tempFolder);
-                                        if (canConnect3)
+                                        bool loggedIn = true;
+                                        bool connected = chilkatImap.Connect(tempFolder);
+                                        if (connected)
                                         {
-                                            loggedChilkat3 = chilkatImap.Login(userName3, password2);
-                                            if (loggedChilkat3)
+                                            loggedIn = chilkatImap.Login(userName3, password2);
+                                            if (loggedIn)
                                             {
-                                                force_tagsBreak = false;
+                                                reconnectNeeded = false;
                                                 break;
                                             }
                                         }
 
-                                        string text4 = StringTable.GetString(48275);
-                                        DialogResult result = MessageBox.Show(text4, dialogTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                                        string reconnectQuestion = StringTable.GetString(48275);
+                                        DialogResult result = MessageBox.Show(reconnectQuestion, dialogTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
                                         if (result == DialogResult.No) { useAlternateText = true; break; }
 
-                                        canConnect3 = chilkatImap.Connect(tempFolder);
-                                        if (canConnect3)
+                                        connected = chilkatImap.Connect(tempFolder);
+                                        if (connected)
                                         {
-                                            loggedChilkat3 = chilkatImap.Login(userName3, password2);
-                                            if (loggedChilkat3)
+                                            loggedIn = chilkatImap.Login(userName3, password2);
+                                            if (loggedIn)
                                             {
-                                                force_tagsBreak = false;
+                                                reconnectNeeded = false;
                                                 break;
                                             }
                                         }
 
-                                        string text500 = StringTable.GetString(48043);
-                                        if (MessageBox.Show(text500, dialogTitle, MessageBoxButtons.RetryCancel, MessageBoxIcon.Question) != DialogResult.Retry)
+                                        string retryQuestion = StringTable.GetString(48043);
+                                        if (MessageBox.Show(retryQuestion, dialogTitle, MessageBoxButtons.RetryCancel, MessageBoxIcon.Question) != DialogResult.Retry)
                                         {
                                             useAlternateText = true;
                                             break;
@@ -2255,7 +2252,7 @@ namespace QuadeRio
                                 catch { }
                                 try
                                 {
-                                    bool iTN = chilkatImap.SelectMailbox(newFolderTag);
+                                    chilkatImap.SelectMailbox(newFolderTag);
                                 }
                                 catch
                                 {
@@ -2270,19 +2267,19 @@ namespace QuadeRio
                         {
                             if (iSavingType == 25)
                             {
-                                string string_75 = StringTable.GetString(47508) + StringTable.GetString(11041) + nrOfMessInms;
-                                AppendToLogFile(string_75);
+                                string logLine = StringTable.GetString(47508) + StringTable.GetString(11041) + nrOfMessInms;
+                                AppendToLogFile(logLine);
                             }
                             else if (iSavingType == 28)
                             {
-                                string string_76 = StringTable.GetString(47551) + StringTable.GetString(11041) + nrOfMessInms;
-                                AppendToLogFile(string_76);
+                                string logLine = StringTable.GetString(47551) + StringTable.GetString(11041) + nrOfMessInms;
+                                AppendToLogFile(logLine);
                             }
                             else
                             {
-                                string string_77 = StringTable.GetString(47678) + StringTable.GetString(11041) + item_successfullyProcessed.ToString() + StringTable.GetString(29675)
+                                string logLine = StringTable.GetString(47678) + StringTable.GetString(11041) + item_successfullyProcessed.ToString() + StringTable.GetString(29675)
                                     + chilkatImap.NumMessages.ToString();
-                                AppendToLogFile(string_77);
+                                AppendToLogFile(logLine);
                             }
                         }
                         catch { }
@@ -2309,7 +2306,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    bool iTNT = chilkatImap.Disconnect();
+                    chilkatImap.Disconnect();
                 }
                 catch { }
             }
@@ -2431,14 +2428,14 @@ namespace QuadeRio
                 }
                 return;
             }
-            MailBee.ImapMail.FolderCollection folderCollection5 = clientImapTargetX.DownloadFolders(false, null, folderPath + folderPart);
-            if (folderCollection5.Count == 0)
+            MailBee.ImapMail.FolderCollection existingFolders = clientImapTargetX.DownloadFolders(false, null, folderPath + folderPart);
+            if (existingFolders.Count == 0)
             {
                 folderPath = folderPath + folderPart;
                 try
                 {
                     folderPath = folderPath.Trim();
-                    bool iTL = clientImapTargetX.CreateFolder(folderPath);
+                    clientImapTargetX.CreateFolder(folderPath);
                 }
                 catch (Exception ex)
                 {
@@ -2447,10 +2444,10 @@ namespace QuadeRio
                         {
                             FolderCreated = true;
                             folderPath = StringTable.GetString(41032) + folderPath;
-                            folderCollection5 = clientImapTargetX.DownloadFolders(false, null, folderPath);
-                            if (folderCollection5.Count == 0)
+                            existingFolders = clientImapTargetX.DownloadFolders(false, null, folderPath);
+                            if (existingFolders.Count == 0)
                             {
-                                bool iTL = clientImapTargetX.CreateFolder(folderPath);
+                                clientImapTargetX.CreateFolder(folderPath);
                             }
                         }
 
@@ -2660,10 +2657,10 @@ namespace QuadeRio
                 File.Delete(msgPath);
 
             byte[] array = File.ReadAllBytes(htmlPath);
-            Aspose.Email.Mapi.MapiMessage objMapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msgLoad, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+            Aspose.Email.Mapi.MapiMessage htmlMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(msgLoad, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
 
             string strAttchNms = string.Empty;
-            foreach (Aspose.Email.Mapi.MapiAttachment attachment in objMapiMessage2.Attachments)
+            foreach (Aspose.Email.Mapi.MapiAttachment attachment in htmlMapiMessage.Attachments)
             {
                 string fileName_mapiAttch = GetLeafName(GetAttachmentName(attachment));
                 string attachFolder = folderPath + StringTable.GetString(43697);

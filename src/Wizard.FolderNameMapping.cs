@@ -1,6 +1,6 @@
 /*
  * Converts between the name endings used by one of eight suffix sets and a shared group of common
- * forms, with every ending fetched by number from StringTable. MapFileExtension picks the set from
+ * forms, with every ending fetched by number from StringTable. MapLocalizedFolderName picks the set from
  * totalCount and runs two passes. The first pass rewrites the caller's name to a common form when
  * the name ends with one of that set's suffixes. The second pass maps whatever common form the
  * name now ends with back to the set's own suffix, which it returns. Both passes walk the same
@@ -23,7 +23,7 @@ namespace QuadeRio
         /// with the common-form text, not just its ending, so the caller sees only that common form
         /// after the call.
         /// </summary>
-        private string MapFileExtension(ref string fileName)
+        private string MapLocalizedFolderName(ref string fileName)
         {
             // Empty is the result on every unmatched path. That includes a totalCount of 0, a
             // negative value or a value above 8, where the name is left untouched and no resource

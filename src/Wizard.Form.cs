@@ -696,7 +696,7 @@ namespace QuadeRio
             htmlBodyCheckBox = Put(jobTabPage, new CheckBox(), 220, 210, 200, 22, "Use the list below");
             bodyLabel = Put(jobTabPage, new Label(), 12, 236, 120, 20, "File types");
             bodyTextBox = Put(jobTabPage, new TextBox(), 136, 234, 300, 22, null);
-            bccCheckBox = Put(jobTabPage, new CheckBox(), 12, 260, 300, 22, "Keep the folder structure");
+            keepFolderStructureCheckBox = Put(jobTabPage, new CheckBox(), 12, 260, 300, 22, "Keep the folder structure");
             priorityCheckBox = Put(jobTabPage, new CheckBox(), 12, 284, 300, 22, "Also create the three sub-folders");
             DetailLabel4 = Put(jobTabPage, new Label(), 12, 188, 130, 20, "E-mail address");
             emailTextBox = Put(jobTabPage, new TextBox(), 150, 186, 280, 22, null);

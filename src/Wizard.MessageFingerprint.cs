@@ -1,7 +1,7 @@
 /*
  * Helpers for the wizard form: one cleans a folder name in place, one uses the body type and MAPI
  * properties to decide whether an attachment is shown inline, and one turns a message into an MD5
- * fingerprint. BuildMessageText reads the form's Include checkboxes to pick fields, joins their
+ * fingerprint. BuildMessageFingerprint reads the form's Include checkboxes to pick fields, joins their
  * trimmed text in a fixed order and passes the result to ComputeMd5Hex. Two messages therefore
  * match only when every selected field gives the same text.
  */
@@ -103,7 +103,7 @@ namespace QuadeRio
 		/// Returns a 32-character lowercase hex hash, or an empty string if anything outside the
 		/// inner catches fails.
 		/// </summary>
-		private string BuildMessageText(MapiMessage msg, MailMessage msgMail)
+		private string BuildMessageFingerprint(MapiMessage msg, MailMessage msgMail)
 		{
 		    try
 		    {
@@ -231,12 +231,12 @@ namespace QuadeRio
 		}
 		private static string ComputeMd5Hex(string strSource)
 		{
-                using (MemoryStream bau = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(strSource)))
+                using (MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(strSource)))
                 using (MD5 md5 = MD5.Create())
                 {
                     // BitConverter gives text like "9E-10-..."; removing the dashes and
                     // lowercasing leaves 32 hex digits for the 16-byte hash.
-                    return BitConverter.ToString(md5.ComputeHash(bau)).Replace("-", "").ToLowerInvariant();
+                    return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
                 }
 		}
         #endregion		

@@ -22,7 +22,7 @@ namespace QuadeRio
     public partial class Wizard : System.Windows.Forms.Form
     {
         /// <summary>
-        /// Writes exc as one line at the end of the log file, creating the file on first use. Any
+        /// Writes exc at the end of the log file, creating the file on first use. Any
         /// exception is swallowed, so callers can log from their own catch blocks without risking a
         /// second throw.
         /// </summary>

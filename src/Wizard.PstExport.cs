@@ -3,7 +3,7 @@
  * chosen by the single-file option, account selection and batch mode. It then closes any open
  * storage and derives a display directory from the path box. It writes two log lines, resets the
  * form and shows one or two top-most messages. Last, it starts Notepad on the log file and the
- * output folder when they exist. LoadStepLabels fills seven step captions from the string table
+ * output folder when they exist. LoadLocalizedFolderNames fills seven folder names from the string table
  * according to totalCount.
  */
 using System;
@@ -46,7 +46,7 @@ namespace QuadeRio
                     {
                         // Creates a Unicode-format storage at the trimmed path. The display name
                         // comes from the save dialog's file name, and both are kept in fields
-                        // together with a zeroed errorCount before the walk begins at the new root
+                        // together with a zeroed pstSplitCount before the walk begins at the new root
                         // folder.
                         pstStorage = PersonalStorage.Create(pathTextBox.Text.Trim(), FileFormatVersion.Unicode);
                         pstStorage.Store.ChangeDisplayName(SaveDialog.FileName);
@@ -54,7 +54,7 @@ namespace QuadeRio
                         basePstPath = pathTextBox.Text;
                         currentPstPath = basePstPath;
                         baseDisplayName = SaveDialog.FileName;
-                        errorCount = 0;
+                        pstSplitCount = 0;
                         ReadFolderStructure(0, null, pstStorage.RootFolder, "", "", "", null, null, null);
                     }
                     else
@@ -71,7 +71,7 @@ namespace QuadeRio
                             pstStorage.Store.ChangeDisplayName(userName3);
                             currentPstPath = basePstPath;
                             baseDisplayName = userName3;
-                            errorCount = 0;
+                            pstSplitCount = 0;
                             ReadFolderStructure(0, null, pstStorage.RootFolder, "", "", "", null, null, null);
                             pstStorage.Dispose();
                         }
@@ -208,12 +208,12 @@ namespace QuadeRio
         }
 
         /// <summary>
-        /// Sets the caption strings through ref parameters from totalCount. Cases 2 to 8 never
+        /// Sets the folder names through ref parameters from totalCount. Cases 2 to 8 never
         /// assign fifthText, so the caller's value remains. A totalCount outside 1 to 8 leaves all
         /// seven unchanged. Cases 3, 5 and 6 share one sixth string, and cases 5 and 6 also share
         /// the seventh.
         /// </summary>
-        private void LoadStepLabels(ref string firstText, ref string secondText, ref string thirdText, ref string fourthText, ref string fifthText, ref string sixthText, ref string seventhText)
+        private void LoadLocalizedFolderNames(ref string firstText, ref string secondText, ref string thirdText, ref string fourthText, ref string fifthText, ref string sixthText, ref string seventhText)
         {
             switch (totalCount)
             {

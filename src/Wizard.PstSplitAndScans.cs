@@ -29,7 +29,7 @@ namespace QuadeRio
 		/// <summary>
 		/// Set to true by CheckPstSize whenever it starts a new output file.
 		/// </summary>
-		private bool  isPstOpened = false;
+		private bool  isPstSplit = false;
 		/// <summary>
 		/// Path of the first output file; every split file name is built from it by dropping its
 		/// last four characters.
@@ -45,13 +45,13 @@ namespace QuadeRio
 		/// Counts splits and gives each new file and display name its suffix; it is incremented
 		/// before use, so the first split gets 1, and nothing shown resets it.
 		/// </summary>
-		private int   errorCount = 0;
+		private int   pstSplitCount = 0;
 		/// <summary>
 		/// Output storage currently being written; CheckPstSize disposes it and assigns a new one
 		/// on every split.
 		/// </summary>
 		private PersonalStorage pstStorage = null;
-		private CheckBox bccCheckBox = null;
+		private CheckBox keepFolderStructureCheckBox = null;
 		private List<string> collectedAddresses = new List<string>();
 
 		/// <summary>
@@ -89,23 +89,23 @@ namespace QuadeRio
 				// 5368709120 does not.
 				if (lngTmp > sizeLimit)
 				{
-					isPstOpened = true;
-					errorCount++;
+					isPstSplit = true;
+					pstSplitCount++;
 					// The old storage is disposed before the new file is created, so from here on
 					// the only writable store is the new one.
 					pstStorage.Dispose();
 					string newPath = basePstPath;
-					// Example: with errorCount now 2, the name becomes basePstPath without its
+					// Example: with pstSplitCount now 2, the name becomes basePstPath without its
 					// last four characters, then table string 9819, then "2", then table string
 					// 40476.
 					newPath = newPath.Remove(newPath.Length - 4, 4);
-					newPath = newPath + StringTable.Get(9819) + errorCount.ToString() + StringTable.Get(40476);
+					newPath = newPath + StringTable.Get(9819) + pstSplitCount.ToString() + StringTable.Get(40476);
 					
 					currentPstPath = newPath;
 
 					pstStorage = PersonalStorage.Create(newPath, FileFormatVersion.Unicode);
 
-					string displayName = baseDisplayName + StringTable.Get(9819) + errorCount.ToString();
+					string displayName = baseDisplayName + StringTable.Get(9819) + pstSplitCount.ToString();
 					
 					pstStorage.Store.ChangeDisplayName(displayName);
 					// Both ref arguments point at the new root first, so folderInfo_WriteBkp is
@@ -231,7 +231,7 @@ namespace QuadeRio
 
 				// The path is captured before ResetFormState, so the folder opened later is the
 				// one that was scanned even if the reset changes the text box.
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 				
 				DialogResult result = TopMostMessageBox.Show(message, dialogTitle);
@@ -247,17 +247,17 @@ namespace QuadeRio
 					TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
 					// The report is opened only if the file exists, by starting the program named
 					// in table string 29581 with the report path as its argument.
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
-				if (Directory.Exists(tmpHSC))
+				if (Directory.Exists(scannedPath))
 				{
-					Process folderProcess = Process.Start(StringTable.Get(29581), tmpHSC);
+					Process folderProcess = Process.Start(StringTable.Get(29581), scannedPath);
 				}
 
 			}
@@ -323,10 +323,10 @@ namespace QuadeRio
 					DialogResult secondResult = TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 			}
 			catch (Exception ex)
@@ -338,7 +338,7 @@ namespace QuadeRio
 
 		/// <summary>
 		/// Runs mode 28. Adding the path to the message, logging the path line and opening the
-		/// scanned folder all happen only when bccCheckBox is checked.
+		/// scanned folder all happen only when keepFolderStructureCheckBox is checked.
 		/// </summary>
 		private void ScanFoldersSubfolders()
 		{
@@ -358,12 +358,12 @@ namespace QuadeRio
 					message = StringTable.Get(50468);
 				}
 
-				if (bccCheckBox.Checked == true)	message += StringTable.Get(50567) + pathTextBox.Text.Trim();
+				if (keepFolderStructureCheckBox.Checked == true)	message += StringTable.Get(50567) + pathTextBox.Text.Trim();
 
 				string logLine;
 				try
 				{
-					if (bccCheckBox.Checked == true)
+					if (keepFolderStructureCheckBox.Checked == true)
 					{
 						logLine = StringTable.Get(50658) + pathTextBox.Text.Trim();
 						AppendToLogFile(logLine);
@@ -384,7 +384,7 @@ namespace QuadeRio
 				catch
 				{ }
 
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 				DialogResult next = TopMostMessageBox.Show(message, dialogTitle);
 
@@ -397,18 +397,18 @@ namespace QuadeRio
 					DialogResult next1 = TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
 				// Both conditions must hold: the checkbox is checked and the captured path exists
 				// as a directory.
-				if (bccCheckBox.Checked == true)
-				if (Directory.Exists(tmpHSC))
+				if (keepFolderStructureCheckBox.Checked == true)
+				if (Directory.Exists(scannedPath))
 				{
-					Process folderProcess = Process.Start(StringTable.Get(29581), tmpHSC);
+					Process folderProcess = Process.Start(StringTable.Get(29581), scannedPath);
 				}
 
 
@@ -465,7 +465,7 @@ namespace QuadeRio
 				catch
 				{ }
 
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 				
 				DialogResult next = TopMostMessageBox.Show(message, dialogTitle);
@@ -479,15 +479,15 @@ namespace QuadeRio
 					TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
-				if (Directory.Exists(tmpHSC))
+				if (Directory.Exists(scannedPath))
 				{
-					Process folderProcess = Process.Start(StringTable.Get(29581), tmpHSC);
+					Process folderProcess = Process.Start(StringTable.Get(29581), scannedPath);
 				}
 
 			}
@@ -544,7 +544,7 @@ namespace QuadeRio
 				catch
 				{ }
 
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 
 				DialogResult next = TopMostMessageBox.Show(message, dialogTitle);
@@ -562,15 +562,15 @@ namespace QuadeRio
 					DialogResult next1 = TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
-				if (Directory.Exists(tmpHSC))
+				if (Directory.Exists(scannedPath))
 				{
-					Process folderProcess = Process.Start(StringTable.Get(29581), tmpHSC);
+					Process folderProcess = Process.Start(StringTable.Get(29581), scannedPath);
 				}
 
 			}
@@ -622,7 +622,7 @@ namespace QuadeRio
 				{
 				}
 
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 				
 				DialogResult result = TopMostMessageBox.Show(message, dialogTitle);
@@ -639,15 +639,15 @@ namespace QuadeRio
 				}
 
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
+				string logFilePath = outputFolder + StringTable.Get(29552);
 
-				if (System.IO.File.Exists(PdfFileName))
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
-				if (Directory.Exists(tmpHSC))
-					Process.Start(StringTable.Get(29581), tmpHSC);
+				if (Directory.Exists(scannedPath))
+					Process.Start(StringTable.Get(29581), scannedPath);
 			}
 			catch (Exception ex)
 			{
@@ -695,7 +695,7 @@ namespace QuadeRio
 				catch
 				{ }
 
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 				
 				DialogResult result = TopMostMessageBox.Show(message, dialogTitle);
@@ -711,15 +711,15 @@ namespace QuadeRio
 					TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
-				if (Directory.Exists(tmpHSC))
+				if (Directory.Exists(scannedPath))
 				{
-					Process folderProcess = Process.Start(StringTable.Get(29581), tmpHSC);
+					Process folderProcess = Process.Start(StringTable.Get(29581), scannedPath);
 				}
 			}
 			catch (Exception ex)
@@ -767,7 +767,7 @@ namespace QuadeRio
 				catch
 				{ }
 
-				var tmpHSC = pathTextBox.Text;
+				var scannedPath = pathTextBox.Text;
 				ResetFormState();
 				
 				DialogResult result = TopMostMessageBox.Show(message, dialogTitle);
@@ -783,16 +783,16 @@ namespace QuadeRio
 					DialogResult secondResult = TopMostMessageBox.Show(message, dialogTitle);
 				}
 
-				string PdfFileName = outputFolder + StringTable.Get(29552);
-				if (System.IO.File.Exists(PdfFileName))
+				string logFilePath = outputFolder + StringTable.Get(29552);
+				if (System.IO.File.Exists(logFilePath))
 				{
-					Process fileProcess = Process.Start(StringTable.Get(29581), PdfFileName);
+					Process fileProcess = Process.Start(StringTable.Get(29581), logFilePath);
 				}
 
 				// The folder is opened only if the captured path is an existing directory; a file
 				// path or a missing path opens nothing.
-				if (Directory.Exists(tmpHSC))
-					Process.Start(StringTable.Get(29581), tmpHSC);
+				if (Directory.Exists(scannedPath))
+					Process.Start(StringTable.Get(29581), scannedPath);
 			}
 			catch (Exception ex)
 			{

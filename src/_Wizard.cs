@@ -282,7 +282,7 @@ namespace QuadeRio
 						scanThread.Start();
 					}
 					else if ((pathTextBox.Text.Trim() != string.Empty) ||
-							 ((pathTextBox.Text.Trim() == string.Empty) && ((bccCheckBox.Checked == false) && (ProviderType == 24))))
+							 ((pathTextBox.Text.Trim() == string.Empty) && ((keepFolderStructureCheckBox.Checked == false) && (ProviderType == 24))))
 					{
 						// defaultExportName selects one of two job families, matched against
 						// strings 56866 and 57207. If it matches neither, no job is launched and
@@ -295,7 +295,7 @@ namespace QuadeRio
 							{
 								if (ProviderType == 24)
 								{
-									if (bccCheckBox.Checked == true)
+									if (keepFolderStructureCheckBox.Checked == true)
 									{
 										DirectoryInfo di = Directory.CreateDirectory(pathTextBox.Text);
 									}
