@@ -33,7 +33,7 @@ namespace QuadeRio
         public const string STR_MESSAGE_CREATE_FOLDER_FAILED_A = "The folder could not be created in the target mailbox. Please check the e-mail address, the password and the server.";
         public const string STR_PROCESSING = "Processing...";
 
-        public delegate void Add(TreeNode treeNodes, string strSource, int iImage, int yImage);
+        public delegate void Add(TreeNode treeNodes, string strSource, int imageIndex, int selectedImageIndex);
         public delegate void RenameTreeNode(TreeNode treeNodes, string strNodeText, string strFullPath);
         public delegate void StringCallback(string text);
         public delegate void StatusTextHandler(string text);
